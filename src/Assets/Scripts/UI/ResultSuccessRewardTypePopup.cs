@@ -1,0 +1,296 @@
+using UnityEngine;
+
+public class ResultSuccessRewardTypePopup : MonoBehaviour {
+
+    private GameObject m_objPopupPrefab;
+    private GameObject m_CharacterBonePrefab;
+    private GameObject m_objBgBox = null;
+    private UIPanel m_BgPanel;
+    private UISprite m_spBonus;
+    private UILabel m_lbBonus;
+    private UILabel m_lbExplain;
+    private ResultSuccessPopup m_SuccessPopup;
+
+    public void Init()
+    {       
+        if (WorldManager.GetPtr().m_PlayingMiniGameType != MiniGameTypes.CASHIER)
+        {
+            SendBuildingGameResultPacket();
+        }
+        else
+        {
+            SendMartGameResultPacket();
+        }
+
+        GameObject uiRoot = GameObject.Find("UI Root");
+        m_objPopupPrefab = Instantiate(Resources.Load("Over100/Prefabs/Result/Minigame_Success_RewardTyp_Panel")) as GameObject;
+        m_objPopupPrefab.transform.parent = uiRoot.transform;
+        m_objPopupPrefab.transform.localScale = new Vector3(1, 1, 1);
+        m_BgPanel = m_objPopupPrefab.GetComponent<UIPanel>();
+
+        m_objBgBox = GameObject.Find("SuccessBoxBg");
+        Extern.AppearBox(m_objBgBox);
+
+        UIButton[] btns = m_BgPanel.GetComponentsInChildren<UIButton>();
+        foreach(UIButton btn in btns)
+        {
+            if (btn.name.Equals("DoubleBtn"))
+            {
+                EventDelegate evt = new EventDelegate(ClickDouble);
+                EventDelegate.Add(btn.onClick, evt);
+            }
+            else if (btn.name.Equals("NormalBtn"))
+            {
+                EventDelegate evt = new EventDelegate(ClickNormal);
+                EventDelegate.Add(btn.onClick, evt);
+            }
+        }
+
+        UISprite[] sprites = m_BgPanel.GetComponentsInChildren<UISprite>();
+        foreach (UISprite sprite in sprites)
+        {
+            if (sprite.name.Equals("Bonus"))
+            {
+                m_spBonus = sprite;
+            }
+        }
+
+        UILabel[] labels = m_BgPanel.GetComponentsInChildren<UILabel>();
+        foreach (UILabel label in labels)
+        {
+            if (label.name.Equals("Bonus_Count"))
+            {
+                m_lbBonus = label;
+            }
+            else if (label.name.Equals("labelExplain"))
+            {
+                m_lbExplain = label;
+            }
+        }
+
+        m_lbExplain.text = Extern.GetMsg("MINIGAME_SUCCESS");
+
+        m_spBonus.enabled = false;
+        m_lbBonus.enabled = false;
+        m_lbBonus.text = string.Empty;
+
+        InsertBone();
+
+        m_objBgBox.SetActive(false);
+    }
+
+    private void InsertBone()
+    {
+        switch (WorldManager.GetPtr().m_PlayingMiniGameType)
+        {
+            case MiniGameTypes.HUNTING:
+                m_CharacterBonePrefab = Instantiate(Resources.Load("Over100/Prefabs/Hunting/HuntingResultChar")) as GameObject;
+                break;
+
+            case MiniGameTypes.CASHIER:
+                m_CharacterBonePrefab = Instantiate(Resources.Load("Over100/Prefabs/Casher/CasherResultChar")) as GameObject;
+                break;
+
+            case MiniGameTypes.MINING:
+                m_CharacterBonePrefab = Instantiate(Resources.Load("Over100/Prefabs/Mine/MineResultChar")) as GameObject;
+                break;
+
+            case MiniGameTypes.WOODCUTTING:
+                m_CharacterBonePrefab = Instantiate(Resources.Load("Over100/Prefabs/Cutting/CuttingResultChar")) as GameObject;
+                break;
+        }
+
+        GameObject uiRoot = GameObject.Find("CharacterBone");
+        m_CharacterBonePrefab.transform.parent = uiRoot.transform;
+        m_CharacterBonePrefab.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+        m_CharacterBonePrefab.transform.localPosition = new Vector3(-250.0f, 140.0f, 0.0f);
+        m_CharacterBonePrefab.layer = LayerMask.NameToLayer("SMOOTH");
+
+        SmoothMoves.BoneAnimation bone = m_CharacterBonePrefab.GetComponent<SmoothMoves.BoneAnimation>();
+        bone.Play("success");
+    }
+
+    private void Release()
+    {
+        Destroy(m_CharacterBonePrefab);
+        Destroy(m_objPopupPrefab);
+        Destroy(gameObject);
+    }
+
+    public void ClickDouble()
+    {
+        TTAdHolder.Instance.PlayHorizontalAD(
+            () =>
+            {
+                GameObject gameObj = new GameObject("ResultSuccessPopup");
+                m_SuccessPopup = gameObj.AddComponent<ResultSuccessPopup>();
+                m_SuccessPopup.Init(1);
+
+                Release();
+            });
+    }
+
+    public void ClickNormal()
+    {
+        GameObject gameObj = new GameObject("ResultSuccessPopup");
+        m_SuccessPopup = gameObj.AddComponent<ResultSuccessPopup>();
+        m_SuccessPopup.Init(0);
+
+        Release();
+    }
+
+    private void CreateScroll(SimpleJSON.JSONNode data)
+    {
+        m_objBgBox.SetActive(true);
+        GameObject uiRoot = GameObject.Find("MainUI_Panel");
+        UIScrollView scroll = m_objPopupPrefab.GetComponentInChildren<UIScrollView>();
+        UIGrid grid = m_objPopupPrefab.GetComponentInChildren<UIGrid>();
+        UIPanel panel = m_objPopupPrefab.GetComponentInChildren<UIPanel>();
+
+        int cellCount = 0;
+        //===============EXP 출력==============
+        int exp = data["exp"].AsInt;
+        if (exp > 0)
+        {
+            Extern.SetScrollCell(cellCount, exp.ToString(), grid, "icon_xp");
+            cellCount++;
+        }
+
+        //==============GOLD 출력===============
+        int gold = data["gold"].AsInt;
+        if (gold > 0)
+        {
+            string goldStr = string.Empty;
+            if (WorldManager.GetPtr().m_PlayingMiniGameType == MiniGameTypes.CASHIER)
+                goldStr = BuffManager.GetPtr().BuffBonusPercent(BuildingNames.JURASSIC_MART_CASHIER, gold);
+            else
+                goldStr = gold.ToString();
+
+            Extern.SetScrollCell(cellCount, goldStr, grid, "icon_gold");
+            cellCount++;
+        }
+
+        //==============RESOURCE 출력===============
+        SimpleJSON.JSONNode resourceArray = data["resource"];
+
+        for (int i = 0; i < resourceArray.Count; i++)
+        {
+            cellCount++;
+            int resourceItemID = resourceArray[i]["item"].AsInt;
+            Extern.SetScrollCell(cellCount, resourceArray[i]["count"].Value.ToString(), grid, ("icon_" + resourceItemID));
+        }
+
+        //==============TREASURE 출력===============
+        SimpleJSON.JSONNode treasureArray = data["treasure"];
+
+        for (int i = 0; i < treasureArray.Count; i++)
+        {
+            cellCount++;
+            int treasureItemID = treasureArray[i]["item"].AsInt;
+            Extern.SetScrollCell(cellCount, treasureArray[i]["count"].Value.ToString(), grid, ("icon_" + treasureItemID));
+        }
+
+        //===============재배치==================
+        grid.Reposition();
+        panel.Refresh();
+
+        scroll.disableDragIfFits = true;
+    }
+
+    public void SendBuildingGameResultPacket()
+    {
+        Request req = new GameObject("Request").AddComponent<Request>();
+        req.JsonInsertString(Network.GetPtr().GetSessionKey(), "session_key");
+
+        switch (WorldManager.GetPtr().m_PlayingMiniGameType)
+        {
+            case MiniGameTypes.HUNTING:
+                req.JsonInsertInt((int)BuildingNames.HUNTERS_HUT, "building_id");
+                req.JsonInsertString(Extern.m_MiniGameID, "game_id");
+                req.JsonInsertInt(HuntingGameManager.GetPtr().m_DinosaurKind, "resource_id");
+                req.JsonInsertInt(HuntingGameManager.GetPtr().m_HuntingSucccessCount, "success");
+                req.JsonInsertInt(HuntingGameManager.GetPtr().m_ContinueCount, "continue");
+                break;
+
+            case MiniGameTypes.MINING:
+                req.JsonInsertInt((int)BuildingNames.PICKAXE, "building_id");
+                req.JsonInsertString(Extern.m_MiniGameID, "game_id");
+                req.JsonInsertInt(MineGameManager.GetPtr().m_MinenalKind, "resource_id");
+                req.JsonInsertInt(MineGameManager.GetPtr().m_MineralSuccessCount, "success");
+                req.JsonInsertInt(MineGameManager.GetPtr().m_CountinueCount, "continue");
+                break;
+
+            case MiniGameTypes.WOODCUTTING:
+                req.JsonInsertInt((int)BuildingNames.SAW, "building_id");
+                req.JsonInsertString(Extern.m_MiniGameID, "game_id");
+                req.JsonInsertInt(CuttingGameManager.GetPtr().m_WoodKind, "resource_id");
+                req.JsonInsertInt(CuttingGameManager.GetPtr().m_CuttingSuccessCount, "success");
+                req.JsonInsertInt(CuttingGameManager.GetPtr().m_ContinueCount, "continue");
+                break;
+        }
+
+        req.JsonAsk(Network.CMD.BUILDING_GAME_RESULTPRE, false);
+        req.RecvFun = RecvBuildingGameResultPacket;
+    }
+
+    private void RecvBuildingGameResultPacket(Request req)
+    {
+        SimpleJSON.JSONNode recvObj = req.GetRecvBuf();
+        int result = recvObj["result"].AsInt;
+        switch (result)
+        {
+            default:
+                Network.GetPtr().NetError(result);
+                break;
+
+            case 0:
+                CreateScroll(recvObj["output"]["game_result"]);
+                break;
+        }
+    }
+
+    private void SendMartGameResultPacket()
+    {
+        int grade = (int)WorldManager.GetPtr().GetMiniGameBonusGrade(CasherGameManager.GetPtr().m_BonusCount);
+
+        Request req = new GameObject("Request").AddComponent<Request>();
+        req.JsonInsertString(Network.GetPtr().GetSessionKey(), "session_key");
+        req.JsonInsertString(Extern.m_GuestID, "guest_id");
+        req.JsonInsertString(Extern.m_MiniGameID, "game_id");
+        req.JsonInsertInt(grade, "grade");
+        req.JsonInsertInt(CasherGameManager.GetPtr().m_ContinueCount, "continue");
+
+        req.JsonAsk(Network.CMD.MART_GAME_RESULTPRE, false);
+        req.RecvFun = RecvMartGameResultPacket;
+    }
+
+    private void RecvMartGameResultPacket(Request req)
+    {
+        SimpleJSON.JSONNode recvObj = req.GetRecvBuf();
+        int result = recvObj["result"].AsInt;
+        switch (result)
+        {
+            default:
+                Network.GetPtr().NetError(result);
+                break;
+
+            case 0:
+                string finishStr = recvObj["output"]["guest"]["finish"].Value;
+                int bonusGold = recvObj["output"]["storage"]["bonus"].AsInt;
+                int totalGold = MartManager.GetPtr().SuccessMiniGame(Extern.m_GuestID, finishStr);
+
+                m_spBonus.enabled = true;
+                m_lbBonus.enabled = true;
+                m_lbBonus.text = "+" + bonusGold;
+
+                SimpleJSON.JSONClass data = new SimpleJSON.JSONClass();
+                data["gold"] = totalGold.ToString();
+                CreateScroll(data);
+
+                //메인퀘스트 체크
+                QuestManager.GetPtr().CheckMainQuest(MAIN_QUEST_TYPE.MART_GAME, (int)ResourceItemID.JURASSIC_LOTTO);
+
+                break;
+        }
+    }
+}
