@@ -1,0 +1,61 @@
+// Stands in for the Google Mobile Ads SDK (namespace GoogleMobileAds.Api, its old event API). Ads show nothing:
+// a load succeeds at once (a handler added to AdLoaded after the load is told at once), and an interstitial that is
+// shown closes at once (AdClosed), so that the game's flow goes on.
+using System;
+
+namespace GoogleMobileAds.Api
+{
+	public enum AdPosition { Bottom }
+
+	public class AdSize
+	{
+		public static readonly AdSize SmartBanner = new AdSize();
+	}
+
+	public class AdRequest
+	{
+		public class Builder
+		{
+			public AdRequest Build() { return new AdRequest(); }
+		}
+	}
+
+	public abstract class Ad
+	{
+		bool m_Loaded;
+		EventHandler<EventArgs> m_AdLoaded;
+
+		public event EventHandler<EventArgs> AdLoaded
+		{
+			add { m_AdLoaded += value; if (m_Loaded) value(this, EventArgs.Empty); }
+			remove { m_AdLoaded -= value; }
+		}
+
+		public void LoadAd(AdRequest request)
+		{
+			m_Loaded = true;
+			if (m_AdLoaded != null) m_AdLoaded(this, EventArgs.Empty);
+		}
+
+		public void Destroy() { }
+	}
+
+	public class BannerView : Ad
+	{
+		public BannerView(string adUnitId, AdSize adSize, AdPosition position) { }
+
+		public void Show() { }
+	}
+
+	public class InterstitialAd : Ad
+	{
+		public event EventHandler<EventArgs> AdClosed;
+
+		public InterstitialAd(string adUnitId) { }
+
+		public void Show()
+		{
+			if (AdClosed != null) AdClosed(this, EventArgs.Empty);
+		}
+	}
+}
