@@ -2,7 +2,7 @@ using SimpleJSON;
 using UnityEngine;
 
 public enum TUTORIAL_TYPE {
-	TUTO_ADV, TUTO_BUILD
+	TUTO_ADV, TUTO_BUILD, LEVEL = TUTO_ADV, BUILDING = TUTO_BUILD
 }
 
 public class TutorialManager : MonoBehaviour {

@@ -406,7 +406,7 @@ public class Extern
 		msg.NoFunc = no;
 	}
 
-	public static void OkBox(string str, MsgBoxFunc ok)
+	public static void OkBox(string str, MsgBoxFunc ok = null)
 	{
 		GameObject obj;
 		MsgBox msg;
@@ -640,14 +640,14 @@ public class Extern
         bone.SwapBoneTexture("Bone 2", "a_char_0", "guest_head_0", "a_char_0", "guest_head_" + id);
 	}
 	
-	public static void ChangeUITextures(UITexture texture, string path, float percent)
+	public static void ChangeUITextures(UITexture texture, string path, float percent = 1f)
 	{
 		texture.mainTexture = (Texture)Resources.Load(path);
 		texture.width = (int)(texture.mainTexture.width * percent);
 		texture.height = (int)(texture.mainTexture.height * percent);
 	}
 	
-	public static GameObject SetScrollCell(int id, string text, UIGrid grid, string icon_img, bool check, float cell_size, float size)
+	public static GameObject SetScrollCell(int id, string text, UIGrid grid, string icon_img, bool check = false, float cell_size = 1.0f, float size = 0.8f)
 	{
 		GameObject obj = GameObject.Instantiate(Resources.Load("Devil/Prefabs/BuildingCell/IconCell")) as GameObject;
 		obj.name = "cell_" + id;
@@ -675,7 +675,7 @@ public class Extern
 		return obj;
 	}
 	
-	public static void GetDropPlace(ItemStruct item)
+	public static int GetDropPlace(ItemStruct item)
 	{
 		int id = 0;
 		string str = null;
@@ -720,7 +720,7 @@ public class Extern
 			box = obj.GetComponent<ExplainBox>();
 			box.UpdateExplainBox(item.GetType, id, item.Name, str);
 		}
-
+		return id;
 	}
 	
 	public static void DestroyExplainBox()

@@ -346,7 +346,7 @@ public class ProductBox : MonoBehaviour {
 		// Cell Scroll View //
 		for (int i=0; i<m_Building.m_ProductItem.Count; i++)
 		{
-			ToolRecipe product = null;
+			ToolRecipe product = default;
 
 			try{ product = Extern.m_Parse.GetToolRecipe((ToolItems)m_Building.m_ProductItem[i]); }
 			catch(NotDefinedItemException){ continue; }

@@ -258,7 +258,7 @@ public class QuestManager : MonoBehaviour {
 
 	// -------------------- Main Quest Handler --------------------------------------------------------------
 
-	public void CheckMainQuest(MAIN_QUEST_TYPE type, int item_id, int count)
+	public void CheckMainQuest(MAIN_QUEST_TYPE type, int item_id, int count = 1)
 	{
 		for (int i = 0; i < m_MainQuest.Count ; i++)
 		{

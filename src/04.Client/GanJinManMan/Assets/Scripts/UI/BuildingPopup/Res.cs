@@ -1,0 +1,8 @@
+public class Res
+{
+	// server result code
+	public enum RET
+	{
+		SUCCESS = 0,
+	}
+}

@@ -1,0 +1,66 @@
+// server quest state
+public enum QUEST_STATE
+{
+	NEW = 0,
+	RUNNING,
+	COMPLETE,
+	REWARD,
+}
+
+// main quest type: static data Quest require type
+public enum MAIN_QUEST_TYPE
+{
+	CART_BUY = 1,
+	CART_SELL,
+	COLLECT_RESOURCE,
+	COLLECT_TREASURE,
+	ENJOY_PAT,
+	FARMING,
+	GOLD_MINE_HARVEST,
+	GOLD_MINE_UPGRADE,
+	HARBOR_UPGRADE,
+	HUNTING,
+	HUNTING_GAME,
+	MAKE_TOOL,
+	MART_GAME,
+	MART_SELL,
+	MART_UPGRADE,
+	MINING,
+	MINING_GAME,
+	OPEN_OAK,
+	OPEN_PET_EGG,
+	RESEARCH_RESOURCE,
+	RESEARCH_TOOL,
+	RES_INVEN_UPGRADE,
+	SPECIAL_CUSTOMER,
+	SPECIAL_DINO,
+	TASKBOARD,
+	TOOL_INVEN_UPGRADE,
+	TRADE,
+	WOODCUTTING,
+	WOODCUTTING_GAME,
+}
+
+// daily quest ids: server quest_id, static data Quest repeat no
+public enum DAILY_QUEST_TYPE
+{
+	MART_GIVE = 1,
+	MERCHANT,
+	MINI_GAME,
+	WORKER,
+	PTEROSAURS,
+	BUY_TICKET,
+	BOOTH_ADVERTISE,	// 7: QuestManager counts id 7 up to 10
+}
+
+// the same daily quests, named by their texts in DailyQuest
+public enum DailyID
+{
+	CART_CNT_EVENT = 1,
+	PORT_CNT_EVENT,
+	MINIGAME_CNT_EVENT,
+	PRODUCT_SUCCESS_EVENT,
+	RADAR_SEARCH_EVENT,
+	GACHA_UNIQUER_EVENT,
+	ADIIOS_PROMOTION_EVENT,
+}
