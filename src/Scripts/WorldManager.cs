@@ -731,7 +731,7 @@ public class WorldManager : MonoBehaviour {
 
 	// ESU_140142
 	private IEnumerator ShowNotice() {
-		WWW www = new WWW("http://notice-host.example/notice/notice.txt");	// 정글촌 공지
+		WWW www = new WWW(Network.GetServerUrl() + "notice/notice.txt");	// 정글촌 공지
 		yield return www;
 		if( www.error != null ) {
 			Debug.LogError("没读到公告文字");
