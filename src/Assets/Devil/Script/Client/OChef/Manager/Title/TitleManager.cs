@@ -210,6 +210,10 @@ public class TitleManager : MonoBehaviour {
 		// 배너가 완전히 표시되지 않은 상태는 리턴
 		if (!BannerManager.GetPtr().m_CompleteShow)
 			return;
+
+		// 화면을 터치하면 로그인 창을 연다
+		if (Input.GetMouseButtonDown(0) && Extern.m_Parse != null && m_loginBox == null)
+			CreateLogin();
 	}
 	
 	void CancelExitGame()

@@ -1,0 +1,139 @@
+// Stands in for the Unity player: starts the game server stand-in (or uses the one GAME_SERVER_URL names), loads scene
+// "Logo", runs frames about 30 a second and carries out the typed commands of README.md as a player's taps and keys.
+// Program and the tests drive the game through it: new Host(url), Start(), Run(command), Frame(), Quit.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+
+public class Host
+{
+	readonly GameServer.Server m_Server;
+	bool m_Quit;
+	readonly Stopwatch m_Clock = Stopwatch.StartNew();
+
+	public bool Quit { get { return m_Quit || Engine.Quit; } }
+
+	// serverUrl: a running server stand-in; null starts one on a free port with its accounts in GAME_SERVER_DATA
+	public Host(string serverUrl = null)
+	{
+		AppDomain.CurrentDomain.Load("Assembly-CSharp");	// the game's scripts, found by name as the player finds them
+		if (string.IsNullOrEmpty(serverUrl))
+		{
+			m_Server = new GameServer.Server(Engine.ResourcesRoot);
+			serverUrl = m_Server.Start(0);
+		}
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", serverUrl);	// Network reads it at each send
+	}
+
+	public void Start()
+	{
+		Engine.Reset();
+		Engine.SceneLoader = Scenes.Build;
+		Engine.LoadScene("Logo");
+	}
+
+	public void Stop()
+	{
+		m_Server?.Stop();
+	}
+
+	// one frame, paced to about 30 a second
+	public void Frame()
+	{
+		Engine.Frame();
+		int rest = 33 - (int)m_Clock.ElapsedMilliseconds;
+		if (rest > 0) Thread.Sleep(rest);
+		m_Clock.Restart();
+	}
+
+	public void Wait(float seconds)
+	{
+		var wait = Stopwatch.StartNew();
+		while (wait.Elapsed.TotalSeconds < seconds && !Quit) Frame();
+	}
+
+	// carries out one typed command; returns what it shows
+	public string Run(string line)
+	{
+		string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0) return "";
+		string arg = words.Length > 1 ? words[1] : "";
+		switch (words[0])
+		{
+		case "wait":
+			if (!float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds)) return "wait: seconds?";
+			Wait(seconds);
+			return "";
+		case "click":
+			return Click(string.Join(" ", words.Skip(1)));
+		case "type":
+			UIInput input = GameObject.Find(arg)?.GetComponent<UIInput>();	// the active object ("a/b" narrows it)
+			if (input == null) return "no input " + arg;
+			input.value = words.Length > 2 ? words[2] : "";
+			return "";
+		case "key":
+			if (arg != "escape") return "unknown key " + arg;
+			Engine.PressKey(KeyCode.Escape);
+			Frame();
+			return "";
+		case "show":
+			return Show();
+		case "quit":
+			m_Quit = true;
+			return "";
+		}
+		return "unknown command " + words[0];
+	}
+
+	static bool UnderUIRoot(GameObject go)
+	{
+		for (Transform t = go.transform; t != null; t = t.parent) if (t.name == "UI Root") return true;
+		return false;
+	}
+
+	// a UI object with a collider or button gets NGUI's click; anything else a mouse press and release at its screen position
+	public string Click(string name)
+	{
+		GameObject go = GameObject.Find(name);
+		if (go == null) return "no object " + name;
+		bool ui = UnderUIRoot(go);
+		if (ui && (go.GetComponent<Collider>() != null || go.GetComponent<UIButton>() != null))
+		{
+			UICamera.hoveredObject = go;
+			UICamera.Click(go);
+			Frame();
+			UICamera.hoveredObject = null;
+			return "";
+		}
+		Collider target = go.GetComponentInChildren<Collider>();
+		Transform at = target != null ? target.transform : go.transform;
+		Camera cam = ui ? GameObject.Find("UI Root").transform.Find("Camera").GetComponent<Camera>() : Camera.main ?? GameObject.Find("Bg Camera")?.GetComponent<Camera>();
+		Engine.SetMouse(cam.WorldToScreenPoint(at.position), true);
+		Frame();
+		Engine.SetMouse(cam.WorldToScreenPoint(at.position), false);	// the camera may have moved
+		Frame();
+		return "";
+	}
+
+	// the open popups, each active label's name and text, each active button's name
+	public static string Show()
+	{
+		var text = new StringBuilder();
+		if (Extern.m_PopupList != null)
+			text.AppendLine("popups: " + string.Join(", ", Extern.m_PopupList.Where(p => p != null).Select(p => p.name)));
+		var buttons = new List<string>();
+		foreach (GameObject root in Engine.Roots)
+		{
+			if (!root.activeInHierarchy) continue;
+			foreach (UILabel label in root.GetComponentsInChildren<UILabel>()) text.AppendLine("label " + label.name + ": " + label.text);
+			buttons.AddRange(root.GetComponentsInChildren<UIButton>().Select(b => b.name));
+		}
+		text.AppendLine("buttons: " + string.Join(", ", buttons));
+		return text.ToString();
+	}
+}
