@@ -105,7 +105,7 @@ public class Host
 		if (ui && (go.GetComponent<Collider>() != null || go.GetComponent<UIButton>() != null))
 		{
 			UICamera.hoveredObject = go;
-			UICamera.Click(go);
+			try { UICamera.Click(go); } catch (Exception e) { UnityEngine.Debug.LogException(e); }	// logged, and the game goes on, as in Unity
 			Frame();
 			UICamera.hoveredObject = null;
 			return "";
