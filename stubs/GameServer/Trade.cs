@@ -140,12 +140,7 @@ namespace GameServer
 
 		int MART_GAME_COMFIRM()
 		{
-			if (G(C, "ticket") <= 0)
-				return Code.TICKET;
-			Inc(C, "ticket", -1);
-			Out["game_id"] = Guid.NewGuid().ToString("N");
-			Out["chief"] = Chief();
-			return Code.OK;
+			return BUILDING_GAME_CONFIRM();	// a ticket for the cashier game, as for the others
 		}
 
 		// a won cashier game serves the guest at once, with a bonus of a tenth of the price a grade (doubled after an ad,
