@@ -14,6 +14,12 @@ namespace GameServer
 		int ACCOUNT_SESSION()
 		{
 			string user = S("username"), pass = S("password");
+			if (S("unionid").Length > 0)	// WeChat: one account per union id, made at its first sign-in
+			{
+				user = "wechat-" + S("unionid");
+				if (Srv.Account(user) == null)
+					Srv.AddAccount(NewAccount(user, pass));
+			}
 			JsonObject a = Srv.Account(user);
 			if (N("logintype") == 0)
 			{

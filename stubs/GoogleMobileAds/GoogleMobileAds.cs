@@ -1,7 +1,8 @@
 // Stands in for the Google Mobile Ads SDK (namespace GoogleMobileAds.Api, its old event API). Ads show nothing:
 // a load succeeds at once (a handler added to AdLoaded after the load is told at once), and an interstitial that is
-// shown closes at once (AdClosed), so that the game's flow goes on.
+// shown closes at once (AdClosed), so that the game's flow goes on. The log shows each load, show and release.
 using System;
+using UnityEngine;
 
 namespace GoogleMobileAds.Api
 {
@@ -22,6 +23,7 @@ namespace GoogleMobileAds.Api
 
 	public abstract class Ad
 	{
+		protected string m_Unit;
 		bool m_Loaded;
 		EventHandler<EventArgs> m_AdLoaded;
 
@@ -34,27 +36,29 @@ namespace GoogleMobileAds.Api
 		public void LoadAd(AdRequest request)
 		{
 			m_Loaded = true;
+			Debug.Log("AdMob: " + GetType().Name + " " + m_Unit + " loaded");
 			if (m_AdLoaded != null) m_AdLoaded(this, EventArgs.Empty);
 		}
 
-		public void Destroy() { }
+		public void Destroy() { Debug.Log("AdMob: " + GetType().Name + " " + m_Unit + " released"); }
 	}
 
 	public class BannerView : Ad
 	{
-		public BannerView(string adUnitId, AdSize adSize, AdPosition position) { }
+		public BannerView(string adUnitId, AdSize adSize, AdPosition position) { m_Unit = adUnitId; }
 
-		public void Show() { }
+		public void Show() { Debug.Log("AdMob: banner " + m_Unit + " shown"); }
 	}
 
 	public class InterstitialAd : Ad
 	{
 		public event EventHandler<EventArgs> AdClosed;
 
-		public InterstitialAd(string adUnitId) { }
+		public InterstitialAd(string adUnitId) { m_Unit = adUnitId; }
 
 		public void Show()
 		{
+			Debug.Log("AdMob: interstitial " + m_Unit + " shown and closed");
 			if (AdClosed != null) AdClosed(this, EventArgs.Empty);
 		}
 	}

@@ -1,6 +1,7 @@
 // Stand-in for TTAdHolder, the wrapper of the ad SDK (rewarded videos) and of WeChat sign-in.
 // No ad is shown: every ad counts as watched to the end, so the reward path runs at once.
-// WeChat sign-in is not available here.
+// WeChat sign-in succeeds at once with this device's union id (the setting WECHAT_UNIONID, an environment variable, may name
+// another), which the game sends in ACCOUNT_SESSION.
 using UnityEngine;
 
 public class TTAdHolder
@@ -30,6 +31,8 @@ public class TTAdHolder
 
 	public void SendWeChatLoginRequst()
 	{
-		Debug.Log("TTAdHolder: WeChat sign-in is not available");
+		string unionid = System.Environment.GetEnvironmentVariable("WECHAT_UNIONID") ?? "wx-" + System.Environment.MachineName;
+		Debug.Log("TTAdHolder: WeChat signed in, union id " + unionid);
+		TitleManager.GetPtr().SendSessionPacket(1, string.Empty, string.Empty, unionid);
 	}
 }

@@ -32,7 +32,7 @@ public class Network
 	public enum ERROR { None = 0 }
 
 	public static int VERSION = 10100;		// ver 1.01.00
-	public static bool USE_ADMOB = false;	// this build's ads are TTAdHolder's
+	public static bool USE_ADMOB = true;	// AdMob's interstitial on the logo and title; rewarded ads are TTAdHolder's
 	public static bool EMULATOR = true;		// mouse, no touches
 	public static bool CHINA_FGT = false;	// true: gems by ad (SHOP_FREE_BUY) instead of the store (SHOP_INFO, IAP)
 
@@ -85,9 +85,9 @@ public class Network
 		Application.LoadLevel("Title");
 	}
 
-	// no Android here
+	// the game's Android activity, whose static methods (SetLocalPush) the game calls
 	public AndroidJavaClass GetActivity()
 	{
-		return null;
+		return new AndroidJavaClass("com.unity3d.player.UnityPlayerActivity");
 	}
 }
