@@ -42,8 +42,19 @@ namespace GameServer
 			MethodInfo handler = GetType().GetMethod(Cmd, BindingFlags.NonPublic | BindingFlags.Instance);
 			if (handler == null || (A == null && Cmd != "ACCOUNT_SESSION"))
 				return Code.REQUEST;
-			try { return (int)handler.Invoke(this, null); }
+			try { return Events((int)handler.Invoke(this, null)); }
 			catch (TargetInvocationException e) { throw e.InnerException; }
+		}
+
+		// the events kept for the account since its last reply (EVENT_FLAG bits: a cart sold, new mail) go with its next one
+		int Events(int result)
+		{
+			if (result == Code.OK && Login != null && G(A, "event_flag") != 0)
+			{
+				Out["event_flag"] = G(Out, "event_flag") | G(A, "event_flag");
+				A["event_flag"] = 0;
+			}
+			return result;
 		}
 
 		// ---- request fields (numbers may come as numbers or as text)

@@ -10,7 +10,7 @@ namespace GameServer
 {
 	partial class Call
 	{
-		const int COUNTER_TIME = 20, MERCHANT_WAIT = 120, MERCHANT_STAY = 3600, MERCHANT_HINT_GOLD = 500, MERCHANT_DIA = 3,
+		const int COUNTER_TIME = 20, MERCHANT_WAIT = 120, MERCHANT_STAY = 3600, MERCHANT_HINT_GOLD = 500,
 			PROMOTION_TIME = 300, NEST_TIME = 60, UFO_WAIT = 60, UFO_STAY = 300;
 
 		// an item the chief can hold, as (kind, id, count)
@@ -229,9 +229,13 @@ namespace GameServer
 			return Code.OK;
 		}
 
+		// the gems the client shows: the sooner after his visit, the more (MerchantManager.GetRewardDia)
 		int MERCHANT_COMPLETE()
 		{
-			Inc(C, "dia", MERCHANT_DIA);
+			if (Enumerable.Range(0, 3).Any(i => G(Merchant, "state_" + i) != Code.M_COMPLETE))
+				return Code.REQUEST;
+			double stay = (Now - P(Merchant["visit_time"])).TotalSeconds;
+			Inc(C, "dia", stay < 1200 ? 10 : stay < 2400 ? 8 : stay < 3600 ? 6 : 5);
 			NewMerchant(Now.AddSeconds(MERCHANT_WAIT));
 			Money();
 			MerchantOut();
@@ -311,6 +315,7 @@ namespace GameServer
 			Give(item.kind, item.id, item.count);
 			cart["state"] = Code.CART_SOLD_OUT;
 			cart["name"] = C["name"].ToString();
+			seller["event_flag"] = G(seller, "event_flag") | Code.FLAG_CART_SELL;
 			Touched.Add(seller);
 			Money();
 			O(Out, "chief")["add_gold"] = G(cart, "gold");

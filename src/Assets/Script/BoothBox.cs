@@ -444,7 +444,7 @@ public class BoothBox : MonoBehaviour
 				else
 				{
 					UpgradeRecipe info = Extern.m_Parse.GetBuildingUpgrade(m_Building.m_ID, m_Building.m_Lv + 1);
-					labelObj.text = "x" + info.ExpandDia;
+					labelObj.text = "x" + (info.ExpandDia > 0 ? info.ExpandDia : info.ExpandGold);
 				}
 			}
 			if(labelObj.name.Equals("text"))

@@ -414,8 +414,6 @@ public class PterosaurFindBox : MonoBehaviour
     {
 		if(m_FindItemID == -1) return;
 
-		m_ItemType = (int)m_Tab;
-
         InsertBone();
         Invoke("SendCartNestFindPacket", 1.0f);
     }
@@ -732,6 +730,7 @@ public class PterosaurFindBox : MonoBehaviour
 	public void ClickItem(GameObject obj)
     {
 		m_FindItemID = Convert.ToInt32(obj.name.Replace("item_", string.Empty));
+		m_ItemType = (int)m_Tab;
 		
 		m_FindItemIcon.enabled = true;
         Extern.ChangeUITextures(m_FindItemIcon, "Devil/Textures/ProductIcon/icon_" + m_FindItemID, 1f);

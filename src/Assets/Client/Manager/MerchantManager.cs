@@ -346,7 +346,7 @@ public class MerchantManager : MonoBehaviour
         {
 			case 0:
             {
-				InitMerchantInfo( resData );
+				UpdateMerchantInfo( resData );
 				MerchantManager.GetPtr().CallMerchantDino();
 				break;
 			}

@@ -262,7 +262,7 @@ public class AdvertiseBox : MonoBehaviour {
         }
 
         Extern.AppearBox(m_PopupBg);
-        Extern.AddPopupList(m_BoxObj);
+        Extern.AddPopupList(m_Popup);
     }
 
     private void DeletePopup() {
@@ -329,7 +329,7 @@ public class AdvertiseBox : MonoBehaviour {
         }
 
         Extern.AppearBox(m_PopupBg);
-        Extern.AddPopupList(m_BoxObj);
+        Extern.AddPopupList(m_Popup);
     }
 
     private int GetGarbageGold() {

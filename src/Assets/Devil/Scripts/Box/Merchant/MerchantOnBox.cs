@@ -467,6 +467,7 @@ public class MerchantOnBox : MonoBehaviour
 	void CompleteMerchantReward()
 	{
 		WorldManager.GetPtr().m_Chief.SetUpdateMoney(m_CompleteData["output"]);
+		WorldManager.GetPtr().m_Chief.SetUpdateExp(m_CompleteData["output"]["chief"]["exp"].AsInt);
 	}
 
 	//----------------------------------------------------------------------
