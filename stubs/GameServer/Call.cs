@@ -42,8 +42,25 @@ namespace GameServer
 			MethodInfo handler = GetType().GetMethod(Cmd, BindingFlags.NonPublic | BindingFlags.Instance);
 			if (handler == null || (A == null && Cmd != "ACCOUNT_SESSION"))
 				return Code.REQUEST;
-			try { return (int)handler.Invoke(this, null); }
+			JsonObject before = (JsonObject)A?.DeepClone();
+			int result;
+			try { result = (int)handler.Invoke(this, null); }
 			catch (TargetInvocationException e) { throw e.InnerException; }
+			// a warehouse without room for what the command brings refuses it all: the account stays as it was
+			string full = result == Code.OK ? KINDS.Take(2).FirstOrDefault(Full) : null;
+			if (full == null)
+				return result;
+			A.Clear();
+			foreach (var p in before)
+				A[p.Key] = p.Value?.DeepClone();
+			return full == "resource" ? Code.RESOURCE_FULL : Code.TOOL_FULL;
+		}
+
+		bool Full(string kind)
+		{
+			int warehouse = kind == "resource" ? Code.RESOURCE_WAREHOUSE : Code.TOOL_WAREHOUSE;
+			return m_Added.TryGetValue(kind, out var added) && added.Values.Any(v => v > 0)
+				&& O(A, kind).Sum(p => int.Parse(p.Value.ToString())) > Volume(warehouse, Math.Max(1, Lv(warehouse)));
 		}
 
 		// ---- request fields (numbers may come as numbers or as text)

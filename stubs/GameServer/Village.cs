@@ -28,7 +28,7 @@ namespace GameServer
 		int BUILDING()
 		{
 			Time();
-			Out["building"] = Arr(O(A, "building").Select(p => p.Value));
+			Out["building"] = new JsonArray(Tables.Rows(T["Buildings"]["Open"]).Select(r => (JsonNode)Building(Tables.I(r, "No"))).ToArray());	// the unbuilt too, at level 0
 			return Code.OK;
 		}
 

@@ -256,6 +256,8 @@ public class Chief : MonoBehaviour
 				if(count.INT > 0 )
 				{
 					m_InvenRes.Add(id, count);
+					if( WorldManager.GetPtr().m_ResourceInven )		// none yet while the chief is read at the start
+						WorldManager.GetPtr().m_ResourceInven.CheckInvenPercent();
 				}
 			}
 		}
@@ -317,6 +319,8 @@ public class Chief : MonoBehaviour
 				if(count.INT > 0 )
 				{
 					m_InvenTool.Add(id, count);
+					if( WorldManager.GetPtr().m_ToolInven )		// none yet while the chief is read at the start
+						WorldManager.GetPtr().m_ToolInven.CheckInvenPercent();
 				}
 			}
 		}

@@ -13,6 +13,8 @@ public class DragonPet : Building {
 		m_UpdateTime += Time.deltaTime;
 		if(m_UpdateTime >= 1){
 			m_UpdateTime = 0;
+			UpdateRepairTime();
+			UpdateTimeGage();
 			CheckOpenDoor();
 		}
 

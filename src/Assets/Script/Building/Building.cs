@@ -137,7 +137,7 @@ public class Building : MonoBehaviour {
                     SetMotion(BuildingState.COMPLETE);
                 }
             }
-        } else if (m_State == BuildingState.NONE && m_OpenLv <= WorldManager.GetPtr().m_Chief.m_Lv.INT) {
+        } else if (m_State == BuildingState.POSITION && m_OpenLv <= WorldManager.GetPtr().m_Chief.m_Lv.INT) {
             SetMotion(BuildingState.BROKEN);
         }
         

@@ -37,6 +37,8 @@ public class Network
 	public static bool CHINA_FGT = false;	// true: gems by ad (SHOP_FREE_BUY) instead of the store (SHOP_INFO, IAP)
 
 	private const int SESSION_ERROR = 1000;	// the server does not know the session
+	private const int RESOURCE_FULL = 1006;	// the resource warehouse has no room for what the command brings
+	private const int TOOL_FULL = 1007;		// the tool warehouse has no room
 
 	private string m_SessionKey = string.Empty;
 
@@ -72,6 +74,10 @@ public class Network
 		if (result == SESSION_ERROR)
 		{
 			Extern.OkBox("Network error " + result, Restart);
+		}
+		else if (result == RESOURCE_FULL || result == TOOL_FULL)
+		{
+			WorldManager.GetPtr().CreateFullInvenBox(result == RESOURCE_FULL ? BuildingNames.RESOURCE_WAREHOUSE : BuildingNames.TOOL_WAREHOUSE);
 		}
 		else
 		{

@@ -3,6 +3,8 @@ using UnityEngine;
 
 public class MiniGamePortal : Building
 {
+    float m_UpdateTime = 0.0f;
+
     void Start()
     {
 
@@ -10,6 +12,15 @@ public class MiniGamePortal : Building
 
     void Update()
     {
+        // 1초마다 한 번씩 실행한다.
+        m_UpdateTime += Time.deltaTime;
+        if (m_UpdateTime >= 1.0f)
+        {
+            m_UpdateTime = 0.0f;
+            UpdateRepairTime();
+            UpdateTimeGage();
+        }
+
         if (UICamera.hoveredObject != null) return;
         if (ClickBuilding())
 		{
@@ -50,6 +61,9 @@ public class MiniGamePortal : Building
                     CreateMiniGame();
                 else
                     SendBuildingCollectPacket();
+                break;
+            case BuildingState.REPAIR:
+                Repairing();
                 break;
         }
     }

@@ -181,7 +181,6 @@ public class AskHuntingBox : MonoBehaviour {
 
     private void CreateNotEnoughBox() {
         m_BoxPanel.alpha = 0f;
-        Close();
 
         GameObject box = new GameObject("NotEnoughBox");
         NotEnoughBox script = box.AddComponent(typeof(NotEnoughBox)) as NotEnoughBox;

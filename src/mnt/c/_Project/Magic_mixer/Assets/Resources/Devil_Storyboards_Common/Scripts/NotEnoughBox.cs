@@ -80,6 +80,14 @@ public class NotEnoughBox : MonoBehaviour
 
 	void DeleteNotEnoughBox()
 	{
+		// 현재 맵이동 버튼이 있으니 이렇게 프로시져가 바뀌어야 한다고 생각함.
+		GameObject gScrollCamera = GameObject.Find("PopupCamera");
+		if( gScrollCamera != null )
+		{
+			Camera camera = gScrollCamera.GetComponent<Camera>();
+			camera.enabled = true;
+		}
+
 		Extern.RemovePopupList(m_BoxObj);
 		Extern.DestroyExplainBox();
 		Destroy(m_BoxObj);
@@ -133,14 +141,6 @@ public class NotEnoughBox : MonoBehaviour
 
 	void Close()
 	{
-		// 현재 맵이동 버튼이 있으니 이렇게 프로시져가 바뀌어야 한다고 생각함.
-		GameObject gScrollCamera = GameObject.Find("PopupCamera");
-		if( gScrollCamera != null )
-		{
-			Camera camera = gScrollCamera.GetComponent<Camera>();
-			camera.enabled = true;
-		}
-
 		if( m_BoxBgObj )
 		{
 			m_ParentPanel.alpha = 1.0f;
