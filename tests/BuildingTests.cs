@@ -8,18 +8,19 @@ using Xunit;
 
 public class BuildingTests
 {
-	// a village saved with `edit`, logged in
-	static Game Village(Action<JsonObject> edit)
+	// a village saved with `edit`, logged in (and, to be tapped, with the camera's zoom at the start over: a tap stays in place)
+	static Game Village(Action<JsonObject> edit, bool tap = true)
 	{
 		var game = new Game();
 		game.Run(Game.SignUp);
-		game.Until(() => GameObject.Find("ProfileBoxBg") != null);
+		game.Until(() => GameObject.Find("ProfileBoxBg") != null, 60);
 		game.Run(Game.NameChief);
-		game.Until(Game.InVillage);
+		game.Until(Game.InVillage, 60);
 		game.Restart("player1", edit);
 		game.Run("wait 3.5", "click Title", "click LoginBtn");
-		game.Until(Game.InVillage);
-		game.Until(() => Camera.main.orthographicSize == 350f);	// the camera's zoom at the start is over: a tap stays in place
+		game.Until(Game.InVillage, 60);
+		if (tap)
+			game.Until(() => Camera.main.orthographicSize == 350f, 60);
 		return game;
 	}
 
@@ -93,10 +94,10 @@ public class BuildingTests
 	[Fact]
 	public void PortalFinishesOnItsOwn()	// J20
 	{
-		using var game = Village(a => Set(a, 105, 0, In(25)));	// the pickaxe (a mini-game portal) is being built
+		using var game = Village(a => Set(a, 105, 0, In(30)), false);	// the pickaxe (a mini-game portal) is being built
 		Building pickaxe = At(BuildingNames.PICKAXE);
 		Assert.Equal(BuildingState.REPAIR, pickaxe.m_State);
-		game.Until(() => pickaxe.m_State == BuildingState.COMPLETE, 40);
+		game.Until(() => pickaxe.m_State == BuildingState.COMPLETE, 45);
 		Assert.Equal(1, pickaxe.m_Lv);
 		Assert.NotNull(GameObject.Find("NewOpen(Clone)"));
 		game.Run("wait 0.5");
