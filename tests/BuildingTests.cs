@@ -155,6 +155,12 @@ public class BuildingTests
 
 		game.Run("click IncreaseBtn", "click AcceptBtn");	// level 3 takes a gem more than the chief holds: the shortfall is offered
 		Assert.Equal("x1", Game.Label("NotEnoughBoxBg/BuyBtn/labelDia"));
+		game.Run("click NotEnoughBoxBg/CloseBtn", "wait 0.5");
+		Assert.Null(GameObject.Find("NotEnoughBoxBg"));
+		Assert.Equal(1f, GameObject.Find("UpgradeBox(Clone)").GetComponent<UIPanel>().alpha);
+		game.Run("click UpgradeBoxBg/CancelBtn", "wait 0.5");
+		Assert.Null(GameObject.Find("UpgradeBoxBg"));
+		Assert.Equal(2, (int)Saved(game, 102)["level"]);
 		Assert.Empty(Engine.Exceptions);
 	}
 
