@@ -24,6 +24,7 @@ namespace GameServer
 		readonly Dictionary<string, Dictionary<int, int>> m_Added = new Dictionary<string, Dictionary<int, int>>();
 		static readonly Random Rnd = new Random();
 		static readonly string[] KINDS = { "resource", "tool", "treasure" };
+		readonly JsonObject m_Before;	// the account before the command
 
 		public Call(Server server, Session login, string cmd, JsonObject input)
 		{
@@ -35,6 +36,7 @@ namespace GameServer
 			A = login == null ? null : server.Account(login.User);
 			if (A != null)
 				Touched.Add(A);
+			m_Before = (JsonObject)A?.DeepClone();
 		}
 
 		public int Run()
@@ -42,25 +44,8 @@ namespace GameServer
 			MethodInfo handler = GetType().GetMethod(Cmd, BindingFlags.NonPublic | BindingFlags.Instance);
 			if (handler == null || (A == null && Cmd != "ACCOUNT_SESSION"))
 				return Code.REQUEST;
-			JsonObject before = (JsonObject)A?.DeepClone();
-			int result;
-			try { result = (int)handler.Invoke(this, null); }
+			try { return (int)handler.Invoke(this, null); }
 			catch (TargetInvocationException e) { throw e.InnerException; }
-			// a warehouse without room for what the command brings refuses it all: the account stays as it was
-			string full = result == Code.OK ? KINDS.Take(2).FirstOrDefault(Full) : null;
-			if (full == null)
-				return result;
-			A.Clear();
-			foreach (var p in before)
-				A[p.Key] = p.Value?.DeepClone();
-			return full == "resource" ? Code.RESOURCE_FULL : Code.TOOL_FULL;
-		}
-
-		bool Full(string kind)
-		{
-			int warehouse = kind == "resource" ? Code.RESOURCE_WAREHOUSE : Code.TOOL_WAREHOUSE;
-			return m_Added.TryGetValue(kind, out var added) && added.Values.Any(v => v > 0)
-				&& O(A, kind).Sum(p => int.Parse(p.Value.ToString())) > Volume(warehouse, Math.Max(1, Lv(warehouse)));
 		}
 
 		// ---- request fields (numbers may come as numbers or as text)
@@ -119,6 +104,25 @@ namespace GameServer
 			foreach (var i in items)
 				Give(i.kind, i.id, -Math.Min(i.count, Have(i.kind, i.id)));
 			return Code.OK;
+		}
+
+		// a warehouse without room for what the command brought refuses it all: the account stays as it was
+		public int Room(int result)
+		{
+			string full = result == Code.OK && m_Before != null ? KINDS.Take(2).FirstOrDefault(Full) : null;
+			if (full == null)
+				return result;
+			A.Clear();
+			foreach (var p in m_Before)
+				A[p.Key] = p.Value?.DeepClone();
+			return full == "resource" ? Code.RESOURCE_FULL : Code.TOOL_FULL;
+		}
+
+		bool Full(string kind)
+		{
+			int warehouse = kind == "resource" ? Code.RESOURCE_WAREHOUSE : Code.TOOL_WAREHOUSE;
+			return m_Added.TryGetValue(kind, out var added) && added.Values.Any(v => v > 0)
+				&& O(A, kind).Sum(p => int.Parse(p.Value.ToString())) > Volume(warehouse, Math.Max(1, Lv(warehouse)));
 		}
 
 		// the costs a row lists as <prefix>1..n with <prefix>1Count..

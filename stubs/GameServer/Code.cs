@@ -6,9 +6,10 @@ namespace GameServer
 	static class Code
 	{
 		// results: 0 success; the others as the client's handlers name them
-		public const int OK = 0, SESSION = 1000, REQUEST = 1001, GOLD = 1002, ITEM = 1004, TICKET = 1005, RESOURCE_FULL = 1006, TOOL_FULL = 1007,
+		public const int OK = 0, SESSION = 1000, REQUEST = 1001, GOLD = 1002, ITEM = 1004, TICKET = 1005,
 			NEW_USER_DONE = 2001, DAILY_DONE = 3002, DIA = 3303,
 			MART_SHIP = 3303 /* Network.CMD_RESULT.MART_SHIP: no ship, the mart is not open (ignored by the client) */, CART_GONE = 4200, NAME_TAKEN = 6000, WRONG_LOGIN = 6001;
+		public const int RESOURCE_FULL = 1006, TOOL_FULL = 1007;	// a warehouse has no room for what the command brings
 
 		// BuildingNames
 		public const int TOWN_HALL = 101, RESOURCE_WAREHOUSE = 102, TOOL_WAREHOUSE = 103, HUNTERS_HUT = 104, PICKAXE = 105, SAW = 106,

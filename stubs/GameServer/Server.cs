@@ -103,7 +103,7 @@ namespace GameServer
 				if (session != null)
 					body = Cipher.Decrypt(body, session.EncryptKey);
 				call = new Call(this, session, cmd, JsonNode.Parse(body).AsObject());
-				result = call.Run();
+				result = call.Room(call.Run());
 				foreach (JsonObject a in call.Touched)
 					Save(a);
 			}
