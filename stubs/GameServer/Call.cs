@@ -24,6 +24,7 @@ namespace GameServer
 		readonly Dictionary<string, Dictionary<int, int>> m_Added = new Dictionary<string, Dictionary<int, int>>();
 		static readonly Random Rnd = new Random();
 		static readonly string[] KINDS = { "resource", "tool", "treasure" };
+		readonly JsonObject m_Before;	// the account before the command
 
 		public Call(Server server, Session login, string cmd, JsonObject input)
 		{
@@ -35,6 +36,7 @@ namespace GameServer
 			A = login == null ? null : server.Account(login.User);
 			if (A != null)
 				Touched.Add(A);
+			m_Before = (JsonObject)A?.DeepClone();
 		}
 
 		public int Run()
@@ -113,6 +115,25 @@ namespace GameServer
 			foreach (var i in items)
 				Give(i.kind, i.id, -Math.Min(i.count, Have(i.kind, i.id)));
 			return Code.OK;
+		}
+
+		// a warehouse without room for what the command brought refuses it all: the account stays as it was
+		public int Room(int result)
+		{
+			string full = result == Code.OK && m_Before != null ? KINDS.Take(2).FirstOrDefault(Full) : null;
+			if (full == null)
+				return result;
+			A.Clear();
+			foreach (var p in m_Before)
+				A[p.Key] = p.Value?.DeepClone();
+			return full == "resource" ? Code.RESOURCE_FULL : Code.TOOL_FULL;
+		}
+
+		bool Full(string kind)
+		{
+			int warehouse = kind == "resource" ? Code.RESOURCE_WAREHOUSE : Code.TOOL_WAREHOUSE;
+			return m_Added.TryGetValue(kind, out var added) && added.Values.Any(v => v > 0)
+				&& O(A, kind).Sum(p => int.Parse(p.Value.ToString())) > Volume(warehouse, Math.Max(1, Lv(warehouse)));
 		}
 
 		// the costs a row lists as <prefix>1..n with <prefix>1Count..
