@@ -181,6 +181,8 @@ public class Dinosaur : MonoBehaviour
     {                         
         DinosaurManager.GetPtr().ChangeValue(m_ID, 10);
         DinosaurManager.GetPtr().RegenDinosaur();
+        DinosaurManager.GetPtr().m_FieldDino.Remove(this);
+        DinosaurManager.GetPtr().m_TutorialDino.Remove(this);
 
         Destroy(m_Obj);
         Destroy(gameObject);

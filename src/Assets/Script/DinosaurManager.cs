@@ -183,6 +183,8 @@ public class DinosaurManager : MonoBehaviour
         int leftvalue = 0;
         for (int i = 0; i < m_DinoList.Count; ++i)
         {
+            if (m_DinoList[i].lv > lv)
+                continue;
             if (selected >= leftvalue && selected < leftvalue + m_DinoList[i].value)
                 return m_DinoList[i].id;
 

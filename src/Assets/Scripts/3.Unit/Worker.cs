@@ -445,6 +445,7 @@ public class Worker : MonoBehaviour
 	//모션 변경
 	public void SetMotion(WorkerMotion motion, HarvestType type)
 	{
+		WorkerMotion last = m_CurMotion;
 		if(m_CurMotion != motion)	//자원수확에서 일꾼 tap에서는 프리팹 재로딩 하지 않음
 		{
 			m_CurMotion = motion;
@@ -512,8 +513,8 @@ public class Worker : MonoBehaviour
 				}
 				m_Bone.Play(anim_harvest);
 
-				//일꾼 수확 완료 대기시 미션에 체크
-				switch (type)
+				//일꾼 수확 완료 대기시 미션에 체크 (once, as the harvest arrives; not again at each login)
+				switch (last == WorkerMotion.HARVEST_MOVE ? type : HarvestType.NONE)
 				{
 				case HarvestType.MEAT :		//사냥
 					{

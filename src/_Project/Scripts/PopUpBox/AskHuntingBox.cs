@@ -176,7 +176,8 @@ public class AskHuntingBox : MonoBehaviour {
     }
 
     public void ShowDino() {
-        
+        m_BoxPanel.alpha = 1f;
+        Extern.AppearBox(m_BoxBgObj);
     }
 
     private void CreateNotEnoughBox() {
