@@ -151,10 +151,9 @@ namespace GameServer
 		}
 	}
 
-	// a login: its key, its cipher key, and the workers its first WORKER reply listed (the only ones the client can update)
+	// a login: its key and its cipher key
 	class Session
 	{
 		public string User, Key, EncryptKey;
-		public HashSet<int> Workers;
 	}
 }

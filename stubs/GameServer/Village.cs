@@ -188,13 +188,10 @@ namespace GameServer
 
 		JsonObject Worker(int id) { return (JsonObject)O(A, "worker")[id.ToString()]; }
 
-		// the client can update only the workers it loaded at start-up: the first WORKER reply of a login
 		int WORKER()
 		{
-			var workers = O(A, "worker").Select(p => p.Value).Where(w => Login.Workers == null || Login.Workers.Contains(G(w, "worker_id"))).ToList();
-			Login.Workers ??= new HashSet<int>(workers.Select(w => G(w, "worker_id")));
 			Time();
-			Out["worker"] = Arr(workers);
+			Out["worker"] = Arr(O(A, "worker").Select(p => p.Value));
 			return Code.OK;
 		}
 

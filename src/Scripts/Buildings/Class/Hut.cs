@@ -88,6 +88,7 @@ public class Hut : Building
                     Worker worker = obj.AddComponent(typeof(Worker)) as Worker;
                     worker.InitWorkerFromBuy(obj, m_NodeData, m_WorkerPoint);
                     Extern.m_WorkerList.Add(worker);
+                    Extern.m_WorkerDic.Add(worker.m_ID, worker);
                     break;
                 case BuildingState.CLOSE:
                     SetMotion(BuildingState.COMPLETE);

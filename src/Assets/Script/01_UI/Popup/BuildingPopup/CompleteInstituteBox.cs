@@ -176,6 +176,7 @@ public class CompleteInstituteBox : MonoBehaviour
 		{
 		case 0:
 		{
+			WorldManager.GetPtr().m_Chief.SetUpdateMoney(recv_buf["output"]);
 			int product = recv_buf["output"]["institute"]["product"].AsInt;
 			int level = recv_buf["output"]["institute"]["level"].AsInt;
 
