@@ -123,6 +123,10 @@ public class UfoBox : MonoBehaviour
 			// 0 : 다이아 / 1 : 골드 / 2 : 티켓 / 100 ~ : 기타 몬스터
 			switch(store.item_type)
             {
+                // 다이아
+                case 0:
+					Extern.ChangeUITextures(texture, "Devil/Textures/ProductIcon/icon_dia", 1f);
+                    break;
                 // 골드
                 case 1:
 					Extern.ChangeUITextures(texture, "Devil/Textures/ProductIcon/icon_gold", 1f);

@@ -400,6 +400,9 @@ public class UfoManager : MonoBehaviour
                     m_StoreList.Add(store);
                 }
 
+                if (m_Alert == null)	// the countdown from the open time just received
+                    CreateOpenTimeSymbol();
+
                 break;
             default:
                 Network.GetPtr().NetError(result);

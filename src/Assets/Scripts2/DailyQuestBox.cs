@@ -166,7 +166,7 @@ public class DailyQuestBox : MonoBehaviour {
 			{
 				label.text = "x" + dailyQuest.m_RewardDia;
 			}
-			else
+			else if(!label.text.Equals("Lv" + dailyQuest.m_OpenLv))	// moved up once, not again at each refresh
 			{
 				label.text = "Lv" + dailyQuest.m_OpenLv;
 				Vector3 pos = label.transform.localPosition;

@@ -40,6 +40,7 @@ public class NoticeBox : MonoBehaviour
 		m_BoxBgObj = GameObject.Find ("NoticeBoxBg");
 
 		Extern.AppearBox(m_BoxBgObj);
+		LocalizationImg();
 
 		#region 메시지박스 텍스트 입력
 		UILabel label = m_BoxObj.GetComponentInChildren<UILabel>();

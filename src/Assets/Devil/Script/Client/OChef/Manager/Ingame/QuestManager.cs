@@ -55,6 +55,7 @@ public class QuestManager : MonoBehaviour {
             if (Extern.GetRemainderTimeFromSecond(this.m_RefreshTime) <= 0)
             {
                 WorldManager.GetPtr().SendQuestDailyPacket();
+                this.m_RefreshTime = Extern.GetCurTime().AddSeconds(10);	// asked once; the reply sets the real time
             }
         }
     }
