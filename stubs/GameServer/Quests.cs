@@ -10,7 +10,7 @@ namespace GameServer
 {
 	partial class Call
 	{
-		const int BOARD_SLOTS = 4, BOARD_COOLDOWN = 60, MISSION_TIME = 120, MISSION_PERSONAL = 5, MISSION_TOTAL = 20;
+		const int BOARD_SLOTS = 4, BOARD_COOLDOWN = 60, MISSION_TIME = 120, MISSION_PERSONAL = 5, MISSION_TOTAL = 20, MISSION_SUPPLY = 10;
 
 		// ---- story quests (Quest "require"): A.quest = {id: {quest_id, state, count}}, A.quest_done = [ids]
 		// every quest of the chief's level whose previous quest is done is given, once
@@ -180,11 +180,13 @@ namespace GameServer
 		}
 
 		// ---- the chiefs' mission: every MISSION_TIME*2 seconds a mission for all accounts; supply items for MISSION_TIME,
-		// then collect the gems for as long again. A.mission = {start_date, my_count, rewarded}
+		// then collect the gems for as long again (an account keeps its drive until then). A.mission = {start_date, my_count, rewarded}
 		JsonObject Mission()
 		{
 			long period = DateTimeOffset.Now.ToUnixTimeSeconds() / (MISSION_TIME * 2);
 			DateTime start = DateTimeOffset.FromUnixTimeSeconds(period * MISSION_TIME * 2).LocalDateTime;
+			if (A["mission"]?["start_date"] != null && P(A["mission"]["start_date"]).AddSeconds(MISSION_TIME * 2) > Now)
+				period = new DateTimeOffset(start = P(A["mission"]["start_date"])).ToUnixTimeSeconds() / (MISSION_TIME * 2);
 			var texts = Tables.Rows(T["mission_reward"]["mission_id"]).ToList();
 			var rewards = T["mission_reward"]["mission_reward"].AsBsonDocument.Names.ToList();
 			var items = Tables.Rows(T["Items"]["resource"]).ToList();
@@ -210,17 +212,16 @@ namespace GameServer
 			return Code.OK;
 		}
 
-		// the chief supplies what he holds of the item, up to his share
+		// the chief supplies MISSION_SUPPLY of the item (the client's GetLimitCnt), a count of his share
 		int MISSION_PERFORM()
 		{
 			JsonObject m = Mission();
 			if (m.Count == 0)
 				return Code.REQUEST;
-			int n = Math.Min(Have("resource", G(m, "item")), G(m, "personal_count") - G(m, "my_count"));
-			if (n <= 0)
+			if (Have("resource", G(m, "item")) < MISSION_SUPPLY || G(m, "my_count") >= G(m, "personal_count") || P(m["end_date"]) <= Now)
 				return Code.ITEM;
-			Give("resource", G(m, "item"), -n);
-			Inc(A["mission"], "my_count", n);
+			Give("resource", G(m, "item"), -MISSION_SUPPLY);
+			Inc(A["mission"], "my_count", 1);
 			Money();
 			Out["mission"] = Mission();
 			return Code.OK;
@@ -238,7 +239,7 @@ namespace GameServer
 		int MISSION_REWARD()
 		{
 			JsonObject m = Mission();
-			if (m.Count == 0 || G(m, "rewarded") == 1)
+			if (m.Count == 0 || G(m, "rewarded") == 1 || P(m["end_date"]) > Now)
 				return Code.REQUEST;
 			var rows = Tables.Rows(T["mission_reward"]["mission_reward"][G(m, "reward_id").ToString()]).ToList();
 			int At(string key, int percent) { return Tables.I(rows.TakeWhile(r => percent >= Tables.I(r, "percent")).LastOrDefault(), key); }
