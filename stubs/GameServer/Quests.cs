@@ -255,11 +255,11 @@ namespace GameServer
 		{
 			BsonDocument a = Tables.Find(T["Achievement"]["achievement"], "no", N("achievement_id"));
 			BsonDocument r = Tables.Find(T["Achievement"]["reward"], "level", N("level"));
-			if (a == null || r == null)
+			JsonObject mine = O(O(A, "achievement"), N("achievement_id").ToString());
+			if (a == null || r == null || N("level") != G(mine, "level") + 1)	// each level's reward once
 				return Code.REQUEST;
 			int type = Tables.I(a, "lvrewardtype");
 			Reward(Tables.I(r, "type_" + type), Tables.I(r, "count_" + type));
-			JsonObject mine = O(O(A, "achievement"), N("achievement_id").ToString());
 			mine["level"] = N("level");
 			Money();
 			Out["achievement"] = new JsonObject { ["id"] = N("achievement_id"), ["level"] = N("level"), ["count"] = G(mine, "count") };
