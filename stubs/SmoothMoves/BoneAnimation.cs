@@ -1,7 +1,9 @@
 // Stands in for SmoothMoves' BoneAnimation (bone-animated 2D characters): plays a named clip once for its length on the
 // frame loop, and records swapped bone textures in `swappedTextures` (bone name -> texture now shown) for inspection.
 // As SmoothMoves, it comes with Unity's Animation component, which holds a state (speed, length) per clip; art is not
-// shipped, so a clip that has no length yet gets CLIP_LENGTH seconds when first asked for or played.
+// shipped, so a clip that has no length yet gets CLIP_LENGTH seconds when first asked for or played. The clips that loop
+// (the art's wrap mode) are named in `loops`, which a prefab may set ("BoneAnimation loops=move,wait").
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -12,6 +14,7 @@ namespace SmoothMoves
 		public const float CLIP_LENGTH = 1f;
 
 		public Dictionary<string, string> swappedTextures = new Dictionary<string, string>();
+		public string loops = string.Empty;
 		string m_Clip;
 		float m_Time, m_Length;
 		bool m_Playing;
@@ -66,7 +69,9 @@ namespace SmoothMoves
 		{
 			if (!m_Playing) return;
 			m_Time += Time.deltaTime;
-			if (m_Time >= m_Length) m_Playing = false;
+			if (m_Time < m_Length) return;
+			m_Time = 0f;
+			m_Playing = Array.IndexOf(loops.Split(','), m_Clip) >= 0;	// a looping clip starts again
 		}
 	}
 }

@@ -3,7 +3,8 @@
 // Anything else is art, which is not shipped: a blank placeholder of the kind asked for (a Texture2D for paths under a
 // "Textures" folder when no type is given, else an empty GameObject named after the last part of the path).
 // Prefab file: one object a line, two spaces of indent a level, the first line the root; "name[ (inactive)][: Type Type ...]",
-// the component types looked up by name (or full name) in the loaded assemblies.
+// the component types looked up by name (or full name) in the loaded assemblies; "member=value" after a type sets a string
+// field of that component (art data, such as the clips of a bone animation that loop).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -57,11 +58,18 @@ namespace UnityEngine
 				chain.RemoveRange(depth, chain.Count - depth);
 				if (depth > 0) go.transform.SetParentRaw(chain[depth - 1].transform);
 				chain.Add(go);
+				Component last = null;
 				foreach (string typeName in types.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
 				{
+					if (typeName.Contains('=') && last != null)
+					{
+						string[] pair = typeName.Split('=');
+						last.GetType().GetField(pair[0]).SetValue(last, pair[1]);
+						continue;
+					}
 					Type t = Engine.FindType(typeName);
 					if (t == null) Debug.LogError("Resources.Load: " + file + ": no component type " + typeName);
-					else go.AddComponent(t);
+					else last = go.AddComponent(t);
 				}
 			}
 			return chain[0];
