@@ -2,7 +2,8 @@
 // Arguments (iTween.Hash or a Hashtable; keys in any case): x, y, z (the axes not given keep their value) or path
 // (Vector3[] gone through in order), time (s, default 1), delay, easetype (EaseType or its name), looptype (pingPong:
 // back and forth until stopped), oncomplete sent to oncompletetarget (default the target) with oncompleteparams.
-// A new tween of the same kind on an object replaces the running one; Stop(go) ends all of go's tweens.
+// A new tween of the same kind on an object replaces the running one when it starts (iTween's conflict check), so that
+// a tween launched again every frame still moves; Stop(go) ends all of go's tweens.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -35,8 +36,6 @@ public class iTween : MonoBehaviour
 
 	static void Launch(GameObject target, Hashtable args, bool scale)
 	{
-		foreach (iTween old in target.GetComponents<iTween>())
-			if (old.m_Scale == scale) old.End();
 		iTween tween = target.AddComponent<iTween>();
 		tween.m_Scale = scale;
 		tween.m_Args = new Hashtable();
@@ -59,6 +58,8 @@ public class iTween : MonoBehaviour
 
 	void Begin()
 	{
+		foreach (iTween old in GetComponents<iTween>())
+			if (old != this && old.m_Scale == m_Scale && old.m_Points != null) old.End();
 		if (m_Args.Contains("path")) { m_Points = (Vector3[])((Vector3[])m_Args["path"]).Clone(); return; }
 		Vector3 from = Current;
 		m_Points = new[] { from, new Vector3(Number("x", from.x), Number("y", from.y), Number("z", from.z)) };
