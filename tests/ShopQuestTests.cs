@@ -231,6 +231,23 @@ public class ShopQuestTests
 	}
 
 	[Fact]
+	public void DailyQuestsRefreshOnce()	// J65: at the refresh time the new quests are asked for once, not every frame
+	{
+		using var game = new Game();
+		Enter(game, a => a["daily"] = JsonNode.Parse("{\"refresh\":\"" + Now(20) + "\",\"quest\":{}}"));
+		game.Until(() => Extern.GetRemainderTimeFromSecond(QuestManager.GetPtr().m_RefreshTime) <= 0, 25);
+		var asked = new System.Collections.Generic.HashSet<GameObject>();
+		game.Until(() =>
+		{
+			foreach (GameObject root in Engine.Roots) if (root.name == "Request") asked.Add(root);
+			return QuestManager.GetPtr().m_RefreshTime.Date == DateTime.Today.AddDays(1);
+		});
+		Assert.Single(asked);
+		Assert.Equal(7, QuestManager.GetPtr().m_DailyQuest.Count);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
 	public void ChiefMission()	// J66: hand in during the drive, the list of chiefs, the gems after it
 	{
 		using var game = new Game();
