@@ -347,6 +347,7 @@ public class ShopQuestTests
 		game.Until(() => GameObject.Find("MsgBoxBg") != null, 5);
 		Assert.Equal(string.Format(Extern.GetMsg("DAILY_REWARD_MSG"), 1, Extern.GetMsg("GEM"), 2), Game.Label("MsgBoxBg/Text"));
 		Assert.Equal(102, Saved(game, "dia"));
+		Assert.Equal("102", Game.Label("Top_Interface/DiaCnt"));
 		Assert.Equal(DateTime.Now.ToString("yyyy-MM-dd"), (string)game.Account("player1")["daily_date"]);
 
 		game.Run("click OkBtn", "click 1/Back", "click NormalBtn", "wait 1");

@@ -1764,6 +1764,7 @@ public class WorldManager : MonoBehaviour {
 		case 0:
 			
 			Extern.SetServerTime( jNode["output"]["datetime"].Value );
+			m_Chief.SetUpdateMoney( jNode["output"] );	// the day's reward reaches the chief
 			m_loginReward.ReceiveLoginReward( jNode["output"]["day"].AsInt );
 			
 			// GA, 업적 이벤트

@@ -155,6 +155,7 @@ namespace GameServer
 			BsonDocument row = Tables.Find(T["Daily"]["daily"], "day", day);
 			Reward(Tables.I(row, "rewardtype"), Tables.I(row, "rewardcount") * (N("is_adv") == 1 ? 2 : 1));
 			Time();
+			Money();
 			Out["day"] = day;
 			return Code.OK;
 		}
