@@ -575,7 +575,7 @@ public class TaskBoardBox : MonoBehaviour {
             {
                 Extern.m_Task[i].labelCoolTime.text = Extern.GetRemainderTimeFromString(Extern.m_Task[i].m_CoolTime);
                 
-                if (Extern.GetRemainderTimeFromSecond(Extern.m_Task[i].m_CoolTime) < 0)
+                if (Extern.GetRemainderTimeFromSecond(Extern.m_Task[i].m_CoolTime) < 0 && m_OkBtn.isEnabled)
                 {
                     SendTaskBoardCoolDownPacket(i, 0);
                 }
