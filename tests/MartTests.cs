@@ -111,6 +111,14 @@ public class MartTests : IDisposable
 		Assert.Equal(99, Chief(game, "dia"));
 		Assert.Equal("", game.Account("player1")["board"]["1"]["cooldown"].ToString());
 		Assert.Equal(0, Extern.m_Task[1].m_CoolTime.Ticks);
+
+		game.Run("click TaskCell_3", "click OkBtn");	// no grain: the missing item for gems
+		Assert.NotNull(GameObject.Find("NotEnoughBoxBg"));
+		Assert.Equal("x1", Game.Label("labelDia"));
+		game.Run("click BuyBtn");
+		game.Until(() => Game.Label("Top_Interface/GoldCnt") == "5,020");
+		Assert.Equal(98, Chief(game, "dia"));
+		Assert.Equal(805, Chief(game, "exp"));
 		Assert.Empty(Engine.Exceptions);
 	}
 
@@ -122,9 +130,13 @@ public class MartTests : IDisposable
 		Assert.NotNull(GameObject.Find("GoldMineBoxBg"));
 		Assert.Equal("3600", Game.Label("GoldMineBoxBg/Count"));
 		Assert.Equal("1000", Game.Label("MaxGoldCnt"));
-		game.Run("click CloseBtn");
+		game.Run("click UpgradeBtn", "click AcceptBtn");	// level 2 doubles the rate
+		game.Until(() => GameObject.Find("UpgradeCompleteBoxBg") != null);
+		Assert.Equal("7200", Game.Label("GoldMineBoxBg/Count"));
+		Assert.Equal(2, (int)game.Account("player1")["building"]["133"]["level"]);
+		game.Run("click UpgradeCompleteBoxBg/OkBtn", "click GoldMineBoxBg/CloseBtn");
 		game.Until(() => GameObject.Find("BuildingStorage(Clone)") != null, 45);	// a minute's gold
-		Assert.Equal("x60", GameObject.Find("BuildingStorage(Clone)").GetComponentInChildren<UILabel>().text);
+		Assert.Equal("x120", GameObject.Find("BuildingStorage(Clone)").GetComponentInChildren<UILabel>().text);
 		Assert.Empty(Engine.Exceptions);
 	}
 

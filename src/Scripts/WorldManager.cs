@@ -1120,7 +1120,7 @@ public class WorldManager : MonoBehaviour {
 
 		if( m_BuildingDic[ BuildingNames.HARBOR ].m_Lv > 0 
 			&& m_BuildingDic[ BuildingNames.JURASSIC_MART_CASHIER ].m_Lv > 0
-		    && m_BuildingDic[BuildingNames.HARBOR].m_Lv > 0 ) {
+		    && m_BuildingDic[BuildingNames.JURASSIC_MART_HALL].m_Lv > 0 ) {
 			return true;
 		}
 

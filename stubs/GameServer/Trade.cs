@@ -39,7 +39,7 @@ namespace GameServer
 
 		int ItemValue((string kind, int id, int count) item, string key) { return Tables.I(T.ItemRow(item.kind, item.id), key); }
 
-		// ---- mart: A.mart = {ship, gold, exp, guest: {id: GUESTROW}}; open once HARBOR and JURASSIC_MART_CASHIER are built
+		// ---- mart: A.mart = {ship, gold, exp, guest: {id: GUESTROW}}; open once HARBOR, JURASSIC_MART_HALL and JURASSIC_MART_CASHIER are built
 		JsonObject Mart { get { return O(A, "mart"); } }
 
 		int ShipTime()
@@ -49,7 +49,7 @@ namespace GameServer
 
 		int MART()
 		{
-			if (Lv(Code.HARBOR) < 1 || Lv(Code.JURASSIC_MART_CASHIER) < 1)
+			if (Lv(Code.HARBOR) < 1 || Lv(Code.JURASSIC_MART_HALL) < 1 || Lv(Code.JURASSIC_MART_CASHIER) < 1)
 				return Code.MART_SHIP;
 			if (Mart["ship"] == null)
 				Mart["ship"] = D(Now.AddSeconds(ShipTime()));
@@ -100,7 +100,7 @@ namespace GameServer
 			int result = Charge(0, 0, N("require_dia"), item);
 			if (result != Code.OK)
 				return result;
-			Exp(ItemValue(item, "Exp") * item.count);
+			Exp((int)Math.Ceiling(ItemValue(item, "Exp") * (G(g, "guest_type") == 0 ? 0.5 : 1.0)) * item.count);	// as MartManager.GetMartExp
 			g["step"] = Code.COUNTER;
 			g["finish"] = D(Now.AddSeconds(COUNTER_TIME));
 			Time();
@@ -109,7 +109,7 @@ namespace GameServer
 			return Code.OK;
 		}
 
-		// the guest pays at the counter (the price the client shows: Gold x 0.8 a piece) and waits for the ship
+		// the guest pays at the counter (the price the client shows, MartManager.GetMartGold) and waits for the ship
 		int MART_COMPLETE()
 		{
 			JsonObject g = Guest();
@@ -118,7 +118,7 @@ namespace GameServer
 			if (G(g, "step") == Code.COUNTER)
 			{
 				var item = Wished(g["wish"]);
-				Inc(Mart, "gold", ((int)Math.Ceiling(ItemValue(item, "Gold") * 0.8) * item.count + G(g, "bonus")) * (N("is_adv") == 1 ? 2 : 1));
+				Inc(Mart, "gold", ((int)Math.Ceiling(ItemValue(item, "Gold") * (G(g, "guest_type") == 0 ? 0.8 : 1.6)) * item.count + G(g, "bonus")) * (N("is_adv") == 1 ? 2 : 1));
 				g["step"] = Code.SHIP_WAIT;
 				g["finish"] = "";
 			}

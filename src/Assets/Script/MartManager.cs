@@ -328,6 +328,7 @@ public class MartManager : MonoBehaviour {
 				
 				for (int i = 0; i < output_guest.Count; i++)
 				{
+					if (FindGuest(output_guest[i]["guest_id"].Value) != null || m_NewGuest.Exists(g => g.m_ID == output_guest[i]["guest_id"].Value)) continue;	// MART again after a build
 					GameObject guest_obj = new GameObject("Guest");
 					Guest guest = guest_obj.AddComponent (typeof(Guest)) as Guest;
 					

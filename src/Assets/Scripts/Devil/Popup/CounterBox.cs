@@ -209,7 +209,8 @@ public class CounterBox : MonoBehaviour
 	
 	void						BuyMiniGameCoupon()
 	{
-		
+		DeleteCounterBox();
+		WorldManager.GetPtr().GoShop( PurchasedItem.TICKET );
 	}
 	
 	void						RemoveCell( GameObject obj )
@@ -228,6 +229,8 @@ public class CounterBox : MonoBehaviour
 				RemoveCell( m_labelTime[i].transform.parent.gameObject.transform.parent.gameObject );
 				m_GuestList.Remove( m_GuestList[i] );
 				m_labelTime.Remove( m_labelTime[i] );
+				m_CellBtn.RemoveAt( i );
+				for( int k = i; k < m_CellBtn.Count; k++ ) m_CellBtn[ k ].name = "CounterCell_" + k;
 				break;
 			}
 		}
