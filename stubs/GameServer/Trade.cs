@@ -39,7 +39,7 @@ namespace GameServer
 
 		int ItemValue((string kind, int id, int count) item, string key) { return Tables.I(T.ItemRow(item.kind, item.id), key); }
 
-		// ---- mart: A.mart = {ship, gold, exp, guest: {id: GUESTROW}}; open once HARBOR, JURASSIC_MART_HALL and JURASSIC_MART_CASHIER are built
+		// ---- mart: A.mart = {ship, gold, exp, guest: {id: GUESTROW}}; open once HARBOR and JURASSIC_MART_CASHIER are built
 		JsonObject Mart { get { return O(A, "mart"); } }
 
 		int ShipTime()
@@ -49,7 +49,7 @@ namespace GameServer
 
 		int MART()
 		{
-			if (Lv(Code.HARBOR) < 1 || Lv(Code.JURASSIC_MART_HALL) < 1 || Lv(Code.JURASSIC_MART_CASHIER) < 1)
+			if (Lv(Code.HARBOR) < 1 || Lv(Code.JURASSIC_MART_CASHIER) < 1)
 				return Code.MART_SHIP;
 			if (Mart["ship"] == null)
 				Mart["ship"] = D(Now.AddSeconds(ShipTime()));
