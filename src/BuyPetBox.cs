@@ -162,6 +162,7 @@ public class BuyPetBox : MonoBehaviour {
     void BuyPet()
     {
         DeleteBuyPetBox();
+        m_ParentPanel.alpha = 1f;
         m_PetBox.SendPetBuyPacket(m_PetID);
     }
 

@@ -119,6 +119,7 @@ public class ResultSuccessRewardTypePopup : MonoBehaviour {
 
     public void ClickDouble()
     {
+        m_objPopupPrefab.SetActive(false);  // the new popup finds its own SuccessBoxBg and CharacterBone
         TTAdHolder.Instance.PlayHorizontalAD(
             () =>
             {
@@ -132,6 +133,7 @@ public class ResultSuccessRewardTypePopup : MonoBehaviour {
 
     public void ClickNormal()
     {
+        m_objPopupPrefab.SetActive(false);
         GameObject gameObj = new GameObject("ResultSuccessPopup");
         m_SuccessPopup = gameObj.AddComponent<ResultSuccessPopup>();
         m_SuccessPopup.Init(0);

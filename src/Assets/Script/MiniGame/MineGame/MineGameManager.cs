@@ -382,6 +382,7 @@ public class MineGameManager : MonoBehaviour
                 }
                 else
                 {
+                    CreateNiceEffect(MineralPrefab.transform.localPosition);
                     Nice(MineralPrefab.transform.position);
                 }
                 break;

@@ -181,7 +181,7 @@ public class MineMineral : MonoBehaviour
 
                     Vector3 Pos = gameObject.transform.localPosition;
                     if (Pos.x < -(640.0f))
-                        Pos.x = 640.0f - 540.0f;
+                        Pos.x = -540.0f;
                     if (Pos.x > 640.0f)
                         Pos.x = 640.0f - 100.0f;                        
                     MineGameManager.GetPtr().CreateMissEffect(Pos);

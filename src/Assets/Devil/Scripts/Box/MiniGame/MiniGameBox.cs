@@ -96,6 +96,8 @@ public class MiniGameBox : MonoBehaviour
 	//----------------------------------------------------------------------
 	void BuyTicket()
 	{
+		DeleteMiniGameBox();
+		WorldManager.GetPtr().GoShop(PurchasedItem.TICKET);
 	}
 
 	//----------------------------------------------------------------------

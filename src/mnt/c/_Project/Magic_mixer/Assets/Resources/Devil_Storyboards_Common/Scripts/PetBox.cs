@@ -194,6 +194,7 @@ public class PetBox : MonoBehaviour
 	void AutoClickPet()
 	{
 		Pet pet = IsHavePet( m_ChoicePet );
+		DeletePetBox();
 		pet.ClickPet();
 	}
 	

@@ -1,0 +1,208 @@
+// Pets and the five mini-games (notes/jobs.md J71-J82, J85): played with the host's taps on an account saved for each job.
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+
+public class PetMiniGameTests
+{
+	// a new chief, then the program started again on the account as `edit` leaves it, logged in, in the village
+	static Game Village(Action<JsonObject> edit)
+	{
+		var game = new Game();
+		game.Run(Game.SignUp);
+		game.Until(() => GameObject.Find("ProfileBoxBg") != null);
+		game.Run(Game.NameChief);
+		game.Until(Game.InVillage);
+		game.Run("wait 1");	// the account is saved
+		game.Restart("player1", edit);
+		game.Run("wait 3.5", "click Title", "click LoginBtn");
+		game.Until(Game.InVillage, 30);
+		game.Run("wait 2");	// the camera settles
+		return game;
+	}
+
+	static void Building(JsonObject a, int id, int level = 1)
+	{
+		a["building"][id.ToString()] = JsonNode.Parse("{\"building_id\":" + id + ",\"level\":" + level + ",\"finish\":\"\"}");
+	}
+
+	static void Pet(JsonObject a, string nextTime)
+	{
+		a["pet"] = JsonNode.Parse("{\"1\":{\"pet_id\":1,\"next_time\":\"" + nextTime + "\"}}");
+	}
+
+	// taps a building until its box opens (a walking pet or worker may stand in front of it)
+	static void Open(Game game, string building, string box)
+	{
+		for (int i = 0; i < 5 && GameObject.Find(box) == null; i++) game.Run("click " + building, "wait 1");
+		Assert.NotNull(GameObject.Find(box));
+	}
+
+	// no level-up on the way (the rewards give exp)
+	static void Exp(JsonObject a) { a["chief"]["lv"] = 3; a["chief"]["exp"] = 30; }
+
+	static bool Popup(string name) { return Extern.m_PopupList.Any(p => p != null && p.name.StartsWith(name)); }
+
+	[Fact]
+	public void BuyPet()	// J71
+	{
+		using var game = Village(a => Building(a, 129));
+		Open(game, "Building_129", "PetBoxBg");
+		game.Run("click cell_0/btn_1");
+		Assert.Equal("Dodo", Game.Label("PetName"));
+		Assert.Equal("x100", Game.Label("labelDia"));
+		game.Run("click BuyBtn");
+		game.Until(() => PetManager.GetPtr().m_PetList.Count == 1, 30);	// out of the door
+		Assert.Null(GameObject.Find("PetBoxBg"));
+		Assert.Equal(4900, (int)game.Account("player1")["chief"]["gold"]);
+		Assert.Equal("4,900", Game.Label("Top_Interface/GoldCnt"));
+		Assert.NotNull(game.Account("player1")["pet"]["1"]);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void RefusedBuyShowsPetBoxAgain()	// J71, the server refuses: too few gems
+	{
+		using var game = Village(a => { Building(a, 129); a["chief"]["dia"] = 1; });
+		Open(game, "Building_129", "PetBoxBg");
+		game.Run("click cell_1/btn_2", "click BuyBtn");
+		game.Until(() => GameObject.Find("MsgBoxBg") != null);
+		Assert.Equal(1f, GameObject.Find("PetBox(Clone)").GetComponent<UIPanel>().alpha);
+		Assert.Null(game.Account("player1")["pet"]["2"]);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void PetInfoAndGoToMyPet()	// J72
+	{
+		using var game = Village(a => { Building(a, 129); Pet(a, "2099-01-01 00:00:00"); });
+		Open(game, "Building_129", "PetBoxBg");
+		game.Run("click Icon/btn_1");
+		Assert.False(GameObject.Find("BuyBtn").GetComponent<UIButton>().isEnabled);	// owned
+		game.Run("click BuyPetBoxBg/CloseBtn");
+		game.Until(() => GameObject.Find("BuyPetBoxBg") == null);
+		Assert.Equal(1f, GameObject.Find("PetBox(Clone)").GetComponent<UIPanel>().alpha);
+		game.Run("click cell_0/btn_1");
+		game.Until(() => GameObject.Find("PetStateBoxBg") != null, 30);	// the camera flew to the pet
+		Assert.False(Popup("PetBox("));
+		Assert.Null(GameObject.Find("PetBox(Clone)"));
+		Assert.Equal(Extern.GetMsg("PLAY_PET"), Game.Label("Ment"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void CollectEgg()	// J73
+	{
+		using var game = Village(a => { Pet(a, "2020-01-01 00:00:00"); Exp(a); });
+		game.Until(() => PetManager.GetPtr().m_PetList[0].m_State == PetState.REWARD);
+		game.Run("click Pet_1(Clone)");
+		Assert.Equal(Extern.GetMsg("HARVEST_PET"), Game.Label("Ment"));
+		game.Run("click Okbtn");
+		game.Until(() => GameObject.Find("EggEffectBone") != null);
+		Assert.Null(GameObject.Find("PetStateBoxBg"));
+		game.Run("wait 2.5");
+		Assert.StartsWith("x", Game.Label("EggEffectBox(Clone)/ItemCnt"));
+		JsonObject a = game.Account("player1");
+		Assert.True(DateTime.Parse((string)a["pet"]["1"]["next_time"]) > DateTime.Now);	// the timer starts again
+		Pet pet = PetManager.GetPtr().m_PetList[0];
+		Assert.Equal(PetState.PLAY, pet.m_State);
+		Assert.True((int)a["chief"]["gold"] > 5000 || (int)a["chief"]["dia"] > 100 || (int)a["chief"]["exp"] > 0 || (int)a["chief"]["ticket"] > 10);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// ---- the building games
+
+	// taps the building's box open and starts the game of `product` (its how-to overlay closed)
+	static void StartGame(Game game, string building, int product)
+	{
+		Open(game, building, "MiniGameBoxBg");
+		game.Run("click cell_0/btn_" + product);
+		game.Until(() => GameObject.Find("StartBtn") != null);
+		game.Run("click StartBtn");
+	}
+
+	// taps ore (not bombs) until `hits` have scored, at the top of their flight where a tap can't miss
+	static void TapOre(Game game, int hits)
+	{
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (GameObject.Find("HitGage").GetComponent<UIProgressBar>().value < hits / 20f - 0.001f)
+		{
+			Assert.True(clock.Elapsed.TotalSeconds < 60, "timed out");
+			MineMineral ore = UnityEngine.Object.FindObjectsOfType(typeof(MineMineral)).Cast<MineMineral>().FirstOrDefault(m =>
+				m.m_Kind != MineMineral.MineralKind.Bomb && m.GetComponent<Rigidbody2D>() != null && Math.Abs(m.GetComponent<Rigidbody2D>().velocity.y) < 600);
+			if (ore == null) game.Host.Frame();
+			else game.Run("click " + ore.name);
+		}
+	}
+
+	static int Hearts() { return Enumerable.Range(0, 3).Count(i => GameObject.Find("heart_" + i).GetComponent<UISprite>().alpha > 0); }
+
+	[Fact]
+	public void MiningGame()	// J76
+	{
+		using var game = Village(a => Building(a, 105));
+		StartGame(game, "Building_105", 101);
+		TapOre(game, 3);
+		Assert.Equal(3f / 20, GameObject.Find("HitGage").GetComponent<UIProgressBar>().value, 3);
+		Assert.NotNull(GameObject.Find("nice_miss(Clone)"));
+		game.Until(() => Hearts() < 3, 30);	// ore that falls back costs a heart
+		Assert.Equal(0f, GameObject.Find("heart_" + Hearts()).GetComponent<UISprite>().alpha);
+		game.Until(() => GameObject.Find("FailBoxBg") != null, 40);	// no hearts left, too little ore
+		Assert.Equal(9, (int)game.Account("player1")["chief"]["ticket"]);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void ClaimRewards()	// J79
+	{
+		using var game = Village(a => { Building(a, 105); Exp(a); });
+		StartGame(game, "Building_105", 101);
+		TapOre(game, 6);	// a third of the ore: one reward
+		game.Until(() => GameObject.Find("NormalBtn") != null, 40);	// the hearts run out: won, the preview came
+		Assert.Equal("cell_0", GameObject.Find("RewardGrid").transform.GetChild(0).name);
+		game.Run("click NormalBtn");
+		game.Until(() => GameObject.Find("OkBtn") != null && GameObject.Find("RewardGrid")?.transform.childCount > 0);
+		Assert.Null(GameObject.Find("NormalBtn"));
+		game.Run("click OkBtn");
+		game.Until(() => UnityEngine.Object.FindObjectOfType(typeof(MineGameManager)) == null);
+		Assert.Equal(MiniGameTypes.MAX, WorldManager.GetPtr().m_PlayingMiniGameType);
+		Assert.NotNull(GameObject.Find("BuildingStorage(Clone)"));	// the loot waits over the building
+		Assert.Equal(101, (int)game.Account("player1")["storage"]["mine"]["source"]);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void ContinueAndGiveUp()	// J80
+	{
+		using var game = Village(a => Building(a, 105));
+		StartGame(game, "Building_105", 101);
+		game.Until(() => GameObject.Find("ContinueBtn") != null, 40);	// no ore tapped: lost
+		game.Run("click ContinueBtn");
+		Assert.Equal(3, Hearts());
+		Assert.Equal(1, MineGameManager.GetPtr().m_CountinueCount);
+		game.Until(() => GameObject.Find("CloseBtn") != null && GameObject.Find("FailBoxBg") != null, 40);
+		game.Run("click FailBoxBg/CloseBtn");
+		game.Until(() => WorldManager.GetPtr().m_PlayingMiniGameType == MiniGameTypes.MAX);
+		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(MineGameManager)));
+		Assert.Null(GameObject.Find("BuildingStorage(Clone)"));
+		Assert.Equal(9, (int)game.Account("player1")["chief"]["ticket"]);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void CollectLoot()	// J81, a storage that holds treasure only
+	{
+		using var game = Village(a => { Building(a, 105); Exp(a);
+			a["storage"]["mine"] = JsonNode.Parse("{\"source\":101,\"result\":{\"exp\":5,\"gold\":0,\"resource\":[],\"treasure\":[{\"item\":2001,\"count\":1}]}}"); });
+		Assert.Equal("x1", Game.Label("BuildingStorage(Clone)/Count"));
+		Open(game, "Building_105", "HarvestEffect");
+		game.Until(() => GameObject.Find("BuildingStorage(Clone)") == null);
+		JsonObject a = game.Account("player1");
+		Assert.Equal(1, (int)a["treasure"]["2001"]);
+		Assert.Equal(35, (int)a["chief"]["exp"]);
+		Assert.Null(GameObject.Find("MiniGameBoxBg"));
+		Assert.Empty(Engine.Exceptions);
+	}
+}
