@@ -578,10 +578,12 @@ public class Building : MonoBehaviour {
 
         m_Storage.transform.position = pos;
 
+        KeyValuePair<int, int> shown = m_HarvestResource.Count > 0 ? new KeyValuePair<int, int>((int)m_HarvestResource[0].Key, m_HarvestResource[0].Value)
+            : new KeyValuePair<int, int>((int)m_HarvestTreasure[0].Key, m_HarvestTreasure[0].Value);    // a storage of treasure only
         UITexture tex = m_Storage.GetComponentInChildren<UITexture>();
-        Extern.ChangeUITextures(tex, "Devil/Textures/ProductIcon/icon_" + (int)m_HarvestResource[0].Key, 0.7f);
+        Extern.ChangeUITextures(tex, "Devil/Textures/ProductIcon/icon_" + shown.Key, 0.7f);
         UILabel count_label = m_Storage.GetComponentInChildren<UILabel>();
-        count_label.text = "x" + m_HarvestResource[0].Value;
+        count_label.text = "x" + shown.Value;
     }
 
     protected void CreateInven() {
