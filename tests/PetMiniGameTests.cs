@@ -205,4 +205,33 @@ public class PetMiniGameTests
 		Assert.Null(GameObject.Find("MiniGameBoxBg"));
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact]
+	public void ChooseGame()	// J74: the reward info, the ticket shop, and with no ticket the shop instead of a game
+	{
+		using var game = Village(a => { Building(a, 106); a["chief"]["ticket"] = 0; });
+		Open(game, "Building_106", "MiniGameBoxBg");
+		Assert.Equal("0/" + Extern.MAX_TICKET, Game.Label("TicketCnt"));
+		game.Run("click Icon/btn_201");
+		Assert.Equal("Tree", Game.Label("ResourceName"));
+		Assert.Equal(0f, GameObject.Find("MiniGameBox(Clone)").GetComponent<UIPanel>().alpha);
+		game.Run("click MiniGameInfoBoxBg/CloseBtn");
+		game.Until(() => GameObject.Find("MiniGameInfoBoxBg") == null);
+		Assert.Equal(1f, GameObject.Find("MiniGameBox(Clone)").GetComponent<UIPanel>().alpha);
+		Assert.Empty(Engine.Exceptions);
+
+		game.Run("click cell_0/btn_201");
+		Assert.Null(GameObject.Find("MiniGameBoxBg"));
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(ShopBox)));
+		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(CuttingGameManager)));
+		Assert.Equal(0, (int)game.Account("player1")["chief"]["ticket"]);
+		Assert.All(Engine.Exceptions, e => Assert.Contains("ShopBox", e.ToString()));	// the shop's own box is issue 16's
+		UnityEngine.Object.Destroy(GameObject.Find("ShopBox"));
+
+		Open(game, "Building_106", "MiniGameBoxBg");
+		game.Run("click MiniGameBtn");	// buy tickets
+		Assert.Null(GameObject.Find("MiniGameBoxBg"));
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(ShopBox)));
+		Assert.All(Engine.Exceptions, e => Assert.Contains("ShopBox", e.ToString()));
+	}
 }

@@ -504,7 +504,7 @@ public class CuttingGameManager : MonoBehaviour
             m_Width = objAxeDir.GetComponent<exSprite>().width;
         }
         m_HitRange = m_Width;
-        m_NiceRange = m_Width;
+        m_NiceRange = m_Width / 2f;    // a tap later or earlier than half the mark misses
     }
     //-------------------------------------------------------------------------
     //AXE(엑스 스프라이트 도끼의 이동업데이트)
@@ -530,6 +530,7 @@ public class CuttingGameManager : MonoBehaviour
                 CreateMissEffect(vPos);
                 Destroy(m_LeftAxeDirList[i]);
                 m_LeftAxeDirList.RemoveAt(i);
+                i--;
             }
         }
         
@@ -548,6 +549,7 @@ public class CuttingGameManager : MonoBehaviour
                 CreateMissEffect(vPos);
                 Destroy(m_RightAxeDirList[i]);
                 m_RightAxeDirList.RemoveAt(i);
+                i--;
             }
         }
     }
