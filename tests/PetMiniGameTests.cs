@@ -234,4 +234,62 @@ public class PetMiniGameTests
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(ShopBox)));
 		Assert.All(Engine.Exceptions, e => Assert.Contains("ShopBox", e.ToString()));
 	}
+
+	// the lowest falling mark on the left still above the point, once its distance to the point is within [from, to]
+	static void WaitMark(Game game, float from, float to)
+	{
+		game.Until(() => UnityEngine.Object.FindObjectsOfType(typeof(exSprite)).Cast<exSprite>()
+			.Where(m => m.name == "left_dir(Clone)" && m.transform.localPosition.y >= 0 && m.transform.localScale.x == 1)
+			.OrderBy(m => m.transform.localPosition.y).Select(m => m.transform.localPosition.y).FirstOrDefault(-1f) is float y && y >= from && y <= to, 20);
+	}
+
+	[Fact]
+	public void WoodcuttingGame()	// J77
+	{
+		using var game = Village(a => Building(a, 106));
+		StartGame(game, "Building_106", 201);
+		UIProgressBar gauge = GameObject.Find("HitGage").GetComponent<UIProgressBar>();
+		WaitMark(game, 0, 30);	// on the point: in time
+		game.Run("click btn_left");
+		Assert.Equal(1f / 20, gauge.value, 3);
+		Assert.Equal(3, Hearts());
+		WaitMark(game, 65, 95);	// too early
+		game.Run("click btn_left");
+		Assert.Equal(1f / 20, gauge.value, 3);
+		Assert.Equal(2, Hearts());
+
+		game.Run("click btn_exit");
+		Assert.Equal(Extern.GetMsg("MINIGAME_PAUSE"), Game.Label("MsgBoxBg/Text"));
+		float y = GameObject.Find("left_dir(Clone)").transform.localPosition.y;
+		game.Run("wait 0.5");
+		Assert.Equal(y, GameObject.Find("left_dir(Clone)").transform.localPosition.y);	// paused
+		game.Run("click NoBtn", "wait 0.5");
+		Assert.NotEqual(y, GameObject.Find("left_dir(Clone)").transform.localPosition.y);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void PetTraining()	// J82, from J73 before the egg is ready
+	{
+		string egg = DateTime.Now.AddHours(1).ToString("yyyy-MM-dd HH:mm:ss");
+		using var game = Village(a => Pet(a, egg));
+		game.Run("click Pet_1(Clone)");
+		Assert.Equal(Extern.GetMsg("PLAY_PET"), Game.Label("Ment"));	// not ready: play instead of the egg
+		Assert.NotEqual("", Game.Label("FinishTime"));
+		game.Run("click Okbtn");
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(PetTrainningGameManager)));
+		Assert.Equal(2, UnityEngine.Object.FindObjectsOfType(typeof(AdmobManager)).Length);	// the banner and the interstitial
+		game.Until(() => Game.Label("EatValue") != "", 60);	// food fell on the pet
+		int points = PointsShown();
+		game.Run("click ExitBtn");
+		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(PetTrainningGameManager)));
+		Assert.Equal(MiniGameTypes.MAX, WorldManager.GetPtr().m_PlayingMiniGameType);
+		game.Until(() => (string)game.Account("player1")["pet"]["1"]["next_time"] != egg);
+		Assert.True(points >= 3);
+		Assert.Equal(DateTime.Parse(egg).AddSeconds(-points), DateTime.Parse((string)game.Account("player1")["pet"]["1"]["next_time"]));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// the points the pet has eaten: the gauge shows them out of 600
+	static int PointsShown() { return (int)Math.Round(GameObject.Find("Gage").GetComponent<UIProgressBar>().value * 600); }
 }
