@@ -50,7 +50,7 @@ public class PetMiniGameTests
 	{
 		using var game = Village(a => Building(a, 129));
 		Open(game, "Building_129", "PetBoxBg");
-		game.Run("click cell_0/btn_1");
+		game.Run("click CellBg/btn_1");
 		Assert.Equal("Dodo", Game.Label("PetName"));
 		Assert.Equal("x100", Game.Label("labelDia"));
 		game.Run("click BuyBtn");
@@ -67,7 +67,7 @@ public class PetMiniGameTests
 	{
 		using var game = Village(a => { Building(a, 129); a["chief"]["dia"] = 1; });
 		Open(game, "Building_129", "PetBoxBg");
-		game.Run("click cell_1/btn_2", "click BuyBtn");
+		game.Run("click CellBg/btn_2", "click BuyBtn");
 		game.Until(() => GameObject.Find("MsgBoxBg") != null);
 		Assert.Equal(1f, GameObject.Find("PetBox(Clone)").GetComponent<UIPanel>().alpha);
 		Assert.Null(game.Account("player1")["pet"]["2"]);
@@ -79,12 +79,12 @@ public class PetMiniGameTests
 	{
 		using var game = Village(a => { Building(a, 129); Pet(a, "2099-01-01 00:00:00"); });
 		Open(game, "Building_129", "PetBoxBg");
-		game.Run("click Icon/btn_1");
+		game.Run("click cell_0/btn_1");	// the info button
 		Assert.False(GameObject.Find("BuyBtn").GetComponent<UIButton>().isEnabled);	// owned
 		game.Run("click BuyPetBoxBg/CloseBtn");
 		game.Until(() => GameObject.Find("BuyPetBoxBg") == null);
 		Assert.Equal(1f, GameObject.Find("PetBox(Clone)").GetComponent<UIPanel>().alpha);
-		game.Run("click cell_0/btn_1");
+		game.Run("click CellBg/btn_1");
 		game.Until(() => GameObject.Find("PetStateBoxBg") != null, 30);	// the camera flew to the pet
 		Assert.False(Popup("PetBox("));
 		Assert.Null(GameObject.Find("PetBox(Clone)"));

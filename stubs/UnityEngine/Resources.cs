@@ -3,10 +3,13 @@
 // Anything else is art, which is not shipped: a blank placeholder of the kind asked for (a Texture2D for paths under a
 // "Textures" folder when no type is given, else an empty GameObject named after the last part of the path).
 // Prefab file: one object a line, two spaces of indent a level, the first line the root; "name[ (inactive)][: Type Type ...]",
-// the component types looked up by name (or full name) in the loaded assemblies; "Type(field=value;...)" sets saved fields.
+// the component types looked up by name (or full name) in the loaded assemblies; "member=value" after a type sets a field
+// of that component (art data: a string, a bool, or numbers for a float, Vector2 or Vector3, such as a collider's size).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -57,29 +60,32 @@ namespace UnityEngine
 				chain.RemoveRange(depth, chain.Count - depth);
 				if (depth > 0) go.transform.SetParentRaw(chain[depth - 1].transform);
 				chain.Add(go);
-				foreach (string item in types.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+				Component last = null;
+				foreach (string typeName in types.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
 				{
-					string typeName = item.Split('(')[0];
+					if (typeName.Contains('=') && last != null)
+					{
+						string[] pair = typeName.Split('=');
+						FieldInfo field = last.GetType().GetField(pair[0]);
+						field.SetValue(last, Value(field.FieldType, pair[1]));
+						continue;
+					}
 					Type t = Engine.FindType(typeName);
 					if (t == null) Debug.LogError("Resources.Load: " + file + ": no component type " + typeName);
-					else SetFields(go.AddComponent(t), item.Substring(typeName.Length).Trim('(', ')'));
+					else last = go.AddComponent(t);
 				}
 			}
 			return chain[0];
 		}
 
-		// the values a prefab saves with a component: "field=1,2;other=true" (numbers make a float, Vector2 or Vector3)
-		static void SetFields(Component c, string fields)
+		static object Value(Type type, string text)
 		{
-			foreach (string field in fields.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
-			{
-				string[] kv = field.Split('=');
-				var f = c.GetType().GetField(kv[0]);
-				float[] n = Array.ConvertAll(kv[1].Split(','), v => float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float x) ? x : 0f);
-				object value = f.FieldType == typeof(bool) ? kv[1] == "true" : f.FieldType == typeof(float) ? n[0] : f.FieldType == typeof(int) ? (int)n[0]
-					: f.FieldType == typeof(Vector2) ? new Vector2(n[0], n[1]) : f.FieldType == typeof(Vector3) ? new Vector3(n[0], n[1], n[2]) : (object)kv[1];
-				f.SetValue(c, value);
-			}
+			if (type == typeof(string)) return text;
+			if (type == typeof(bool)) return text == "true";
+			float[] n = Array.ConvertAll(text.Split(','), v => float.Parse(v, CultureInfo.InvariantCulture));
+			if (type == typeof(Vector3)) return new Vector3(n[0], n[1], n[2]);
+			if (type == typeof(Vector2)) return new Vector2(n[0], n[1]);
+			return Convert.ChangeType(n[0], type, CultureInfo.InvariantCulture);
 		}
 	}
 }
