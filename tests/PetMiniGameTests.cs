@@ -292,4 +292,56 @@ public class PetMiniGameTests
 
 	// the points the pet has eaten: the gauge shows them out of 600
 	static int PointsShown() { return (int)Math.Round(GameObject.Find("Gage").GetComponent<UIProgressBar>().value * 600); }
+
+	// ---- the cashier game
+
+	// counts out the customer's amount with the largest coins first
+	static void Pay(Game game)
+	{
+		int[] prices = Enumerable.Range(0, 7).Select(i => int.Parse(Game.Label("btn_gold_" + i + "/Price"))).ToArray();
+		for (int rest = int.Parse(Game.Label("HowMuch")); rest > 0; )
+		{
+			int i = Array.FindIndex(prices, p => p <= rest);
+			game.Run("click btn_gold_" + i + "/Btn");
+			rest -= prices[i];
+		}
+		game.Run("wait 1.2");	// the stamp, then the next customer
+	}
+
+	[Fact]
+	public void CashierGame()	// J78, entered as J48 does from the guest at the counter, and J79 for the cashier
+	{
+		string finish = DateTime.Now.AddMinutes(20).ToString("yyyy-MM-dd HH:mm:ss");
+		using var game = Village(a =>
+		{
+			foreach (int id in new[] { 121, 122, 123 }) Building(a, id);
+			a["mart"] = JsonNode.Parse("{\"ship\":\"2099-01-01 00:00:00\",\"gold\":0,\"exp\":0,\"guest\":{\"g1\":{\"guest_id\":\"g1\",\"step\":1," +
+				"\"guest_type\":0,\"wish\":{\"resource\":[{\"item\":1002,\"count\":1}],\"tool\":[],\"treasure\":[]},\"finish\":\"" + finish + "\"}}}");
+		});
+		Open(game, "Guest_g1", "ServiceCompleteBoxBg");
+		game.Run("click AcceptBtn");
+		game.Until(() => GameObject.Find("StartBtn") != null);
+		game.Run("click StartBtn");
+		game.Until(() => Game.Label("HowMuch") != "", 10);
+		Assert.Equal("0:30", Game.Label("timer/Time"));
+		Assert.Equal(3, Enumerable.Range(0, 5).Count(i => GameObject.Find("question_" + i).GetComponent<UITexture>().enabled));	// 20 minutes left
+
+		game.Run("click btn_gold_0/Btn");	// 400 or more for 10 to 49: too much, the sum starts again
+		Assert.Equal("0", Game.Label("Sum"));
+		game.Run("wait 1.2");
+		for (int q = 0; q < 4; q++) Pay(game);	// three customers, then a bonus round
+		Assert.False(GameObject.Find("question_bg").GetComponent<UISprite>().enabled);
+		Assert.Equal(1, CasherGameManager.GetPtr().m_BonusCount);
+
+		game.Until(() => GameObject.Find("NormalBtn") != null, 40);	// time is up: won, the preview came
+		Assert.StartsWith("+", Game.Label("Bonus_Count"));
+		game.Run("click NormalBtn");
+		game.Until(() => GameObject.Find("OkBtn") != null && GameObject.Find("RewardGrid")?.transform.childCount > 0);
+		game.Run("click OkBtn");
+		game.Until(() => WorldManager.GetPtr().m_PlayingMiniGameType == MiniGameTypes.MAX);
+		JsonObject a = game.Account("player1");
+		Assert.True(DateTime.Parse((string)a["mart"]["guest"]["g1"]["finish"]) <= DateTime.Now);	// served at once
+		Assert.Equal(9, (int)a["chief"]["ticket"]);
+		Assert.Empty(Engine.Exceptions);
+	}
 }
