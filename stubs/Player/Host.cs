@@ -1,6 +1,6 @@
 // Stands in for the Unity player: starts the game server stand-in (or uses the one GAME_SERVER_URL names), loads scene
-// "Logo", runs frames about 30 a second and carries out the typed commands of README.md as a player's taps and keys.
-// Program and the tests drive the game through it: new Host(url), Start(), Run(command), Frame(), Quit.
+// "Logo", runs frames about 30 a second and carries out the typed commands of README.md as a player's taps, drags, pinches
+// and keys. Program and the tests drive the game through it: new Host(url), Start(), Run(command), Frame(), Quit.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -81,6 +81,15 @@ public class Host
 			Engine.PressKey(KeyCode.Escape);
 			Frame();
 			return "";
+		case "drag":
+			string[] drag = line.Trim().Split(' ', 4, StringSplitOptions.RemoveEmptyEntries);
+			if (drag.Length < 3 || !float.TryParse(drag[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float dx)
+				|| !float.TryParse(drag[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float dy)) return "drag: DX DY [NAME]?";
+			return Drag(dx, dy, drag.Length > 3 ? drag[3] : null);
+		case "pinch":
+			if (!float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) || f <= 0) return "pinch: factor?";
+			Pinch(f);
+			return "";
 		case "show":
 			return Show();
 		case "quit":
@@ -110,14 +119,59 @@ public class Host
 			UICamera.hoveredObject = null;
 			return "";
 		}
-		Collider target = go.GetComponentInChildren<Collider>();
-		Transform at = target != null ? target.transform : go.transform;
-		Camera cam = ui ? GameObject.Find("UI Root").transform.Find("Camera").GetComponent<Camera>() : Camera.main ?? GameObject.Find("Bg Camera")?.GetComponent<Camera>();
-		Engine.SetMouse(cam.WorldToScreenPoint(at.position), true);
+		Engine.SetMouse(ScreenPosition(go), true);
 		Frame();
-		Engine.SetMouse(cam.WorldToScreenPoint(at.position), false);	// the camera may have moved
+		Engine.SetMouse(ScreenPosition(go), false);	// the camera may have moved
 		Frame();
 		return "";
+	}
+
+	// where go (its collider, if it has one) stands on the screen, through the UI camera or the world's
+	static Vector3 ScreenPosition(GameObject go)
+	{
+		Collider target = go.GetComponentInChildren<Collider>();
+		Transform at = target != null ? target.transform : go.transform;
+		Camera cam = UnderUIRoot(go) ? GameObject.Find("UI Root").transform.Find("Camera").GetComponent<Camera>() : Camera.main ?? GameObject.Find("Bg Camera")?.GetComponent<Camera>();
+		return cam.WorldToScreenPoint(at.position);
+	}
+
+	const int MOVE_FRAMES = 6;
+	static readonly Vector2 SCREEN_CENTRE = new Vector2(640, 360);
+
+	// one touch, also seen as the mouse, pressed at the screen's centre or on the object name, moved dx, dy pixels over a
+	// few frames, then lifted; over a UI object NGUI sees the pointer on it
+	public string Drag(float dx, float dy, string name = null)
+	{
+		Vector2 from = SCREEN_CENTRE;
+		if (name != null)
+		{
+			GameObject go = GameObject.Find(name);
+			if (go == null) return "no object " + name;
+			from = ScreenPosition(go);
+			if (UnderUIRoot(go)) UICamera.hoveredObject = go;
+		}
+		for (int i = 0; i <= MOVE_FRAMES; i++)
+		{
+			Engine.SetTouches(from + new Vector2(dx, dy) * ((float)i / MOVE_FRAMES));
+			Frame();
+		}
+		Engine.SetTouches();
+		Frame();
+		UICamera.hoveredObject = null;
+		return "";
+	}
+
+	// two touches about the screen's centre, 200 pixels apart, moved to 200·f apart over a few frames, then lifted
+	public void Pinch(float f)
+	{
+		for (int i = 0; i <= MOVE_FRAMES; i++)
+		{
+			Vector2 half = new Vector2(100 * (1 + (f - 1) * i / MOVE_FRAMES), 0);
+			Engine.SetTouches(SCREEN_CENTRE - half, SCREEN_CENTRE + half);
+			Frame();
+		}
+		Engine.SetTouches();
+		Frame();
 	}
 
 	// the open popups, each active label's name and text, each active button's name

@@ -1,6 +1,6 @@
 // Stands in for UnityEngine.Application, Time, Input and Debug (Unity 4) on the host: a desktop player, English system
 // language, data path beside the Resources root; time from the real clock frame by frame; mouse and keys as the host sets
-// them for a frame (no touches); log lines to standard output.
+// them for a frame (touches too: the first is also seen as the mouse, as a phone's player does); log lines to standard output.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -36,6 +36,7 @@ namespace UnityEngine
 	{
 		internal static Vector3 s_Mouse;
 		internal static bool[] s_Set = new bool[3], s_Now = new bool[3], s_Prev = new bool[3];
+		internal static Touch[] s_SetTouches = new Touch[0], s_Touches = new Touch[0];
 		internal static HashSet<KeyCode> s_PendingKeys = new HashSet<KeyCode>(), s_Keys = new HashSet<KeyCode>();
 
 		public static Vector3 mousePosition { get { return s_Mouse; } }
@@ -43,13 +44,14 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) { return s_Now[button] && !s_Prev[button]; }
 		public static bool GetMouseButtonUp(int button) { return !s_Now[button] && s_Prev[button]; }
 		public static bool GetKeyDown(KeyCode key) { return s_Keys.Contains(key); }
-		public static int touchCount { get { return 0; } }
-		public static Touch[] touches { get { return new Touch[0]; } }
+		public static int touchCount { get { return s_Touches.Length; } }
+		public static Touch[] touches { get { return (Touch[])s_Touches.Clone(); } }
 
 		internal static void BeginFrame()
 		{
 			s_Prev = s_Now;
 			s_Now = (bool[])s_Set.Clone();
+			s_Touches = s_SetTouches;
 			s_Keys = s_PendingKeys;
 			s_PendingKeys = new HashSet<KeyCode>();
 		}
@@ -57,6 +59,7 @@ namespace UnityEngine
 		{
 			s_Mouse = Vector3.zero;
 			s_Set = new bool[3]; s_Now = new bool[3]; s_Prev = new bool[3];
+			s_SetTouches = new Touch[0]; s_Touches = new Touch[0];
 			s_PendingKeys.Clear(); s_Keys.Clear();
 		}
 	}

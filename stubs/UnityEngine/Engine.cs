@@ -15,6 +15,8 @@
 //                                        loaded resources, Quit, Exceptions) so that a test can start afresh.
 //   void Engine.SetMouse(Vector3 screenPosition, bool pressed)   pointer for the next frames (left button); GetMouseButtonDown/Up
 //                                        are derived from the change at the next Frame(). Screen is 1280x720, origin bottom left.
+//   void Engine.SetTouches(params Vector2[] screenPositions)  touches for the next frames (none: all lifted); the first is
+//                                        also the mouse pointer, pressed while any touch is down.
 //   void Engine.PressKey(KeyCode key)    Input.GetKeyDown(key) is true during the next frame only.
 //   GameObject[] Engine.Roots            the live root objects (active and inactive, kept ones too); walk transform children below.
 //   List<Exception> Engine.Exceptions    every exception logged with Debug.LogException (script exceptions caught by the engine).
@@ -52,6 +54,12 @@ namespace UnityEngine
 		internal class Invocation { public MonoBehaviour owner; public string method; public float time, rate; }
 
 		public static void SetMouse(Vector3 screenPosition, bool pressed) { Input.s_Mouse = screenPosition; Input.s_Set[0] = pressed; }
+		public static void SetTouches(params Vector2[] screenPositions)
+		{
+			Input.s_SetTouches = Array.ConvertAll(screenPositions, p => new Touch { position = p });
+			if (screenPositions.Length > 0) Input.s_Mouse = screenPositions[0];
+			Input.s_Set[0] = screenPositions.Length > 0;
+		}
 		public static void PressKey(KeyCode key) { Input.s_PendingKeys.Add(key); }
 
 		public static void LoadScene(string name)
