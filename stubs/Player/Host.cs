@@ -161,12 +161,12 @@ public class Host
 		return "";
 	}
 
-	// two touches about the screen's centre, 200 pixels apart, moved to 200·f apart over a few frames, then lifted
+	// two touches about the screen's centre, 400 pixels apart, moved to 400·f apart over a few frames, then lifted
 	public void Pinch(float f)
 	{
 		for (int i = 0; i <= MOVE_FRAMES; i++)
 		{
-			Vector2 half = new Vector2(100 * (1 + (f - 1) * i / MOVE_FRAMES), 0);
+			Vector2 half = new Vector2(200 * (1 + (f - 1) * i / MOVE_FRAMES), 0);
 			Engine.SetTouches(SCREEN_CENTRE - half, SCREEN_CENTRE + half);
 			Frame();
 		}

@@ -361,7 +361,7 @@ public class Chief : MonoBehaviour
 		{
 			m_Ticket.INT = data["chief"]["ticket"].AsInt;
 			
-			string time = data["ticket_update"].Value;
+			string time = data["chief"]["ticket_update"].Value;
 			
 			SetTicketUpdateTime( time );
 		}

@@ -186,6 +186,13 @@ public class ScrollCameraManager : MonoBehaviour
 		{
 			return;
 		}
+		
+		RaycastHit hit;
+		if( Physics.Raycast( gameObject.camera.ScreenPointToRay( Input.mousePosition ), out hit, 1000.0f ) == true )
+		{
+			m_ChoiceObj = hit.collider.gameObject;
+			m_ClickPos = Input.mousePosition;
+		}
 	}
 	
 	void CheckClickUp()
