@@ -22,6 +22,7 @@ public class WorldMapTests
 		});
 		game.Run("wait 3.5", "click Title", "click LoginBtn");
 		game.Until(Game.InVillage);
+		game.Until(() => MapCamera.orthographicSize == 350);	// the intro zoom is done: taps find what they aim at
 		return game;
 	}
 
@@ -31,7 +32,6 @@ public class WorldMapTests
 	public void ScrollAndZoom()	// J10
 	{
 		using var game = Village(a => a["chief"]["lv"] = 13);	// no level tutorial at 13
-		game.Until(() => MapCamera.orthographicSize == 350);	// the intro zoom is done
 		Vector3 start = MapCamera.transform.position;
 		game.Run("drag -200 -100", "wait 0.5");
 		Vector3 moved = MapCamera.transform.position;
@@ -52,6 +52,104 @@ public class WorldMapTests
 		float wide = (360f - 540) * 16f / 9f;
 		Assert.Equal(-(800 + wide), MapCamera.transform.position.x, 1);
 		Assert.Equal(-(580 + 360f - 540), MapCamera.transform.position.y, 1);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// the orc's timer ends now (instead of in 10-14 minutes), the orc stands on the map and is tapped
+	static void TapOrc(Game game)
+	{
+		OakManager oak = OakManager.GetPtr();
+		oak.CancelInvoke("CreateOakBox");
+		oak.Invoke("CreateOakBox", 0);
+		game.Until(() => GameObject.Find("Oak(Clone)") != null);
+		game.Run("click Oak(Clone)");
+		game.Until(() => GameObject.Find("OakEffectBox(Clone)") != null && Game.Label("ItemCnt") != "");	// the chest shows its reward 2 s later
+	}
+
+	[Fact]
+	public void LevelUp()	// J11, J9
+	{
+		using var game = Village(a => { a["chief"]["lv"] = 4; a["chief"]["exp"] = 99; });	// one exp short of level 5
+		Chief chief = WorldManager.GetPtr().m_Chief;
+		for (int i = 0; i < 8 && GameObject.Find("LevelUpBoxBg") == null; i++)	// the orc gives exp or a treasure
+		{
+			TapOrc(game);
+			game.Until(() => GameObject.Find("OakEffectBox(Clone)") == null || GameObject.Find("LevelUpBoxBg") != null, 10);
+		}
+		game.Until(() => GameObject.Find("LevelUpBoxBg") != null, 5);
+		Assert.Equal("5", Game.Label("labelLv"));
+		Assert.Equal("+50", Game.Label("labelGold"));
+		Assert.Equal("+1", Game.Label("labelDia"));
+		Assert.Equal(3, GameObject.Find("LevelUpBoxBg").GetComponentsInChildren<UITexture>().Count(t => t.name == "LevelUpBuilding(Clone)"));	// level 5 opens three buildings
+		JsonObject saved = game.Account("player1");
+		Assert.Equal(5, (int)saved["chief"]["lv"]);
+		Assert.Equal("5", Game.Label("Top_Interface/LvCnt"));	// the HUD follows
+		Assert.Equal((int)saved["chief"]["exp"] - 100 + "/50", Game.Label("ExpBar/ExpCnt"));
+		Assert.Equal(string.Format("{0:#,0}", (int)saved["chief"]["gold"]), Game.Label("Top_Interface/GoldCnt"));
+		Assert.Equal(5050, (int)saved["chief"]["gold"]);
+		Assert.Equal(101, (int)saved["chief"]["dia"]);
+
+		game.Run("click OkBtn");
+		game.Until(() => GameObject.Find("LevelUpBoxBg") == null);
+		game.Until(() => GameObject.Find("TutorialBox(Clone)") != null, 5);	// CheckLevelTutorial: level 5's tutorial
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void VillagePlan()	// J12
+	{
+		using var game = Village(a => a["chief"]["lv"] = 13);
+		game.Run("click UserInfo");
+		Assert.NotNull(GameObject.Find("VillageLvBoxBg"));
+		Assert.Equal(new[] { "cell_2", "cell_5", "cell_30" }, GameObject.Find("LvGrid").GetComponentsInChildren<Transform>()
+			.Where(t => t.parent != null && t.parent.name == "LvGrid").Select(t => t.name));	// the levels that open something, the top one too
+		Assert.Equal("30", Game.Label("cell_30/LvCnt"));
+		Assert.Equal(3, GameObject.Find("cell_5").GetComponentsInChildren<UILabel>().Count(l => l.name == "Name"));
+		game.Run("click CloseBtn", "wait 0.5");
+		Assert.Null(GameObject.Find("VillageLvBoxBg"));
+		Assert.Empty(Extern.m_PopupList);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void TicketRefill()	// J13
+	{
+		DateTime due = DateTime.Now.AddSeconds(-700);	// two tickets are due (one each 600 s), the next in 500 s
+		using var game = Village(a => { a["chief"]["ticket"] = 5; a["chief"]["ticket_update"] = due.ToString("yyyy-MM-dd HH:mm:ss"); });
+		Chief chief = WorldManager.GetPtr().m_Chief;
+		game.Until(() => chief.m_Ticket.INT == 7);
+		JsonObject saved = game.Account("player1");
+		Assert.Equal(7, (int)saved["chief"]["ticket"]);
+		Assert.Equal((string)saved["chief"]["ticket_update"], chief.m_TicketUpdateTime.ToString("yyyy-MM-dd HH:mm:ss"));
+		Assert.InRange((chief.m_TicketUpdateTime - DateTime.Now).TotalSeconds, 400, 600);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void OrcChest()	// J15, J9
+	{
+		using var game = Village(a =>	// the top level, where an orc's exp does not level up; its tutorial's farm-tool shop built
+		{
+			a["chief"]["lv"] = 30;
+			a["chief"]["exp"] = 4350;
+			a["building"]["132"] = JsonNode.Parse("{\"building_id\":132,\"level\":1,\"finish\":\"\"}");
+		});
+		TapOrc(game);
+		Assert.Null(GameObject.Find("Oak(Clone)"));
+		JsonObject saved = game.Account("player1");
+		Chief chief = WorldManager.GetPtr().m_Chief;
+		if (saved["treasure"]["2001"] != null)
+		{
+			Assert.Equal("x1", Game.Label("ItemCnt"));
+			Assert.Equal(1, chief.m_InvenTreasure[(TreasureItems)2001].INT);
+		}
+		else
+		{
+			Assert.Equal("x300", Game.Label("ItemCnt"));	// 10 exp a level
+			Assert.Equal(4650, (int)saved["chief"]["exp"]);
+			Assert.Equal("300/999999", Game.Label("ExpBar/ExpCnt"));
+		}
+		Assert.True(OakManager.GetPtr().IsInvoking("CreateOakBox"));	// armed again
 		Assert.Empty(Engine.Exceptions);
 	}
 }

@@ -119,7 +119,6 @@ namespace GameServer
 		void Money()
 		{
 			Out["chief"] = Chief();
-			Out["ticket_update"] = C["ticket_update"]?.DeepClone();
 			foreach (string kind in KINDS)
 			{
 				if (!m_Added.ContainsKey(kind))

@@ -73,7 +73,7 @@ public class VillageLvBox : MonoBehaviour
 		UIGrid grid				= m_BoxObj.GetComponentInChildren<UIGrid>();
 		UIPanel panel			= m_BoxObj.GetComponentInChildren<UIPanel>();
 		
-		for(int i=2; i<Extern.m_Parse.GetMaxChiefLevel(); ++i){
+		for(int i=2; i<=Extern.m_Parse.GetMaxChiefLevel(); ++i){
 		
 			LevelUpReward data = Extern.m_Parse.GetChiefLevel(i);
 			
