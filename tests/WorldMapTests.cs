@@ -152,4 +152,20 @@ public class WorldMapTests
 		Assert.True(OakManager.GetPtr().IsInvoking("CreateOakBox"));	// armed again
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact]
+	public void DailyBuff()	// J14
+	{
+		using var game = Village(a => a["chief"]["lv"] = 13);
+		GameObject icon = Engine.Roots.Single(r => r.name.StartsWith("Buff_"));	// the day's buff stands over its building
+		BuffEvent buff = Extern.m_Parse.GetBuffEvent(int.Parse(icon.name.Substring(5)));
+		Vector3 building = GameObject.Find("Building_" + buff.Position).transform.position;
+		Assert.Equal(building.x, icon.transform.position.x);
+		Assert.Equal(building.y + 100, icon.transform.position.y);
+		game.Run("click " + icon.name);
+		Assert.Equal(buff.Text, Game.Label("BuffExplainBox(Clone)/Comment"));
+		Assert.Equal("daily_" + buff.No, GameObject.Find("BuffExplainBox(Clone)/BuffIcon").GetComponent<UISprite>().spriteName);
+		game.Until(() => GameObject.Find("BuffExplainBox(Clone)") == null, 5);	// it goes after 1.5 s
+		Assert.Empty(Engine.Exceptions);
+	}
 }
