@@ -15,6 +15,7 @@ public class WorldMapTests
 		game.Until(() => GameObject.Find("ProfileBoxBg") != null);
 		game.Run(Game.NameChief);
 		game.Until(Game.InVillage);
+		game.Run("wait 1");	// the village's last requests are answered and saved
 		game.Restart("player1", a =>
 		{
 			a["daily_date"] = DateTime.Now.ToString("yyyy-MM-dd");
@@ -166,6 +167,22 @@ public class WorldMapTests
 		Assert.Equal(buff.Text, Game.Label("BuffExplainBox(Clone)/Comment"));
 		Assert.Equal("daily_" + buff.No, GameObject.Find("BuffExplainBox(Clone)/BuffIcon").GetComponent<UISprite>().spriteName);
 		game.Until(() => GameObject.Find("BuffExplainBox(Clone)") == null, 5);	// it goes after 1.5 s
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void WantedDinosaur()	// J16
+	{
+		using var game = Village(a => { a["chief"]["lv"] = 13; a["special_dino"] = new JsonArray(501); });
+		game.Until(() => GameObject.Find("WantedBoxBg") != null, 5);
+		Assert.Equal(Extern.GetMsg("WANTED_MSG"), Game.Label("WantedBoxBg/Text"));
+		Assert.NotNull(GameObject.Find("WantedBone/Dinosaur_501(Clone)"));
+		Assert.Contains(DinosaurManager.GetPtr().m_FieldDino, d => d.m_ID == 501);	// the wanted one walks the field
+		game.Run("click OkBtn", "wait 3");
+		Assert.Null(GameObject.Find("WantedBoxBg"));
+		Vector3 hut = GameObject.Find("Building_104").transform.position;	// HUNTERS_HUT, beyond the left edge that the camera may reach
+		Assert.Equal(-(800 + (360 - 350) * 16f / 9f), MapCamera.transform.position.x, 1);
+		Assert.InRange(MapCamera.transform.position.y - (hut.y - 150), -15, 15);
 		Assert.Empty(Engine.Exceptions);
 	}
 }
