@@ -185,4 +185,21 @@ public class WorldMapTests
 		Assert.InRange(MapCamera.transform.position.y - (hut.y - 150), -15, 15);
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact]
+	public void GanJinManMan()	// J17
+	{
+		using var game = Village(a => { a["chief"]["lv"] = 13; a["dragon_times"] = 49; a["tool_times"] = 20; });
+		game.Run("click GanJinManManBtn");
+		Assert.NotNull(GameObject.Find("GanJinManManBg"));
+		game.Run("click GanJinManManBg/CancelBtn");
+		Assert.Null(GameObject.Find("GanJinManManBox(Clone)"));
+
+		game.Restart("player1", a => a["dragon_times"] = 50);	// enough use of both: the panel has nothing more to say
+		game.Run("wait 3.5", "click Title", "click LoginBtn");
+		game.Until(Game.InVillage);
+		Assert.Null(GameObject.Find("GanJinManManBtn"));
+		Assert.NotNull(GameObject.Find("UserInfo"));
+		Assert.Empty(Engine.Exceptions);
+	}
 }
