@@ -29,6 +29,13 @@ public class WorldMapTests
 
 	static Camera MapCamera { get { return GameObject.Find("Main Camera").GetComponent<Camera>(); } }
 
+	// until the camera stops, so that a tap hits what it aims at
+	static void StillCamera(Game game)
+	{
+		Vector3 was = Vector3.zero;
+		game.Until(() => { bool still = MapCamera.transform.position == was; was = MapCamera.transform.position; return still; });
+	}
+
 	[Fact]
 	public void ScrollAndZoom()	// J10
 	{
@@ -200,6 +207,48 @@ public class WorldMapTests
 		game.Until(Game.InVillage);
 		Assert.Null(GameObject.Find("GanJinManManBtn"));
 		Assert.NotNull(GameObject.Find("UserInfo"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void LevelTutorial()	// J83
+	{
+		using var game = Village(a => { });	// a new chief at level 1: the hunting ground's tutorial
+		game.Until(() => GameObject.Find("TutorialBg") != null, 5);
+		Assert.Equal("Chief Ugo", Game.Label("NpcName"));
+		Assert.Equal(1, Extern.m_Config.m_TutorialStep.INT);	// saved as done once it starts
+		string welcome = "Welcome, chief Rex! Our village needs food.";
+		game.Until(() => Game.Label("TutorialBg/Text").Length > 0);
+		Assert.StartsWith(Game.Label("TutorialBg/Text"), welcome);	// typed letter by letter
+		game.Run("click NextBtn");	// a tap while typing shows the whole page
+		Assert.Equal(welcome, Game.Label("TutorialBg/Text"));
+		game.Run("wait 0.5", "click NextBtn");
+		game.Until(() => Game.Label("TutorialBg/Text") == "Tap the hunting ground to build it first.", 5);
+		game.Run("wait 0.5", "click NextBtn");	// the focus page: the box hides, the mark stands on the hunting ground, the others are locked
+		StillCamera(game);	// it went there
+		Assert.Equal(0, GameObject.Find("TutorialBox(Clone)").GetComponent<UIPanel>().alpha);
+		Vector3 ground = GameObject.Find("Building_107").transform.position;
+		Assert.Equal(ground.y + 20, GameObject.Find("Map_Focus(Clone)").transform.position.y);
+		var buildings = WorldManager.GetPtr().m_BuildingDic;
+		Assert.All(buildings.Values, b => Assert.Equal(b.m_ID != BuildingNames.HUNTING_GROUND, b.m_NotClick));
+		game.Run("click Building_101");	// locked: nothing opens
+		Assert.Empty(Extern.m_PopupList);
+		StillCamera(game);	// it centred on the town hall
+
+		game.Run("click Building_107");	// the step is done: the repair box opens, the village is free again
+		Assert.Null(GameObject.Find("TutorialBox(Clone)"));
+		Assert.Null(GameObject.Find("Map_Focus(Clone)"));
+		Assert.NotNull(GameObject.Find("AskRepairBoxBg"));
+		Assert.All(buildings.Values, b => Assert.False(b.m_NotClick));
+		Assert.Empty(Engine.Exceptions);
+
+		game.Restart("player1", a => a["building"]["107"] = JsonNode.Parse("{\"building_id\":107,\"level\":1,\"finish\":\"\"}"));
+		game.Run("wait 3.5", "click Title", "click LoginBtn");	// a later start goes on from the next step
+		game.Until(Game.InVillage);
+		game.Until(() => GameObject.Find("TutorialBg") != null, 5);
+		game.Run("wait 0.5", "click NextBtn");
+		Assert.Equal("Now send a worker to hunt a dinosaur.", Game.Label("TutorialBg/Text"));
+		Assert.Equal(2, Extern.m_Config.m_TutorialStep.INT);
 		Assert.Empty(Engine.Exceptions);
 	}
 }
