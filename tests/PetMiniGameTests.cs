@@ -344,4 +344,44 @@ public class PetMiniGameTests
 		Assert.Equal(9, (int)a["chief"]["ticket"]);
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	// ---- the hunting game
+
+	// pulls the axe back from its ready place, 150 away at the angle that lands it at `x` (the throw: 0.042 x 150 x 150 a
+	// second, under the axe's gravity)
+	static void Throw(Game game, float x)
+	{
+		float v = 0.042f * 150 * 150, g = 9.81f * 40, range = x - GameObject.Find("weapon_ready_pos").transform.position.x + 150;
+		double angle = Math.Asin(Math.Min(1, range * g / (v * v))) / 2;
+		game.Run(FormattableString.Invariant($"drag {-200 * Math.Cos(angle):0.0} {-200 * Math.Sin(angle):0.0} weapon_ready_pos"));
+	}
+
+	[Fact]
+	public void HuntingGame()	// J75
+	{
+		using var game = Village(a => Building(a, 104));
+		StartGame(game, "Building_104", 301);
+		game.Until(() => GameObject.Find("HuntingWeapon(Clone)") != null, 20);	// the fade, the camera's tour, ready
+		HuntingAnimal dino = UnityEngine.Object.FindObjectsOfType(typeof(HuntingAnimal)).Cast<HuntingAnimal>().OrderBy(d => d.transform.position.x).First();
+		SmoothMoves.BoneAnimation hunter = GameObject.Find("Hunter").GetComponent<SmoothMoves.BoneAnimation>();
+		Throw(game, dino.transform.position.x);
+		Assert.True(hunter.IsPlaying("shot"));
+		game.Until(() => hunter.IsPlaying("wait"), 5);	// the hunter waits again
+		game.Until(() => dino.transform.Find("Energy/energy_1").GetComponent<exSprite>().color.Equals(Color.gray), 10);	// a hit
+		Assert.False(dino.m_IsDead);
+		Assert.Equal(1f, GameObject.Find("axe_2").GetComponent<UISprite>().alpha);	// a hit costs no axe
+
+		game.Run("wait 1.5");	// the next axe
+		game.Run("drag 150 -150 weapon_ready_pos");	// thrown back over the hunter's head
+		game.Until(() => GameObject.Find("axe_2").GetComponent<UISprite>().alpha == 0, 10);	// a miss
+		Assert.Equal(1f, GameObject.Find("axe_1").GetComponent<UISprite>().alpha);
+
+		game.Run("wait 1.5", "key escape");
+		Assert.Equal(Extern.GetMsg("MINIGAME_PAUSE"), Game.Label("MsgBoxBg/Text"));
+		game.Run("click YesBtn");
+		game.Until(() => WorldManager.GetPtr().m_PlayingMiniGameType == MiniGameTypes.MAX);
+		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(HuntingGameManager)));
+		Assert.Equal(9, (int)game.Account("player1")["chief"]["ticket"]);
+		Assert.Empty(Engine.Exceptions);
+	}
 }

@@ -4,7 +4,8 @@
 // "Textures" folder when no type is given, else an empty GameObject named after the last part of the path).
 // Prefab file: one object a line, two spaces of indent a level, the first line the root; "name[ (inactive)][: Type Type ...]",
 // the component types looked up by name (or full name) in the loaded assemblies; "member=value" after a type sets a field
-// of that component (art data: a string, a bool, or numbers for a float, Vector2 or Vector3, such as a collider's size).
+// of that component (art data: a string, a bool, or numbers for a float, Vector2 or Vector3, such as a collider's size);
+// right after the name, it sets the object's transform ("bg_max_pos: localPosition=2560,0,0").
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -60,14 +61,15 @@ namespace UnityEngine
 				chain.RemoveRange(depth, chain.Count - depth);
 				if (depth > 0) go.transform.SetParentRaw(chain[depth - 1].transform);
 				chain.Add(go);
-				Component last = null;
+				Component last = go.transform;	// "member=value" right after the name places the object
 				foreach (string typeName in types.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
 				{
 					if (typeName.Contains('=') && last != null)
 					{
 						string[] pair = typeName.Split('=');
 						FieldInfo field = last.GetType().GetField(pair[0]);
-						field.SetValue(last, Value(field.FieldType, pair[1]));
+						if (field != null) field.SetValue(last, Value(field.FieldType, pair[1]));
+						else last.GetType().GetProperty(pair[0]).SetValue(last, Value(typeof(Vector3), pair[1]));
 						continue;
 					}
 					Type t = Engine.FindType(typeName);

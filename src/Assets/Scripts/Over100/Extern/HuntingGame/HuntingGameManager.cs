@@ -112,6 +112,8 @@ public class HuntingGameManager : MonoBehaviour {
 			}
 		}
 
+		UpdateHunterAction();
+
 		if( m_IsThrowingWeapon )
 		{
 			CheckCameraFollowing();
