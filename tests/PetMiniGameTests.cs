@@ -335,7 +335,8 @@ public class PetMiniGameTests
 
 		game.Until(() => GameObject.Find("NormalBtn") != null, 40);	// time is up: won, the preview came
 		Assert.StartsWith("+", Game.Label("Bonus_Count"));
-		game.Run("click NormalBtn");
+		game.Run("click DoubleBtn");	// after an ad
+		Assert.Equal(1, Extern.isAdv_cashier);
 		game.Until(() => GameObject.Find("OkBtn") != null && GameObject.Find("RewardGrid")?.transform.childCount > 0);
 		game.Run("click OkBtn");
 		game.Until(() => WorldManager.GetPtr().m_PlayingMiniGameType == MiniGameTypes.MAX);
@@ -382,6 +383,33 @@ public class PetMiniGameTests
 		game.Until(() => WorldManager.GetPtr().m_PlayingMiniGameType == MiniGameTypes.MAX);
 		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(HuntingGameManager)));
 		Assert.Equal(9, (int)game.Account("player1")["chief"]["ticket"]);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void HowToOverlayOnce()	// J85
+	{
+		using var game = Village(a => Building(a, 106));
+		Extern.m_Config.m_MiniGameTutorialExplain[3] = 1;	// the last time it shows
+		Open(game, "Building_106", "MiniGameBoxBg");
+		game.Run("click cell_0/btn_201");
+		game.Until(() => GameObject.Find("Cutting_Tutorial(Clone)") != null);
+		Assert.Equal(Extern.GetMsg("WOODCUTTING_GAME_TIP"), Game.Label("Tip"));
+		Assert.True(Popup("Cutting_Tutorial"));
+		Assert.Null(GameObject.Find("FadeInOut"));
+		game.Run("click StartBtn");
+		Assert.Null(GameObject.Find("Cutting_Tutorial(Clone)"));
+		Assert.NotNull(GameObject.Find("FadeInOut"));	// then the game begins
+		Assert.Equal(0, Extern.m_Config.m_MiniGameTutorialExplain[3]);
+		game.Until(() => GameObject.Find("left_dir(Clone)") != null || GameObject.Find("right_dir(Clone)") != null, 15);
+		game.Run("click btn_exit", "click YesBtn");
+		game.Until(() => WorldManager.GetPtr().m_PlayingMiniGameType == MiniGameTypes.MAX);
+
+		Open(game, "Building_106", "MiniGameBoxBg");
+		game.Run("click cell_0/btn_201");
+		game.Until(() => UnityEngine.Object.FindObjectOfType(typeof(CuttingGameManager)) != null);
+		Assert.Null(GameObject.Find("Cutting_Tutorial(Clone)"));
+		Assert.NotNull(GameObject.Find("FadeInOut"));
 		Assert.Empty(Engine.Exceptions);
 	}
 }
