@@ -279,7 +279,7 @@ public class PetMiniGameTests
 		game.Run("click Okbtn");
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(PetTrainningGameManager)));
 		Assert.Equal(2, UnityEngine.Object.FindObjectsOfType(typeof(AdmobManager)).Length);	// the banner and the interstitial
-		game.Until(() => Game.Label("EatValue") != "", 60);	// food fell on the pet
+		CatchFood(game);
 		int points = PointsShown();
 		game.Run("click ExitBtn");
 		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(PetTrainningGameManager)));
@@ -288,6 +288,26 @@ public class PetMiniGameTests
 		Assert.True(points >= 3);
 		Assert.Equal(DateTime.Parse(egg).AddSeconds(-points), DateTime.Parse((string)game.Account("player1")["pet"]["1"]["next_time"]));
 		Assert.Empty(Engine.Exceptions);
+	}
+
+	// taps (a tap turns the pet round) to send the pet under the lowest falling food until it eats
+	static void CatchFood(Game game)
+	{
+		Transform pet = GameObject.Find("PetSpace(Clone)/Pet_1(Clone)").transform;
+		float last = pet.position.x;
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (Game.Label("EatValue") == "")
+		{
+			Assert.True(clock.Elapsed.TotalSeconds < 45, "timed out");
+			PetFood food = UnityEngine.Object.FindObjectsOfType(typeof(PetFood)).Cast<PetFood>().Where(f => f.transform.position.y > pet.position.y + 60)
+				.OrderBy(f => f.transform.position.y).FirstOrDefault();
+			float moving = pet.position.x - last;
+			last = pet.position.x;
+			if (food != null && moving != 0 && Math.Abs(food.transform.position.x - pet.position.x) > 60 && Math.Sign(food.transform.position.x - pet.position.x) != Math.Sign(moving))
+				game.Run("click " + food.name);
+			else
+				game.Host.Frame();
+		}
 	}
 
 	// the points the pet has eaten: the gauge shows them out of 600
