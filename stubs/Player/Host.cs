@@ -174,7 +174,7 @@ public class Host
 		Frame();
 	}
 
-	// the open popups, each active label's name and text, each active button's name
+	// the open popups, each active label's name and text, each active button's name, where the map's camera looks and its zoom
 	public static string Show()
 	{
 		var text = new StringBuilder();
@@ -188,6 +188,8 @@ public class Host
 			buttons.AddRange(root.GetComponentsInChildren<UIButton>().Select(b => b.name));
 		}
 		text.AppendLine("buttons: " + string.Join(", ", buttons));
+		Camera map = GameObject.Find("Main Camera")?.GetComponent<Camera>();
+		if (map != null) text.AppendLine(string.Format(CultureInfo.InvariantCulture, "map camera: ({0:0}, {1:0}) zoom {2:0}", map.transform.position.x, map.transform.position.y, map.orthographicSize));
 		return text.ToString();
 	}
 }
