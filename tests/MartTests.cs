@@ -313,6 +313,8 @@ public class MartTests : IDisposable
 		Assert.Equal("g3", Extern.m_GuestID);
 		Assert.True(Guest("g3").m_IsPlayMiniGame);
 		Assert.Equal(MiniGameTypes.CASHIER, WorldManager.GetPtr().m_PlayingMiniGameType);	// the game itself is J78's
+		game.Until(() => UnityEngine.Object.FindObjectOfType(typeof(CasherGameManager)) != null);
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Fact]

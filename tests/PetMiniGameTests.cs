@@ -225,14 +225,14 @@ public class PetMiniGameTests
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(ShopBox)));
 		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(CuttingGameManager)));
 		Assert.Equal(0, (int)game.Account("player1")["chief"]["ticket"]);
-		Assert.All(Engine.Exceptions, e => Assert.Contains("ShopBox", e.ToString()));	// the shop's own box is issue 16's
-		UnityEngine.Object.Destroy(GameObject.Find("ShopBox"));
+		Assert.Empty(Engine.Exceptions);
+		game.Run("click ShopBoxBg/CloseBtn");
 
 		Open(game, "Building_106", "MiniGameBoxBg");
 		game.Run("click MiniGameBtn");	// buy tickets
 		Assert.Null(GameObject.Find("MiniGameBoxBg"));
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(ShopBox)));
-		Assert.All(Engine.Exceptions, e => Assert.Contains("ShopBox", e.ToString()));
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	// the lowest falling mark on the left still above the point, once its distance to the point is within [from, to]
