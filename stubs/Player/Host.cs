@@ -119,11 +119,25 @@ public class Host
 			UICamera.hoveredObject = null;
 			return "";
 		}
+		StillCamera();
 		Engine.SetMouse(ScreenPosition(go), true);
 		Frame();
 		Engine.SetMouse(ScreenPosition(go), false);	// the camera may have moved
 		Frame();
 		return "";
+	}
+
+	// a player taps what stands still: the map's camera first ends its move (at most 3 s)
+	void StillCamera()
+	{
+		Camera cam = Camera.main;
+		for (int i = 0; cam != null && i < 90; i++)
+		{
+			Vector3 at = cam.transform.position;
+			float size = cam.orthographicSize;
+			Frame();
+			if (cam.transform.position == at && cam.orthographicSize == size) return;
+		}
 	}
 
 	// where go (its collider, if it has one) stands on the screen, through the UI camera or the world's
