@@ -81,6 +81,13 @@ public class Host
 			Engine.PressKey(KeyCode.Escape);
 			Frame();
 			return "";
+		case "hold":
+			UIEventTrigger held = GameObject.Find(arg)?.GetComponent<UIEventTrigger>();	// a UI button pressed S seconds, then lifted
+			if (held == null || words.Length < 3 || !float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float hold)) return "hold: NAME S?";
+			EventDelegate.Execute(held.onPress);
+			Wait(hold);
+			EventDelegate.Execute(held.onRelease);
+			return "";
 		case "drag":
 			string[] drag = line.Trim().Split(' ', 4, StringSplitOptions.RemoveEmptyEntries);
 			if (drag.Length < 3 || !float.TryParse(drag[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float dx)
