@@ -7,26 +7,6 @@ using Xunit;
 
 public class WorldMapTests
 {
-	// a chief signed up once, its account edited for the job (the day's login reward already taken), then a new start into the village
-	static Game Village(Action<JsonObject> edit)
-	{
-		var game = new Game();
-		game.Run(Game.SignUp);
-		game.Until(() => GameObject.Find("ProfileBoxBg") != null);
-		game.Run(Game.NameChief);
-		game.Until(Game.InVillage);
-		game.Run("wait 1");	// the village's last requests are answered and saved
-		game.Restart("player1", a =>
-		{
-			a["daily_date"] = DateTime.Now.ToString("yyyy-MM-dd");
-			edit(a);
-		});
-		game.Run("wait 3.5", "click Title", "click LoginBtn");
-		game.Until(Game.InVillage);
-		game.Until(() => MapCamera.orthographicSize == 350);	// the intro zoom is done: taps find what they aim at
-		return game;
-	}
-
 	static Camera MapCamera { get { return GameObject.Find("Main Camera").GetComponent<Camera>(); } }
 
 	// until the camera stops, so that a tap hits what it aims at
@@ -39,7 +19,7 @@ public class WorldMapTests
 	[Fact]
 	public void ScrollAndZoom()	// J10
 	{
-		using var game = Village(a => a["chief"]["lv"] = 13);	// no level tutorial at 13
+		using var game = Game.Village(a => a["chief"]["lv"] = 13);	// no level tutorial at 13
 		Vector3 start = MapCamera.transform.position;
 		game.Run("drag -200 -100", "wait 0.5");
 		Vector3 moved = MapCamera.transform.position;
@@ -77,7 +57,7 @@ public class WorldMapTests
 	[Fact]
 	public void LevelUp()	// J11, J9
 	{
-		using var game = Village(a => { a["chief"]["lv"] = 4; a["chief"]["exp"] = 99; });	// one exp short of level 5
+		using var game = Game.Village(a => { a["chief"]["lv"] = 4; a["chief"]["exp"] = 99; });	// one exp short of level 5
 		Chief chief = WorldManager.GetPtr().m_Chief;
 		for (int i = 0; i < 8 && GameObject.Find("LevelUpBoxBg") == null; i++)	// the orc gives exp or a treasure
 		{
@@ -106,7 +86,7 @@ public class WorldMapTests
 	[Fact]
 	public void VillagePlan()	// J12
 	{
-		using var game = Village(a => a["chief"]["lv"] = 13);
+		using var game = Game.Village(a => a["chief"]["lv"] = 13);
 		game.Run("click UserInfo");
 		Assert.NotNull(GameObject.Find("VillageLvBoxBg"));
 		Assert.Equal(new[] { "cell_2", "cell_5", "cell_30" }, GameObject.Find("LvGrid").GetComponentsInChildren<Transform>()
@@ -123,7 +103,7 @@ public class WorldMapTests
 	public void TicketRefill()	// J13
 	{
 		DateTime due = DateTime.Now.AddSeconds(-700);	// two tickets are due (one each 600 s), the next in 500 s
-		using var game = Village(a => { a["chief"]["ticket"] = 5; a["chief"]["ticket_update"] = due.ToString("yyyy-MM-dd HH:mm:ss"); });
+		using var game = Game.Village(a => { a["chief"]["ticket"] = 5; a["chief"]["ticket_update"] = due.ToString("yyyy-MM-dd HH:mm:ss"); });
 		Chief chief = WorldManager.GetPtr().m_Chief;
 		game.Until(() => chief.m_Ticket.INT == 7);
 		JsonObject saved = game.Account("player1");
@@ -136,7 +116,7 @@ public class WorldMapTests
 	[Fact]
 	public void OrcChest()	// J15, J9
 	{
-		using var game = Village(a =>	// the top level, where an orc's exp does not level up; its tutorial's farm-tool shop built
+		using var game = Game.Village(a =>	// the top level, where an orc's exp does not level up; its tutorial's farm-tool shop built
 		{
 			a["chief"]["lv"] = 30;
 			a["chief"]["exp"] = 4350;
@@ -164,7 +144,7 @@ public class WorldMapTests
 	[Fact]
 	public void DailyBuff()	// J14
 	{
-		using var game = Village(a => a["chief"]["lv"] = 13);
+		using var game = Game.Village(a => a["chief"]["lv"] = 13);
 		GameObject icon = Engine.Roots.Single(r => r.name.StartsWith("Buff_"));	// the day's buff stands over its building
 		BuffEvent buff = Extern.m_Parse.GetBuffEvent(int.Parse(icon.name.Substring(5)));
 		Vector3 building = GameObject.Find("Building_" + buff.Position).transform.position;
@@ -180,7 +160,7 @@ public class WorldMapTests
 	[Fact]
 	public void WantedDinosaur()	// J16
 	{
-		using var game = Village(a => { a["chief"]["lv"] = 13; a["special_dino"] = new JsonArray(501); });
+		using var game = Game.Village(a => { a["chief"]["lv"] = 13; a["special_dino"] = new JsonArray(501); });
 		game.Until(() => GameObject.Find("WantedBoxBg") != null, 5);
 		Assert.Equal(Extern.GetMsg("WANTED_MSG"), Game.Label("WantedBoxBg/Text"));
 		Assert.NotNull(GameObject.Find("WantedBone/Dinosaur_501(Clone)"));
@@ -196,15 +176,14 @@ public class WorldMapTests
 	[Fact]
 	public void GanJinManMan()	// J17
 	{
-		using var game = Village(a => { a["chief"]["lv"] = 13; a["dragon_times"] = 49; a["tool_times"] = 20; });
+		using var game = Game.Village(a => { a["chief"]["lv"] = 13; a["dragon_times"] = 49; a["tool_times"] = 20; });
 		game.Run("click GanJinManManBtn");
 		Assert.NotNull(GameObject.Find("GanJinManManBg"));
 		game.Run("click GanJinManManBg/CancelBtn");
 		Assert.Null(GameObject.Find("GanJinManManBox(Clone)"));
 
 		game.Restart("player1", a => a["dragon_times"] = 50);	// enough use of both: the panel has nothing more to say
-		game.Run("wait 3.5", "click Title", "click LoginBtn");
-		game.Until(Game.InVillage);
+		game.LogIn();
 		Assert.Null(GameObject.Find("GanJinManManBtn"));
 		Assert.NotNull(GameObject.Find("UserInfo"));
 		Assert.Empty(Engine.Exceptions);
@@ -213,7 +192,7 @@ public class WorldMapTests
 	[Fact]
 	public void LevelTutorial()	// J83
 	{
-		using var game = Village(a => { });	// a new chief at level 1: the hunting ground's tutorial
+		using var game = Game.Village(a => { });	// a new chief at level 1: the hunting ground's tutorial
 		game.Until(() => GameObject.Find("TutorialBg") != null, 5);
 		Assert.Equal("Chief Ugo", Game.Label("NpcName"));
 		Assert.Equal(1, Extern.m_Config.m_TutorialStep.INT);	// saved as done once it starts
@@ -243,8 +222,7 @@ public class WorldMapTests
 		Assert.Empty(Engine.Exceptions);
 
 		game.Restart("player1", a => a["building"]["107"] = JsonNode.Parse("{\"building_id\":107,\"level\":1,\"finish\":\"\"}"));
-		game.Run("wait 3.5", "click Title", "click LoginBtn");	// a later start goes on from the next step
-		game.Until(Game.InVillage);
+		game.LogIn();	// a later start goes on from the next step
 		game.Until(() => GameObject.Find("TutorialBg") != null, 5);
 		game.Run("wait 0.5", "click NextBtn");
 		Assert.Equal("Now send a worker to hunt a dinosaur.", Game.Label("TutorialBg/Text"));
