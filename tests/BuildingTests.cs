@@ -8,21 +8,8 @@ using Xunit;
 
 public class BuildingTests
 {
-	// a village saved with `edit`, logged in (and, to be tapped, with the camera's zoom at the start over: a tap stays in place)
-	static Game Village(Action<JsonObject> edit, bool tap = true)
-	{
-		var game = new Game();
-		game.Run(Game.SignUp);
-		game.Until(() => GameObject.Find("ProfileBoxBg") != null, 60);
-		game.Run(Game.NameChief);
-		game.Until(Game.InVillage, 60);
-		game.Restart("player1", edit);
-		game.Run("wait 3.5", "click Title", "click LoginBtn");
-		game.Until(Game.InVillage, 60);
-		if (tap)
-			game.Until(() => Camera.main.orthographicSize == 350f, 60);
-		return game;
-	}
+	// a new chief (level 1) with the day's login reward waiting: its box holds the level tutorial back from the taps
+	static Game Village(Action<JsonObject> edit) { return Game.Village(a => { a.Remove("daily_date"); edit(a); }); }
 
 	static string In(int seconds) { return DateTime.Now.AddSeconds(seconds).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture); }
 
@@ -94,7 +81,7 @@ public class BuildingTests
 	[Fact]
 	public void PortalFinishesOnItsOwn()	// J20
 	{
-		using var game = Village(a => Set(a, 105, 0, In(30)), false);	// the pickaxe (a mini-game portal) is being built
+		using var game = Village(a => Set(a, 105, 0, In(30)));	// the pickaxe (a mini-game portal) is being built
 		Building pickaxe = At(BuildingNames.PICKAXE);
 		Assert.Equal(BuildingState.REPAIR, pickaxe.m_State);
 		game.Until(() => pickaxe.m_State == BuildingState.COMPLETE, 45);
