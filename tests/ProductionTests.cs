@@ -1,6 +1,5 @@
 // Production, tools, harvest, hunting, research and workers (notes/jobs.md J23-J36).
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -8,24 +7,20 @@ using Xunit;
 
 public class ProductionTests
 {
-	// a saved village at chief level 5 (no level tutorial) with the starting buildings, worker 1 idle and the day's
-	// login reward taken; `edit` adds what the job needs. Jobs take 4 s (dragon_times 50), tools 3 s (tool_times 20).
+	// a saved village at chief level 5 with the starting buildings and worker 1 idle; `edit` adds what the job needs. Jobs take
+	// 4 s (dragon_times 50), tools 3 s (tool_times 20).
 	static Game Village(Action<JsonObject> edit)
 	{
-		var game = new Game();
-		File.WriteAllText(Path.Combine(game.Data, "player1.json"), "{\"username\":\"player1\",\"password\":\"secret1\",\"guid\":\"g\",\"named\":1," +
-			"\"chief\":{\"lv\":5,\"exp\":100,\"gold\":5000,\"dia\":100,\"ticket\":10,\"ticket_update\":\"" + At(600) + "\",\"name\":\"Rex\",\"user_id\":\"player1\"," +
-			"\"v_point\":0,\"v_count\":0,\"bonus_expire_date\":\"\"},\"adv_expiretime\":0,\"dragon_times\":50,\"tool_times\":20,\"gold_mine\":\"" + At(0) +
-			"\",\"post\":[],\"daily_date\":\"" + At(0).Substring(0, 10) + "\",\"quest\":{},\"quest_done\":[],\"building\":{},\"worker\":{}}");
-		game.Restart("player1", a =>
+		Game game = Game.Village(a =>
 		{
-			foreach (int id in new[] { 101, 102, 103, 128, 131 }) Build(a, id);
-			a["worker"]["1"] = Worker(1, 131, 0, 0, "");
+			a["chief"]["lv"] = 5;
+			a["chief"]["exp"] = 100;
+			a["dragon_times"] = 50;
+			a["tool_times"] = 20;
+			a["quest"] = new JsonObject();
 			edit(a);
 		});
-		game.Run("wait 3.5", "click Title", "type Login/InputUsernameBg player1", "type Login/InputPasswardBg secret1", "click LoginBtn");
-		game.Until(Game.InVillage, 40);
-		game.Run("wait 3");	// the camera settles
+		game.Run("wait 3");	// level 5's tutorial (the harbor) has typed its page
 		return game;
 	}
 
