@@ -18,25 +18,8 @@ public class ServicesTests
 		public void Dispose() { Console.SetOut(m_Out); }
 	}
 
-	// a chief signed up once (Rex, level 3: no level tutorial, no UFO), the day's login reward taken unless `daily`, then a new start
-	// into the village
-	static Game Village(bool daily = false, Action<JsonObject> edit = null)
-	{
-		var game = new Game();
-		game.Run(Game.SignUp);
-		game.Until(() => GameObject.Find("ProfileBoxBg") != null);
-		game.Run(Game.NameChief);
-		game.Until(Game.InVillage);
-		game.Restart("player1", a =>
-		{
-			a["chief"]["lv"] = 3;
-			if (!daily) a["daily_date"] = DateTime.Now.ToString("yyyy-MM-dd");
-			edit?.Invoke(a);
-		});
-		game.Run("wait 3.5", "click Title", "click LoginBtn");
-		game.Until(Game.InVillage);
-		return game;
-	}
+	// Rex at level 3 (no level tutorial, no UFO), the day's login reward taken unless `daily`
+	static Game Village(bool daily = false) { return Game.Village(a => { a["chief"]["lv"] = 3; if (daily) a.Remove("daily_date"); }); }
 
 	static string Sprite(string button) { return GameObject.Find(button).GetComponent<UIButton>().normalSprite; }
 
@@ -124,8 +107,7 @@ public class ServicesTests
 		Assert.Equal("ON", Game.Label("AlarmState"));
 
 		game.Restart();	// read back from config.sav: no music in the village
-		game.Run("wait 3.5", "click Title", "click LoginBtn");
-		game.Until(Game.InVillage);
+		game.LogIn();
 		Assert.Equal(0, Extern.m_Config.m_Music);
 		Assert.Equal(0, Extern.m_Config.m_Sound);
 		Assert.Null(GameObject.Find("town_SND"));
