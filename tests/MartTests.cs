@@ -47,35 +47,8 @@ public class MartTests : IDisposable
 
 	static JsonNode Saved(Game game, string guest) { return game.Account("player1")["mart"]["guest"][guest]; }
 
-	// a new chief whose village the edit sets up, at level 13 (no level tutorial), logged in with the day's reward box closed
-	static Game Village(Action<JsonObject> edit)
-	{
-		var game = new Game();
-		Title(game);
-		game.Run(Game.SignUp.Skip(1).ToArray());
-		game.Until(() => GameObject.Find("ProfileBoxBg") != null);
-		game.Run(Game.NameChief);
-		game.Until(Game.InVillage);
-		game.Run("wait 2");	// the server has saved the new village
-		LogIn(game, edit);
-		return game;
-	}
-
-	static void LogIn(Game game, Action<JsonObject> edit)
-	{
-		game.Restart("player1", a => { a["chief"]["lv"] = 13; a["chief"]["exp"] = 800; edit(a); });
-		Title(game);
-		game.Run("click Title", "click LoginBtn");
-		game.Until(Game.InVillage);
-		game.Until(() => GameObject.Find("LoginRewardBoxBg") != null);
-		game.Run("click LoginRewardBoxBg/CloseBtn", "wait 3");
-	}
-
-	// the title is ready for a tap (a loaded machine may take longer than the logo's 3 s)
-	static void Title(Game game)
-	{
-		game.Until(() => Application.loadedLevelName == "Title" && Game.Label("Info") == Extern.GetMsg("PLAY_GAME"), 30);
-	}
+	// a chief at level 13 (no level tutorial) whose village the edit sets up
+	static Game Village(Action<JsonObject> edit) { return Game.Village(a => { a["chief"]["lv"] = 13; a["chief"]["exp"] = 800; edit(a); }); }
 
 	// adds the requests waiting for an answer to `recv` to `sent`
 	static void Requests(string recv, HashSet<UnityEngine.Object> sent)
@@ -174,7 +147,8 @@ public class MartTests : IDisposable
 		game.Until(() => Game.Label("Top_Interface/GoldCnt") == "5,180");
 		Assert.Equal(5180, Chief(game, "gold"));
 
-		LogIn(game, a => a["gold_mine"] = At(-3600));
+		game.Restart("player1", a => a["gold_mine"] = At(-3600));
+		game.LogIn();
 		game.Until(() => GameObject.Find("BuildingStorage(Clone)") != null);
 		Assert.Equal("x1000", GameObject.Find("BuildingStorage(Clone)").GetComponentInChildren<UILabel>().text);
 		game.Run("click Building_133", "click DoubleBtn");
@@ -218,7 +192,8 @@ public class MartTests : IDisposable
 		Assert.Equal(string.Format(Extern.GetMsg("MART_OPEN_CONDITION"), "Harbor"), Game.Label("MsgBoxBg/Text"));
 		Assert.Null(GameObject.Find("HarborBoxBg"));
 
-		LogIn(game, a => Build(a, 121));
+		game.Restart("player1", a => Build(a, 121));
+		game.LogIn();
 		game.Run("click Building_123");
 		game.Until(() => Game.Label("TutorialBg/Text") == "Call the ship to bring customers.");	// the first time: the harbor's tutorial
 		game.Run("wait 0.5", "click NextBtn");

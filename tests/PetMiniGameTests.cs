@@ -7,21 +7,8 @@ using Xunit;
 
 public class PetMiniGameTests
 {
-	// a new chief, then the program started again on the account as `edit` leaves it, logged in, in the village
-	static Game Village(Action<JsonObject> edit)
-	{
-		var game = new Game();
-		game.Run(Game.SignUp);
-		game.Until(() => GameObject.Find("ProfileBoxBg") != null);
-		game.Run(Game.NameChief);
-		game.Until(Game.InVillage);
-		game.Run("wait 1");	// the account is saved
-		game.Restart("player1", edit);
-		game.Run("wait 3.5", "click Title", "click LoginBtn");
-		game.Until(Game.InVillage, 30);
-		game.Run("wait 2");	// the camera settles
-		return game;
-	}
+	// a new chief with the day's login reward waiting: its box holds the level tutorial back from the taps
+	static Game Village(Action<JsonObject> edit) { return Game.Village(a => { a.Remove("daily_date"); edit(a); }); }
 
 	static void Building(JsonObject a, int id, int level = 1)
 	{
@@ -195,7 +182,7 @@ public class PetMiniGameTests
 	public void CollectLoot()	// J81, a storage that holds treasure only
 	{
 		using var game = Village(a => { Building(a, 105); Exp(a);
-			a["storage"]["mine"] = JsonNode.Parse("{\"source\":101,\"result\":{\"exp\":5,\"gold\":0,\"resource\":[],\"treasure\":[{\"item\":2001,\"count\":1}]}}"); });
+			a["storage"] = JsonNode.Parse("{\"mine\":{\"source\":101,\"result\":{\"exp\":5,\"gold\":0,\"resource\":[],\"treasure\":[{\"item\":2001,\"count\":1}]}}}"); });
 		Assert.Equal("x1", Game.Label("BuildingStorage(Clone)/Count"));
 		Open(game, "Building_105", "HarvestEffect");
 		game.Until(() => GameObject.Find("BuildingStorage(Clone)") == null);
