@@ -2,34 +2,13 @@
 // Other players are other accounts of the same server: a test saves a second account that sells.
 using System;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
-public class BoothTests : IClassFixture<BoothTests.Village>
+public class BoothTests
 {
-	// a village signed up once; each test saves it again, edited, in its own accounts folder
-	public class Village
-	{
-		public readonly string Json;
-
-		public Village()
-		{
-			using var game = new Game();
-			game.Run(Game.SignUp);
-			game.Until(() => GameObject.Find("ProfileBoxBg") != null);
-			game.Run(Game.NameChief);
-			game.Until(Game.InVillage, 40);
-			Json = game.Account("player1").ToJsonString();
-		}
-	}
-
-	readonly Village m_Village;
-
-	public BoothTests(Village village) { m_Village = village; }
-
 	static string Date(int seconds) { return DateTime.Now.AddSeconds(seconds).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture); }
 
 	static JsonNode Cart(string user, int slot, int state, string kind = "resource", int item = 0, int count = 0, int gold = 0, string buyer = "")
@@ -48,43 +27,30 @@ public class BoothTests : IClassFixture<BoothTests.Village>
 	}
 
 	// another chief, Ann, whose booth sells the given carts
-	JsonObject Seller(params JsonNode[] carts)
+	static JsonObject Seller(params JsonNode[] carts)
 	{
-		JsonObject a = JsonNode.Parse(m_Village.Json).AsObject();
-		a["username"] = "seller";
-		a["chief"]["user_id"] = "seller";
-		a["chief"]["name"] = "Ann";
+		JsonObject a = Game.NewAccount("seller", "Ann");
 		a["building"]["117"] = JsonNode.Parse("{\"building_id\":117,\"level\":1,\"finish\":\"\"}");
 		a["cart"] = new JsonObject();
 		for (int i = 0; i < carts.Length; i++) a["cart"][i.ToString()] = carts[i];
 		return a;
 	}
 
-	// the village with the booth, the cart, the nest and the merchant built, some goods, then `edit`; logged in
-	Game Start(Action<JsonObject> edit, JsonObject other = null)
+	// a new chief's village with the booth, the cart, the nest and the merchant built, some goods, then `edit`, and the day's
+	// login reward waiting (its box holds the level tutorial back); logged in
+	static Game Start(Action<JsonObject> edit, params JsonObject[] others)
 	{
-		var game = new Game();
-		File.WriteAllText(Path.Combine(game.Data, "player1.json"), m_Village.Json);
-		if (other != null) File.WriteAllText(Path.Combine(game.Data, other["username"] + ".json"), other.ToJsonString());
-		game.Restart("player1", a =>
+		Extern.m_BoothAlert = false;	// a new start of the program
+		return Game.Village(a =>
 		{
 			foreach (int id in new[] { 117, 118, 119, 130 })
 				a["building"][id.ToString()] = JsonNode.Parse("{\"building_id\":" + id + ",\"level\":1,\"finish\":\"\"}");
 			a["resource"] = JsonNode.Parse("{\"1001\":5,\"1002\":12}");
 			a["tool"] = JsonNode.Parse("{\"3001\":2}");
 			a["treasure"] = JsonNode.Parse("{\"2001\":1}");
+			a.Remove("daily_date");
 			edit(a);
-		});
-		Extern.m_BoothAlert = false;	// a new start of the program
-		LogIn(game, "player1", "secret1");
-		return game;
-	}
-
-	static void LogIn(Game game, string user, string password)
-	{
-		game.Run("wait 3.5", "click Title", "type Login/InputUsernameBg " + user, "type Login/InputPasswardBg " + password, "click LoginBtn");
-		game.Until(Game.InVillage, 40);
-		game.Run("wait 3");	// the camera settles on the village
+		}, others);
 	}
 
 	static bool Open(string bg) { return GameObject.Find(bg) != null; }
@@ -235,7 +201,7 @@ public class BoothTests : IClassFixture<BoothTests.Village>
 		Assert.Equal(Extern.GetMsg("NOT_FIND_ITEM"), Game.Label("MsgBoxBg/Text"));
 
 		game.Restart("seller", a => a["cart"]["0"] = Cart("seller", 0, 2, "resource", 1001, 3, 12));
-		LogIn(game, "player1", "secret1");
+		game.LogIn();
 		game.Run("click Building_118");
 		game.Until(() => Open("UserCartBoxBg"));
 		Assert.Equal("Ann", Game.Label("cell_btn_0/UserName"));
