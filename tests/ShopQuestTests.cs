@@ -15,36 +15,32 @@ public class ShopQuestTests
 
 	// a chief of level 5 (past the level tutorials, the UFO's level), who has had today's login reward unless `calendar`;
 	// the notice of the entry is closed
-	static void Enter(Game game, Action<JsonObject> edit = null, bool calendar = false)
+	static Game Enter(Action<JsonObject> edit = null, bool calendar = false)
 	{
-		SignUp(game);
-		game.Until(() => Application.loadedLevelName == "WorldMap");
-		game.Restart("player1", a =>
+		Game game = Game.Village(a =>
 		{
 			a["chief"]["lv"] = 5;
 			a["chief"]["exp"] = 100;
 			a["building"]["123"] = JsonNode.Parse("{\"building_id\":123,\"level\":1,\"finish\":\"\"}");
-			if (!calendar) a["daily_date"] = DateTime.Now.ToString("yyyy-MM-dd");
+			if (calendar) a.Remove("daily_date");
 			edit?.Invoke(a);
 		});
-		LogIn(game);
+		CloseNotice(game);
+		return game;
 	}
 
-	// the saved player logs in; the entry's requests are answered when the notice comes (2 s after the village opens)
+	// the saved player logs in again
 	static void LogIn(Game game)
 	{
-		game.Run("wait 3.5", "click Title", "click LoginBtn");
-		game.Until(Game.InVillage);
-		game.Until(() => GameObject.Find("NoticeBoxBg") != null);
-		game.Run("click NoticeBoxBg/CancelBtn", "wait 0.5");
+		game.LogIn();
+		CloseNotice(game);
 	}
 
-	static void SignUp(Game game)
+	// the entry's requests are answered when the notice comes (2 s after the village opens)
+	static void CloseNotice(Game game)
 	{
-		game.Until(() => GameObject.Find("Info") != null && Game.Label("Info") == Extern.GetMsg("PLAY_GAME"));	// the title is ready
-		game.Run(Game.SignUp.Skip(1).ToArray());
-		game.Until(() => GameObject.Find("ProfileBoxBg") != null);
-		game.Run(Game.NameChief);
+		game.Until(() => GameObject.Find("NoticeBoxBg") != null);
+		game.Run("click NoticeBoxBg/CancelBtn", "wait 0.5");
 	}
 
 	// the UFO's countdown (the merchant has one too)
@@ -57,8 +53,7 @@ public class ShopQuestTests
 	[Fact]
 	public void GetGems()	// J59: the store answers unpaid; paid only by the test's own call; the China build's free gems
 	{
-		using var game = new Game();
-		Enter(game);
+		using var game = Enter();
 		game.Run("click GetDiaBtn");
 		Assert.NotNull(GameObject.Find("ShopBoxBg"));
 		Assert.Equal("shop_3", GameObject.Find("TabBtn_0").GetComponent<UIButton>().normalSprite);
@@ -100,8 +95,7 @@ public class ShopQuestTests
 	[Fact]
 	public void ExchangeGems()	// J60, and too few gems
 	{
-		using var game = new Game();
-		Enter(game, a => a["chief"]["dia"] = 1);
+		using var game = Enter(a => a["chief"]["dia"] = 1);
 		game.Run("click GoldPlus");
 		Assert.Equal("shop_4", GameObject.Find("TabBtn_1").GetComponent<UIButton>().normalSprite);
 		game.Run("click TabBtn_2", "click shop_btn_0");
@@ -122,8 +116,7 @@ public class ShopQuestTests
 	[Fact]
 	public void VipBenefits()	// J61
 	{
-		using var game = new Game();
-		Enter(game);
+		using var game = Enter();
 		game.Run("click DiaPlus", "click BenefitBtn");
 		Assert.Equal(0f, GameObject.Find("ShopBox(Clone)").GetComponent<UIPanel>().alpha);
 		Assert.Equal("1", Game.Label("VipBoxBg/VipLv"));
@@ -141,8 +134,7 @@ public class ShopQuestTests
 	[Fact]
 	public void UfoTrader()	// J62: the countdown, the landing, the gem offer's icon, a buy
 	{
-		using var game = new Game();
-		Enter(game, a => a["ufo"] = JsonNode.Parse("{\"open\":\"" + Now(16) + "\",\"close\":\"" + Now(300) + "\",\"products\":[" +
+		using var game = Enter(a => a["ufo"] = JsonNode.Parse("{\"open\":\"" + Now(16) + "\",\"close\":\"" + Now(300) + "\",\"products\":[" +
 			"{\"no\":1,\"gem\":5,\"item_type\":0,\"item_no\":0,\"item_count\":10}," +
 			"{\"no\":2,\"gem\":10,\"item_type\":3,\"item_no\":2001,\"item_count\":1}]}"));
 		Assert.True(UfoAlert());	// the countdown to the open time
@@ -165,8 +157,7 @@ public class ShopQuestTests
 	[Fact]
 	public void StoryQuestReward()	// J63
 	{
-		using var game = new Game();
-		Enter(game, a => a["quest"]["1"] = JsonNode.Parse("{\"quest_id\":1,\"state\":2,\"count\":2}"));
+		using var game = Enter(a => a["quest"]["1"] = JsonNode.Parse("{\"quest_id\":1,\"state\":2,\"count\":2}"));
 		Assert.Equal("quest_5", GameObject.Find("Grid/cell_1/StateIcon").GetComponent<UISprite>().spriteName);
 		game.Run("click cell_1");
 		Assert.Equal("<Bones>", Game.Label("MainQuestBoxBg/QuestTitle"));
@@ -186,8 +177,7 @@ public class ShopQuestTests
 	[Fact]
 	public void StoryQuestProgress()	// J64: a hunt's harvest counts for "hunt a Manman"
 	{
-		using var game = new Game();
-		Enter(game, a =>
+		using var game = Enter(a =>
 		{
 			a["quest"] = JsonNode.Parse("{\"2\":{\"quest_id\":2,\"state\":1,\"count\":0}}");
 			a["quest_done"] = JsonNode.Parse("[1]");
@@ -210,8 +200,7 @@ public class ShopQuestTests
 	[Fact]
 	public void DailyQuests()	// J65: buying tickets counts; the ready quest pays its gems
 	{
-		using var game = new Game();
-		Enter(game);
+		using var game = Enter();
 		UISprite mark = GameObject.Find("QuestMark").GetComponent<UISprite>();
 		Assert.False(mark.enabled);
 		game.Run("click GoldPlus", "click TabBtn_2", "click shop_btn_0", "click YesBtn");
@@ -233,8 +222,7 @@ public class ShopQuestTests
 	[Fact]
 	public void DailyQuestsRefreshOnce()	// J65: at the refresh time the new quests are asked for once, not every frame
 	{
-		using var game = new Game();
-		Enter(game, a => a["daily"] = JsonNode.Parse("{\"refresh\":\"" + Now(20) + "\",\"quest\":{}}"));
+		using var game = Enter(a => a["daily"] = JsonNode.Parse("{\"refresh\":\"" + Now(20) + "\",\"quest\":{}}"));
 		game.Until(() => Extern.GetRemainderTimeFromSecond(QuestManager.GetPtr().m_RefreshTime) <= 0, 25);
 		var asked = new System.Collections.Generic.HashSet<GameObject>();
 		game.Until(() =>
@@ -250,8 +238,7 @@ public class ShopQuestTests
 	[Fact]
 	public void ChiefMission()	// J66: hand in during the drive, the list of chiefs, the gems after it
 	{
-		using var game = new Game();
-		Enter(game, a =>
+		using var game = Enter(a =>
 		{
 			a["resource"] = JsonNode.Parse("{\"1001\":10,\"1002\":10,\"1003\":10,\"1004\":10}");
 			a["mission"] = JsonNode.Parse("{\"start_date\":\"" + Now(-5) + "\",\"my_count\":2,\"rewarded\":0}");
@@ -285,8 +272,7 @@ public class ShopQuestTests
 	[Fact]
 	public void Achievements()	// J67, and a level's reward taken twice
 	{
-		using var game = new Game();
-		Enter(game, null, true);	// the day's login counts
+		using var game = Enter(null, true);	// the day's login counts
 		game.Until(() => GameObject.Find("LoginRewardBoxBg") != null);
 		game.Run("click LoginRewardBoxBg/CloseBtn", "wait 1");
 		Assert.NotNull(GameObject.Find("HallAlert(Clone)"));
@@ -319,8 +305,7 @@ public class ShopQuestTests
 	[Fact]
 	public void Mail()	// J68
 	{
-		using var game = new Game();
-		Enter(game, a => a["post"][0]["new"] = 1);
+		using var game = Enter(a => a["post"][0]["new"] = 1);
 		Assert.True(GameObject.Find("NewPost").GetComponent<UISprite>().enabled);
 		game.Run("click PostBtn");
 		game.Until(() => GameObject.Find("PostBoxBg") != null);
@@ -337,8 +322,7 @@ public class ShopQuestTests
 	[Fact]
 	public void LoginCalendar()	// J69: the day's reward doubled after the ad, and a second claim the same day
 	{
-		using var game = new Game();
-		Enter(game, null, true);
+		using var game = Enter(null, true);
 		game.Until(() => GameObject.Find("LoginRewardBoxBg") != null);
 		Assert.Equal(28, GameObject.Find("LoginRewardBoxBg").transform.childCount - 2);
 		Assert.True(GameObject.Find("1/CanRecive").GetComponent<UISprite>().enabled);
@@ -359,8 +343,7 @@ public class ShopQuestTests
 	[Fact]
 	public void Notice()	// J70
 	{
-		using var game = new Game();
-		SignUp(game);
+		using var game = Game.Village(a => a.Remove("daily_date"));	// a new chief's first entry
 		game.Until(() => GameObject.Find("NoticeBoxBg") != null);
 		Assert.Equal("[FFFF00]Welcome to the Jurassic village![-]", Game.Label("NoticeBoxBg/Notice"));
 		Assert.Equal("title_notice_en", GameObject.Find("NoticeBoxBg/BoxTitle").GetComponent<UISprite>().spriteName);
