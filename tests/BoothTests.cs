@@ -106,10 +106,7 @@ public class BoothTests
 		game.Run("click BoothGrid/cell_0", "wait 0.5", "click TabBtn_1", "click TabBtn_0", "click item_1002");
 		Assert.Equal("10", Game.Label("AddItem"));	// ten of the twelve held, at half the top price (ceil(10 / 2) / 2)
 		Assert.Equal("2", Game.Label("AddPrice"));
-		var minus = GameObject.Find("ItemMinus").GetComponent<UIEventTrigger>();
-		EventDelegate.Execute(minus.onPress);	// held: after a second it repeats each frame, down to one
-		game.Run("wait 1.5");
-		EventDelegate.Execute(minus.onRelease);
+		game.Run("hold ItemMinus 1.5");	// held: after a second it repeats each frame, down to one
 		Assert.Equal("1", Game.Label("AddItem"));
 		game.Run("click ItemPlus", "click ItemPlus", "click PricePlus");
 		Assert.Equal("9", Game.Label("TotalPrice"));
