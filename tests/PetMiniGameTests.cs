@@ -1,5 +1,6 @@
 // Pets and the five mini-games (notes/jobs.md J71-J82, J85): played with the host's taps on an account saved for each job.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -225,9 +226,14 @@ public class PetMiniGameTests
 	// the lowest falling mark on the left still above the point, once its distance to the point is within [from, to]
 	static void WaitMark(Game game, float from, float to)
 	{
-		game.Until(() => UnityEngine.Object.FindObjectsOfType(typeof(exSprite)).Cast<exSprite>()
-			.Where(m => m.name == "left_dir(Clone)" && m.transform.localPosition.y >= 0 && m.transform.localScale.x == 1)
-			.OrderBy(m => m.transform.localPosition.y).Select(m => m.transform.localPosition.y).FirstOrDefault(-1f) is float y && y >= from && y <= to, 20);
+		game.Until(() => Marks().Where(m => m.localPosition.y >= 0).Select(m => m.localPosition.y).FirstOrDefault(-1f) is float y && y >= from && y <= to, 20);
+	}
+
+	// the left marks still falling (not one that was hit and shrinks at the point), lowest first
+	static IEnumerable<Transform> Marks()
+	{
+		return UnityEngine.Object.FindObjectsOfType(typeof(exSprite)).Cast<exSprite>().Where(m => m.name == "left_dir(Clone)" && m.transform.localScale.x == 1)
+			.Select(m => m.transform).OrderBy(m => m.localPosition.y);
 	}
 
 	[Fact]
@@ -247,11 +253,12 @@ public class PetMiniGameTests
 
 		game.Run("click btn_exit");
 		Assert.Equal(Extern.GetMsg("MINIGAME_PAUSE"), Game.Label("MsgBoxBg/Text"));
-		float y = GameObject.Find("left_dir(Clone)").transform.localPosition.y;
+		Transform mark = Marks().Last();
+		float y = mark.localPosition.y;
 		game.Run("wait 0.5");
-		Assert.Equal(y, GameObject.Find("left_dir(Clone)").transform.localPosition.y);	// paused
+		Assert.Equal(y, mark.localPosition.y);	// paused
 		game.Run("click NoBtn", "wait 0.5");
-		Assert.NotEqual(y, GameObject.Find("left_dir(Clone)").transform.localPosition.y);
+		Assert.NotEqual(y, mark.localPosition.y);
 		Assert.Empty(Engine.Exceptions);
 	}
 
