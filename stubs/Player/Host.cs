@@ -127,6 +127,7 @@ public class Host
 			return "";
 		}
 		StillCamera();
+		NothingInFront(go);
 		Engine.SetMouse(ScreenPosition(go), true);
 		Frame();
 		Engine.SetMouse(ScreenPosition(go), false);	// the camera may have moved
@@ -144,6 +145,17 @@ public class Host
 			float size = cam.orthographicSize;
 			Frame();
 			if (cam.transform.position == at && cam.orthographicSize == size) return;
+		}
+	}
+
+	// nor taps what walks past in front of go (a dinosaur, a worker): it waits until go is the first thing under it (at most 3 s)
+	void NothingInFront(GameObject go)
+	{
+		for (int i = 0; Camera.main != null && i < 90; i++)
+		{
+			if (!Physics.Raycast(Camera.main.ScreenPointToRay(ScreenPosition(go)), out RaycastHit hit, 1000f)) return;
+			for (Transform t = hit.collider.transform; t != null; t = t.parent) if (t == go.transform) return;
+			Frame();
 		}
 	}
 
