@@ -78,13 +78,14 @@ public sealed class Game : IDisposable
 
 	static string At(double seconds) { return DateTime.Now.AddSeconds(seconds).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture); }
 
-	// player1 logs in from the title once it is ready, into the village, and the camera's intro zoom is over (a tap stays in place)
-	public void LogIn()
+	// player1 logs in from the title once it is ready, into the village, and the camera's intro zoom is over (a tap stays in place;
+	// `zoomed` false: it still runs)
+	public void LogIn(bool zoomed = true)
 	{
 		Until(() => Application.loadedLevelName == "Title" && Label("Info") == Extern.GetMsg("PLAY_GAME"), 30);
 		Run("click Title", "type Login/InputUsernameBg player1", "type Login/InputPasswardBg secret1", "click LoginBtn");
 		Until(InVillage, 60);
-		Until(() => Camera.main.orthographicSize == 350f, 60);
+		if (zoomed) Until(() => Camera.main.orthographicSize == 350f, 60);
 	}
 
 	public void Run(params string[] commands)

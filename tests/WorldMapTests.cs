@@ -1,5 +1,6 @@
 // The village map, its HUD and its events (notes/jobs.md J9-J17, J83).
 using System;
+using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -19,7 +20,17 @@ public class WorldMapTests
 	[Fact]
 	public void ScrollAndZoom()	// J10
 	{
-		using var game = Game.Village(a => a["chief"]["lv"] = 13);	// no level tutorial at 13
+		using var game = new Game();	// Game.Village's account, logged in while the opening zoom still runs
+		JsonObject account = Game.NewAccount("player1", "Rex");
+		account["chief"]["lv"] = 13;	// no level tutorial at 13
+		File.WriteAllText(Path.Combine(game.Data, "player1.json"), account.ToJsonString());
+		game.Restart();
+		game.LogIn(false);
+		Assert.True(MapCamera.orthographicSize > 400);
+		game.Run("pinch 1.2");	// a pinch during it: the zoom still ends at 350, and stays
+		game.Until(() => MapCamera.orthographicSize <= 350, 10);
+		game.Run("wait 0.5");
+		Assert.InRange(MapCamera.orthographicSize, 348, 350);
 		Vector3 start = MapCamera.transform.position;
 		game.Run("drag -200 -100", "wait 0.5");
 		Vector3 moved = MapCamera.transform.position;

@@ -51,7 +51,7 @@ public class ScrollCameraManager : MonoBehaviour
 		if( m_StartZoom == true )
 		{
 			gameObject.camera.orthographicSize -= 2f;
-			if( gameObject.camera.orthographicSize == 350f )
+			if( gameObject.camera.orthographicSize <= 350f )
 			{
 				m_StartZoom = false;
 			}
