@@ -72,7 +72,8 @@ public sealed class Game : IDisposable
 			["building"] = buildings,
 			["worker"] = new JsonObject { ["1"] = new JsonObject { ["worker_id"] = 1, ["hp"] = 100, ["building"] = 131, ["product"] = 0, ["tool"] = 0, ["finish_time"] = "" } },
 			["quest"] = new JsonObject { ["1"] = new JsonObject { ["quest_id"] = 1, ["state"] = 0, ["count"] = 0 } },
-			["quest_done"] = new JsonArray(), ["daily_date"] = At(0).Substring(0, 10)
+			["quest_done"] = new JsonArray(), ["daily_date"] = At(0).Substring(0, 10),
+			["buff"] = new JsonObject { ["date"] = At(0).Substring(0, 10), ["buff_id"] = 0 }	// no day's buff (a test sets one)
 		};
 	}
 

@@ -152,19 +152,51 @@ public class WorldMapTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	[Fact]
-	public void DailyBuff()	// J14
+	// the day's buff icon stands over its building (Position), and that building's box shows the day's badge
+	static void Badge(Game game, int buff, int building, string box)
 	{
-		using var game = Game.Village(a => a["chief"]["lv"] = 13);
-		GameObject icon = Engine.Roots.Single(r => r.name.StartsWith("Buff_"));	// the day's buff stands over its building
-		BuffEvent buff = Extern.m_Parse.GetBuffEvent(int.Parse(icon.name.Substring(5)));
-		Vector3 building = GameObject.Find("Building_" + buff.Position).transform.position;
-		Assert.Equal(building.x, icon.transform.position.x);
-		Assert.Equal(building.y + 100, icon.transform.position.y);
-		game.Run("click " + icon.name);
-		Assert.Equal(buff.Text, Game.Label("BuffExplainBox(Clone)/Comment"));
-		Assert.Equal("daily_" + buff.No, GameObject.Find("BuffExplainBox(Clone)/BuffIcon").GetComponent<UISprite>().spriteName);
+		Vector3 at = GameObject.Find("Building_" + building).transform.position;
+		Assert.Equal(at.x, GameObject.Find("Buff_" + buff).transform.position.x);
+		Assert.Equal(at.y + 100, GameObject.Find("Buff_" + buff).transform.position.y);
+		game.Run("click Building_" + building);
+		game.Until(() => GameObject.Find(box + "/BuffState(Clone)") != null, 5);
+		Assert.Equal(Extern.m_Parse.GetBuffEvent(buff).ToolTip, Game.Label("BuffState(Clone)/ToolTip"));
+	}
+
+	[Fact]
+	public void DailyBuff()	// J14: the badge's box, and what it shows arrives (a count day, then a percent day)
+	{
+		string past = DateTime.Now.AddSeconds(-10).ToString("yyyy-MM-dd HH:mm:ss");
+		using var game = Game.Village(a =>	// the hunting day: a stone axe made at the smithy while away
+		{
+			a["chief"]["lv"] = 13;
+			a["buff"]["buff_id"] = 2;
+			a["building"]["112"] = JsonNode.Parse("{\"building_id\":112,\"level\":1,\"finish\":\"\"}");
+			a["worker"]["1"] = JsonNode.Parse("{\"worker_id\":1,\"hp\":100,\"building\":112,\"product\":0,\"tool\":3001,\"finish_time\":\"" + past + "\"}");
+		});
+		game.Run("click Buff_2");
+		Assert.Equal(Extern.m_Parse.GetBuffEvent(2).Text, Game.Label("BuffExplainBox(Clone)/Comment"));
+		Assert.Equal("daily_2", GameObject.Find("BuffExplainBox(Clone)/BuffIcon").GetComponent<UISprite>().spriteName);
 		game.Until(() => GameObject.Find("BuffExplainBox(Clone)") == null, 5);	// it goes after 1.5 s
+		Badge(game, 2, 112, "ProductBoxBg");
+		Assert.Equal("[00FFFF]x3[-]", Game.Label("cell_0/ProductCnt"));	// 1 + 2
+		game.Run("click ProductBoxBg/CloseBtn", "wait 1", "click Worker_1");
+		game.Until(() => (int?)game.Account("player1")["tool"]["3001"] == 3);
+
+		game.Restart("player1", a =>	// the gold day: a guest at the counter pays 8 gold, 20 % more
+		{
+			a["buff"]["buff_id"] = 6;
+			foreach (int id in new[] { 121, 122, 123 }) a["building"][id.ToString()] = JsonNode.Parse("{\"building_id\":" + id + ",\"level\":1,\"finish\":\"\"}");
+			a["mart"] = JsonNode.Parse("{\"ship\":\"" + DateTime.Now.AddHours(1).ToString("yyyy-MM-dd HH:mm:ss") + "\",\"gold\":0,\"exp\":0,\"guest\":{\"g3\":{\"guest_id\":\"g3\","
+				+ "\"step\":1,\"guest_type\":0,\"wish\":{\"resource\":[{\"item\":1004,\"count\":1}],\"tool\":[],\"treasure\":[]},\"finish\":\"" + DateTime.Now.AddSeconds(25).ToString("yyyy-MM-dd HH:mm:ss") + "\"}}}");
+		});
+		game.LogIn();
+		Badge(game, 6, 122, "CounterBoxBg");
+		Assert.Equal("[00FFFF]x10[-]", Game.Label("cell_0/GoldCnt"));
+		game.Run("click CounterBoxBg/CloseBtn");
+		game.Until(() => GameObject.Find("BuildingStorage(Clone)") != null, 30);	// the guest has paid
+		game.Run("click Building_122");
+		game.Until(() => (int)game.Account("player1")["chief"]["gold"] == 5010);
 		Assert.Empty(Engine.Exceptions);
 	}
 

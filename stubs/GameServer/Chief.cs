@@ -131,15 +131,32 @@ namespace GameServer
 			return Code.OK;
 		}
 
-		// one buff of the BuffEvent table a day, until midnight
+		// one buff of the BuffEvent table a day, until midnight, kept with the account (A.buff = {date, buff_id}; 0: none), and
+		// its row's Value: a count on the count days, a percent on the gold and task board days
 		int CHIEF_BUFF()
 		{
 			var buffs = Tables.Rows(T["BuffEvent"]).ToList();
+			if (A["buff"]?["date"]?.ToString() != Now.ToString("yyyy-MM-dd"))
+				A["buff"] = new JsonObject { ["date"] = Now.ToString("yyyy-MM-dd"), ["buff_id"] = buffs.Count == 0 ? 0 : Tables.I(buffs[Now.DayOfYear % buffs.Count], "No") };
+			BsonDocument row = Tables.Find(T["BuffEvent"], "No", G(A["buff"], "buff_id"));
 			Time();
 			Out["expire"] = D(Now.Date.AddDays(1));
-			Out["buffs"] = buffs.Count == 0 ? new JsonArray() : new JsonArray(new JsonObject { ["buff_id"] = Tables.I(buffs[Now.DayOfYear % buffs.Count], "No"), ["value"] = 20 });
+			Out["buffs"] = row == null ? new JsonArray() : new JsonArray(new JsonObject { ["buff_id"] = Tables.I(row, "No"), ["value"] = Tables.I(row, "Value") });
 			return Code.OK;
 		}
+
+		// the buildings of each day as BuffManager maps them (the hunting ground's dinos on the smithy's day, as DinoInfoBox shows them)
+		static readonly int[][] BUFF_BUILDINGS = { new[] { 108, 109, 113 }, new[] { 107, 112 }, new[] { 110, 111, 114 }, new[] { Code.PET },
+			new[] { Code.HARBOR }, new[] { Code.JURASSIC_MART_CASHIER }, new[] { Code.TASK_BOARD } };
+
+		// the day's bonus at a building: count + it (BuffManager.BuffBonusCount), or count × (1 + it/100) (BuffBonusPercent)
+		int Bonus(int building)
+		{
+			int day = A["buff"]?["date"]?.ToString() == Now.ToString("yyyy-MM-dd") ? G(A["buff"], "buff_id") : 0;
+			return day > 0 && BUFF_BUILDINGS[day - 1].Contains(building) ? Tables.I(Tables.Find(T["BuffEvent"], "No", day), "Value") : 0;
+		}
+
+		int Percent(int building, int count) { return (int)Math.Ceiling(count * (1.0f + Bonus(building) / 100.0f)); }
 
 		// the login calendar: days claimed, and the day last claimed
 		int CHIEF_DAILYINFO()

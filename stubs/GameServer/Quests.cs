@@ -153,7 +153,7 @@ namespace GameServer
 			int result = Charge(0, 0, N("require_dia"), items);
 			if (result != Code.OK)
 				return result;
-			Exp(G(task, "exp"));
+			Exp(Percent(Code.TASK_BOARD, G(task, "exp")));
 			Inc(C, "gold", G(task, "gold"));
 			Out["board"] = Task(N("slot_id"), "").DeepClone();
 			Time();

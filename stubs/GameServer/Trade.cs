@@ -118,7 +118,7 @@ namespace GameServer
 			if (G(g, "step") == Code.COUNTER)
 			{
 				var item = Wished(g["wish"]);
-				Inc(Mart, "gold", ((int)Math.Ceiling(ItemValue(item, "Gold") * (G(g, "guest_type") == 0 ? 0.8 : 1.6)) * item.count + G(g, "bonus")) * (N("is_adv") == 1 ? 2 : 1));
+				Inc(Mart, "gold", Percent(Code.JURASSIC_MART_CASHIER, (int)Math.Ceiling(ItemValue(item, "Gold") * (G(g, "guest_type") == 0 ? 0.8 : 1.6)) * item.count * (N("is_adv") == 1 ? 2 : 1)) + G(g, "bonus") * (N("is_adv") == 1 ? 2 : 1));
 				g["step"] = Code.SHIP_WAIT;
 				g["finish"] = "";
 			}

@@ -306,7 +306,7 @@ namespace GameServer
 				BsonDocument p = T.Production(G(w, "product"));
 				int[] res = Tables.Ints(p, "Reward2"), counts = Tables.Ints(p, "Reward2Count");
 				for (int i = 0; i < res.Length; i++)
-					Give("resource", res[i], counts[i]);
+					Give("resource", res[i], counts[i] + Bonus(G(w, "building")));
 				foreach (JsonNode t in Treasure(p, 1))
 					Give("treasure", G(t, "item"), G(t, "count"));
 				Exp(Tables.I(p, "Reward1"));
@@ -318,7 +318,7 @@ namespace GameServer
 			else if (G(w, "tool") != 0)
 			{
 				BsonDocument r = T.ToolRecipe(G(w, "tool"));
-				Give("tool", G(w, "tool"), Math.Max(1, Tables.I(r, "OutPut")));
+				Give("tool", G(w, "tool"), Math.Max(1, Tables.I(r, "OutPut")) + Bonus(G(w, "building")));
 				Exp(Tables.I(r, "Exp"));
 			}
 			w["building"] = Code.BONEFIRE;
@@ -426,7 +426,7 @@ namespace GameServer
 			BsonDocument row = T.Pet(N("pet_id"));
 			var rewards = Tables.Rows(T["Pets"]["reward"]).Where(r => Tables.I(r, "Giftboxtype") == Tables.I(row, "Giftboxtype")).ToList();
 			int type = rewards.Count > 0 ? Tables.I(Pick(rewards), "Rewardtype") : Code.GOLD_ITEM;
-			int count = type == Code.GOLD_ITEM ? 100 : type == Code.EXP ? 20 : type == Code.GEM ? 2 : 1;
+			int count = (type == Code.GOLD_ITEM ? 100 : type == Code.EXP ? 20 : type == Code.GEM ? 2 : 1) + Bonus(Code.PET);
 			Reward(type, count);
 			pet["next_time"] = D(Now.AddSeconds(Tables.I(row, "Gifttime")));
 			Out["pet"] = pet.DeepClone();
