@@ -36,9 +36,15 @@ public class ProductionTests
 	static Worker Worker1 { get { return Extern.m_WorkerDic[1]; } }
 
 	[Fact]
-	public void ProduceAtFarm()	// J23
+	public void ProduceAtFarm()	// J23, the grain's research at its top level (the crop's time a fifth of a stage each second)
 	{
-		using var game = Village(a => { Build(a, 120); a["tool"] = new JsonObject { ["3004"] = 1 }; a["dragon_times"] = 0; });	// 22 s
+		using var game = Village(a =>
+		{
+			Build(a, 120);
+			a["tool"] = new JsonObject { ["3004"] = 1 };
+			a["dragon_times"] = 0;	// 22 s
+			a["institute"] = JsonNode.Parse("{\"production401\":{\"product\":401,\"level\":3,\"finish_time\":\"\"}}");
+		});
 		game.Run("click Building_120");
 		Assert.Equal("Farm 1", Game.Label("ProductBoxBg/LabelTitle"));
 		game.Run("click cell_0/btn_401");
@@ -47,6 +53,7 @@ public class ProductionTests
 		Assert.Equal(0, Int(game.Account("player1")["tool"]["3004"]));
 		game.Until(() => GameObject.Find("Crop_401(Clone)") != null, 30);	// the worker walked there and farms
 		Assert.Equal(WorkerState.EMPLOY, Worker1.m_State);
+		game.Until(() => Worker1.m_CurMotion == WorkerMotion.FARM_1, 25);	// it ripens in stages
 		Assert.Empty(Engine.Exceptions);
 	}
 
