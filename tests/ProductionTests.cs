@@ -131,7 +131,7 @@ public class ProductionTests
 	}
 
 	[Fact]
-	public void CollectHarvest()	// J28; the waiting harvest is not reported to the quests at login
+	public void CollectHarvest()	// J28, J64: the harvest waiting at login counts toward its quest once, as it is collected
 	{
 		using var game = Village(a =>
 		{
@@ -146,11 +146,13 @@ public class ProductionTests
 		game.Run("click Worker_1");
 		game.Until(() => Int(game.Account("player1")["resource"]["1002"]) == 2);
 		Assert.Equal(105, Int(game.Account("player1")["chief"]["exp"]));
+		game.Until(() => Int(game.Account("player1")["quest"]["4"]["count"]) == 1);
 		game.Until(() => GameObject.Find("ResourceInven(Clone)") != null);	// the harvest flies to the warehouse gauge
 		Assert.Equal(WorkerState.IDLE, Worker1.m_State);
 		Assert.Equal(BuildingNames.BONEFIRE, Worker1.m_Building);
 		game.Until(() => GameObject.Find("ResourceInven(Clone)") == null);
 		Assert.Equal(105, WorldManager.GetPtr().m_Chief.m_Exp.INT);
+		Assert.Equal(1, Int(game.Account("player1")["quest"]["4"]["count"]));
 		Assert.Empty(Engine.Exceptions);
 	}
 

@@ -43,6 +43,7 @@ public class Worker : MonoBehaviour
 
 	private GameObject m_Parent;				//아바타 부모
 	private GameObject m_ClickWorker;			//클릭으로 선택된 오브젝트
+	private HarvestType m_Harvest;				// the waiting harvest's kind (it counts toward the quests as it is collected)
 
 	// Use this for initialization
 	void Start ()
@@ -507,14 +508,15 @@ public class Worker : MonoBehaviour
 				m_Bone.Play(anim_harvest);
 				break;
 			case WorkerMotion.HARVEST_WAIT :
-				if(WorldManager.GetPtr().m_Chief.m_Lv.INT == 1 && WorldManager.GetPtr().m_StopCloudEffect)
+				if(last != motion && WorldManager.GetPtr().m_Chief.m_Lv.INT == 1 && WorldManager.GetPtr().m_StopCloudEffect)
 				{
 					WorldManager.GetPtr().CheckLevelTutorial();
 				}
 				m_Bone.Play(anim_harvest);
+				m_Harvest = type;
 
-				//일꾼 수확 완료 대기시 미션에 체크 (once, as the harvest arrives; not again at each login)
-				switch (last == WorkerMotion.HARVEST_MOVE ? type : HarvestType.NONE)
+				//일꾼 수확 완료 대기시 미션에 체크 (once, as it is collected: RecvCollectPacket sets this motion again; not as it arrives or at login)
+				switch (last == motion ? type : HarvestType.NONE)
 				{
 				case HarvestType.MEAT :		//사냥
 					{
@@ -722,6 +724,7 @@ public class Worker : MonoBehaviour
 				{
 					m_Building = (BuildingNames)output["building"].AsInt;
 					m_State = WorkerState.IDLE;
+					SetMotion(WorkerMotion.HARVEST_WAIT, m_Harvest);	// the harvest counts toward the quests
 					SetMotion(WorkerMotion.WAIT, HarvestType.NONE);
 					m_Tool = 0;
 					m_Resource = 0;
