@@ -36,9 +36,15 @@ public class ProductionTests
 	static Worker Worker1 { get { return Extern.m_WorkerDic[1]; } }
 
 	[Fact]
-	public void ProduceAtFarm()	// J23
+	public void ProduceAtFarm()	// J23, the grain's research at its top level (the crop's time a fifth of a stage each second)
 	{
-		using var game = Village(a => { Build(a, 120); a["tool"] = new JsonObject { ["3004"] = 1 }; a["dragon_times"] = 0; });	// 22 s
+		using var game = Village(a =>
+		{
+			Build(a, 120);
+			a["tool"] = new JsonObject { ["3004"] = 1 };
+			a["dragon_times"] = 0;	// 22 s
+			a["institute"] = JsonNode.Parse("{\"production401\":{\"product\":401,\"level\":3,\"finish_time\":\"\"}}");
+		});
 		game.Run("click Building_120");
 		Assert.Equal("Farm 1", Game.Label("ProductBoxBg/LabelTitle"));
 		game.Run("click cell_0/btn_401");
@@ -47,6 +53,7 @@ public class ProductionTests
 		Assert.Equal(0, Int(game.Account("player1")["tool"]["3004"]));
 		game.Until(() => GameObject.Find("Crop_401(Clone)") != null, 30);	// the worker walked there and farms
 		Assert.Equal(WorkerState.EMPLOY, Worker1.m_State);
+		game.Until(() => Worker1.m_CurMotion == WorkerMotion.FARM_1, 25);	// it ripens in stages
 		Assert.Empty(Engine.Exceptions);
 	}
 
@@ -124,7 +131,7 @@ public class ProductionTests
 	}
 
 	[Fact]
-	public void CollectHarvest()	// J28; the waiting harvest is not reported to the quests at login
+	public void CollectHarvest()	// J28, J64: the harvest waiting at login counts toward its quest once, as it is collected
 	{
 		using var game = Village(a =>
 		{
@@ -139,11 +146,13 @@ public class ProductionTests
 		game.Run("click Worker_1");
 		game.Until(() => Int(game.Account("player1")["resource"]["1002"]) == 2);
 		Assert.Equal(105, Int(game.Account("player1")["chief"]["exp"]));
+		game.Until(() => Int(game.Account("player1")["quest"]["4"]["count"]) == 1);
 		game.Until(() => GameObject.Find("ResourceInven(Clone)") != null);	// the harvest flies to the warehouse gauge
 		Assert.Equal(WorkerState.IDLE, Worker1.m_State);
 		Assert.Equal(BuildingNames.BONEFIRE, Worker1.m_Building);
 		game.Until(() => GameObject.Find("ResourceInven(Clone)") == null);
 		Assert.Equal(105, WorldManager.GetPtr().m_Chief.m_Exp.INT);
+		Assert.Equal(1, Int(game.Account("player1")["quest"]["4"]["count"]));
 		Assert.Empty(Engine.Exceptions);
 	}
 
