@@ -51,44 +51,25 @@ public class ShopQuestTests
 	}
 
 	[Fact]
-	public void GetGems()	// J59: the store answers unpaid; paid only by the test's own call; the China build's free gems
+	public void GetGems()	// J59: the China build's free gems (an ad, then SHOP_FREE_BUY), the day's last one, then none left
 	{
-		using var game = Enter();
+		using var game = Enter(a => { a["left_date"] = Now().Substring(0, 10); a["left_num"] = 1; });
 		game.Run("click GetDiaBtn");
-		Assert.NotNull(GameObject.Find("ShopBoxBg"));
 		Assert.Equal("shop_3", GameObject.Find("TabBtn_0").GetComponent<UIButton>().normalSprite);
 		Assert.False(GameObject.Find("ShopGrid").transform.Find("cell_0").gameObject.activeSelf);	// only the last gem offer shows
-		Assert.Equal("免费钻石(今日可领取5次)", Game.Label("ShopGrid/cell_1/ShopTitle"));
+		Assert.Equal("免费钻石(今日可领取1次)", Game.Label("ShopGrid/cell_1/ShopTitle"));
 
-		game.Run("click shop_btn_1", "wait 1");
-		Assert.Equal(100, Saved(game, "dia"));
-		Assert.Equal("100", Game.Label("Top_Interface/DiaCnt"));
-		Assert.Null(GameObject.Find("MsgBoxBg"));
+		game.Run("click shop_btn_1");
+		game.Until(() => GameObject.Find("MsgBoxBg") != null);
+		Assert.Equal(Extern.GetMsg("SUCCESS_BUY"), Game.Label("MsgBoxBg/Text"));
+		Assert.Equal(150, Saved(game, "dia"));
+		Assert.Equal(0, (int)game.Account("player1")["left_num"]);
+		Assert.Equal("150", Game.Label("Top_Interface/DiaCnt"));
+		Assert.Equal("免费钻石(今日可领取0次)", Game.Label("ShopGrid/cell_1/ShopTitle"));
 
-		try
-		{
-			IAP.m_TestPay = true;
-			game.Run("click shop_btn_1");
-			game.Until(() => GameObject.Find("MsgBoxBg") != null);
-			Assert.Equal(Extern.GetMsg("SUCCESS_BUY"), Game.Label("MsgBoxBg/Text"));
-			Assert.Equal(150, Saved(game, "dia"));
-			Assert.Equal(1, Saved(game, "v_point"));
-			Assert.Equal("150", Game.Label("Top_Interface/DiaCnt"));
-			Assert.Equal("1", Game.Label("ShopBoxBg/VipExp").Split('/')[0]);
-			game.Run("click OkBtn");
-		}
-		finally { IAP.m_TestPay = false; }
-
-		try
-		{
-			Network.CHINA_FGT = true;
-			game.Run("click shop_btn_1");
-			game.Until(() => GameObject.Find("MsgBoxBg") != null);
-			Assert.Equal(200, Saved(game, "dia"));
-			Assert.Equal(4, (int)game.Account("player1")["left_num"]);
-			Assert.Equal("免费钻石(今日可领取4次)", Game.Label("ShopGrid/cell_1/ShopTitle"));
-		}
-		finally { Network.CHINA_FGT = false; }
+		game.Run("click OkBtn", "click shop_btn_1");
+		Assert.Equal("今日购买钻石次数已达上限", Game.Label("MsgBoxBg/Text"));
+		Assert.Equal(150, Saved(game, "dia"));
 		Assert.Empty(Engine.Exceptions);
 	}
 
@@ -132,7 +113,7 @@ public class ShopQuestTests
 	}
 
 	[Fact]
-	public void UfoTrader()	// J62: the countdown, the landing, the gem offer's icon, a buy
+	public void UfoTrader()	// J62: the countdown, the landing, the gem offer's icon, a gem good bought
 	{
 		using var game = Enter(a => a["ufo"] = JsonNode.Parse("{\"open\":\"" + Now(16) + "\",\"close\":\"" + Now(300) + "\",\"products\":[" +
 			"{\"no\":1,\"gem\":5,\"item_type\":0,\"item_no\":0,\"item_count\":10}," +
@@ -144,12 +125,10 @@ public class ShopQuestTests
 
 		game.Run("click Ufo(Clone)");
 		Assert.Equal("icon_dia", GameObject.Find("UfoCell_1/Icon").GetComponent<UITexture>().mainTexture.name);
-		game.Run("click ufo_store_2");
+		game.Run("click ufo_store_1");
 		game.Until(() => GameObject.Find("UfoBoxBg") == null);
-		JsonObject account = game.Account("player1");
-		Assert.Equal(90, (int)account["chief"]["dia"]);
-		Assert.Equal(1, (int)account["treasure"]["2001"]);
-		Assert.Equal(1, WorldManager.GetPtr().m_Chief.GetTreasureItemCount((TreasureItems)2001));
+		Assert.Equal(100 - 5 + 10, Saved(game, "dia"));
+		Assert.Equal("105", Game.Label("Top_Interface/DiaCnt"));
 		game.Until(() => GameObject.Find("Ufo(Clone)") == null, 30);	// it departs
 		Assert.Empty(Engine.Exceptions);
 	}
@@ -303,13 +282,19 @@ public class ShopQuestTests
 	}
 
 	[Fact]
-	public void Mail()	// J68
+	public void Mail()	// J68: a mail listed, not taken, is still in the box at the next start and taken then
 	{
 		using var game = Enter(a => a["post"][0]["new"] = 1);
 		Assert.True(GameObject.Find("NewPost").GetComponent<UISprite>().enabled);
 		game.Run("click PostBtn");
 		game.Until(() => GameObject.Find("PostBoxBg") != null);
 		Assert.False(GameObject.Find("NewPost").GetComponent<UISprite>().enabled);
+		game.Run("click PostBoxBg/CloseBtn");
+		game.Restart();
+		LogIn(game);
+		game.Run("click PostBtn");
+		game.Until(() => GameObject.Find("PostBoxBg") != null);
+		Assert.Equal("1", Game.Label("PostBoxBg/PostCnt"));
 		Assert.Equal("x10", Game.Label("RewardIcon/RewardCnt"));
 		game.Run("click ReceiveBtn");
 		game.Until(() => GameObject.Find("MsgBoxBg") != null);

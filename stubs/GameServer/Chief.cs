@@ -94,7 +94,7 @@ namespace GameServer
 			Out["left_num"] = G(A, "left_num");
 			Out["adv_expiretime"] = G(A, "adv_expiretime");
 			bool sold = O(A, "cart").Any(p => G(p.Value, "state") == Code.CART_SOLD_OUT);
-			bool post = ((JsonArray)A["post"]).Any(p => G(p, "new") == 1);
+			bool post = ((JsonArray)A["post"]).Count > 0;	// mail held is mail not taken (POST_REWARD removes it)
 			Out["event_flag"] = (sold ? Code.FLAG_CART_SELL : 0) | (post ? Code.FLAG_POST : 0);
 			return Code.OK;
 		}

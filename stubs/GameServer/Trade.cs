@@ -511,7 +511,9 @@ namespace GameServer
 			int result = Charge(0, G(p, "gem"), 0);
 			if (result != Code.OK)
 				return result;
-			if (G(p, "item_type") == 1)
+			if (G(p, "item_type") == 0)
+				Reward(Code.GEM, G(p, "item_count"));
+			else if (G(p, "item_type") == 1)
 				Reward(Code.GOLD_ITEM, G(p, "item_count"));
 			else if (G(p, "item_type") == 2)
 				Reward(Code.TICKET_ITEM, G(p, "item_count"));

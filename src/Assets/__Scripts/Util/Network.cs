@@ -34,7 +34,7 @@ public class Network
 	public static int VERSION = 10100;		// ver 1.01.00
 	public static bool USE_ADMOB = true;	// AdMob's interstitial on the logo and title; rewarded ads are TTAdHolder's
 	public static bool EMULATOR = false;	// a phone build: touches scroll and pinch the map
-	public static bool CHINA_FGT = false;	// true: gems by ad (SHOP_FREE_BUY) instead of the store (SHOP_INFO, IAP)
+	public static bool CHINA_FGT = true;	// the China build (ShopBox needAD): gems by ad (SHOP_FREE_BUY) instead of the store (SHOP_INFO, IAP)
 
 	private const int SESSION_ERROR = 1000;	// the server does not know the session
 	private const int RESOURCE_FULL = 1006;	// the resource warehouse has no room for what the command brings
