@@ -181,7 +181,7 @@ public class MartTests : IDisposable
 	}
 
 	[Fact]
-	public void CallShipNow()	// J44, J84 (123); the mart is open only with the hall built too
+	public void CallShipNow()	// J44, J84 (123); the mart is open only with the hall built too; a call short of gems, then one paid
 	{
 		using var game = Village(a =>
 		{
@@ -192,7 +192,7 @@ public class MartTests : IDisposable
 		Assert.Equal(string.Format(Extern.GetMsg("MART_OPEN_CONDITION"), "Harbor"), Game.Label("MsgBoxBg/Text"));
 		Assert.Null(GameObject.Find("HarborBoxBg"));
 
-		game.Restart("player1", a => Build(a, 121));
+		game.Restart("player1", a => { Build(a, 121); a["chief"]["dia"] = 5; });
 		game.LogIn();
 		game.Run("click Building_123");
 		game.Until(() => Game.Label("TutorialBg/Text") == "Call the ship to bring customers.");	// the first time: the harbor's tutorial
@@ -201,9 +201,16 @@ public class MartTests : IDisposable
 		Assert.Equal("2/5", Game.Label("HarborBoxBg/GuestCnt"));
 		Assert.Equal("x12", Game.Label("CallShipBtn/DiaCnt"));	// an hour to wait: 12 gems
 		game.Run("click CallShipBtn");
+		game.Until(() => GameObject.Find("MsgBoxBg") != null);
+		Assert.Equal("Network error 3303", Game.Label("MsgBoxBg/Text"));
+		game.Run("click OkBtn", "click PostBtn");	// the mail's 10 gems
+		game.Until(() => GameObject.Find("PostBoxBg") != null);
+		game.Run("click ReceiveBtn");
+		game.Until(() => GameObject.Find("MsgBoxBg") != null);
+		game.Run("click OkBtn", "click PostBoxBg/CloseBtn", "wait 0.5", "click Building_123", "click CallShipBtn");
 		game.Until(() => GameObject.Find("Ship(Clone)") != null);
-		game.Until(() => Game.Label("Top_Interface/DiaCnt") == "88");
-		Assert.Equal(88, Chief(game, "dia"));
+		game.Until(() => Game.Label("Top_Interface/DiaCnt") == "3");
+		Assert.Equal(3, Chief(game, "dia"));
 		Assert.False(game.Account("player1")["mart"]["guest"].AsObject().ContainsKey("g1"));
 		Assert.Empty(Engine.Exceptions);
 	}
@@ -250,6 +257,14 @@ public class MartTests : IDisposable
 		game.Run("click ServiceGiveBoxBg/AcceptBtn");
 		game.Until(() => Guest("g1").m_Buy && GameObject.Find("ServiceGiveBoxBg") == null);
 		Assert.Equal(1, (int)Saved(game, "g1")["step"]);
+		Assert.Equal(2, (int)game.Account("player1")["resource"]["1002"]);
+		Assert.Equal(801, Chief(game, "exp"));
+
+		string finish = (string)Saved(game, "g1")["finish"];
+		game.Run("click Guest_g1", "click ServiceGiveBoxBg/AcceptBtn");	// on his way to the counter: refused, nothing moves
+		game.Until(() => GameObject.Find("MsgBoxBg") != null);
+		Assert.Equal("Network error 1001", Game.Label("MsgBoxBg/Text"));
+		Assert.Equal(finish, (string)Saved(game, "g1")["finish"]);
 		Assert.Equal(2, (int)game.Account("player1")["resource"]["1002"]);
 		Assert.Equal(801, Chief(game, "exp"));
 		Assert.Empty(Engine.Exceptions);

@@ -175,7 +175,8 @@ public class PetMiniGameTests
 		game.Until(() => WorldManager.GetPtr().m_PlayingMiniGameType == MiniGameTypes.MAX);
 		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(MineGameManager)));
 		Assert.Null(GameObject.Find("BuildingStorage(Clone)"));
-		Assert.Equal(9, (int)game.Account("player1")["chief"]["ticket"]);
+		game.Until(() => WorldManager.GetPtr().m_Chief.m_Ticket.INT == 8, 5);	// one to start, one to continue
+		Assert.Equal(8, (int)game.Account("player1")["chief"]["ticket"]);
 		Assert.Empty(Engine.Exceptions);
 	}
 

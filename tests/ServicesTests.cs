@@ -122,21 +122,25 @@ public class ServicesTests
 	}
 
 	[Fact]
-	public void LocalPush()	// J88
+	public void LocalPush()	// J88: the gold mine's collect sets the push for when it is full; with the alarm off nothing is sent
 	{
-		using var game = Village();
-		using (var log = new Log())
+		static string Mine() { return DateTime.Now.AddSeconds(-180).ToString("yyyy-MM-dd HH:mm:ss"); }
+		using var game = Game.Village(a => { a["chief"]["lv"] = 3; a["gold_mine"] = Mine();
+			a["building"]["133"] = JsonNode.Parse("{\"building_id\":133,\"level\":1,\"finish\":\"\"}"); });
+		string Collect()
 		{
-			Extern.LocalPush(LOCAL_PUSH.GOLD_MINE, 600);
-			Assert.Contains("CallStatic SetLocalPush(The gold mine is full., Jurassic Village, The gold mine is full., 600, 0)", log.Text);
+			game.Until(() => GameObject.Find("BuildingStorage(Clone)") != null);
+			using var log = new Log();
+			game.Run("click Building_133", "click NormalBtn");
+			game.Until(() => Game.Label("Top_Interface/GoldCnt") == "5,180");
+			return log.Text;
 		}
+		Assert.Contains("CallStatic SetLocalPush(The gold mine is full., Jurassic Village, The gold mine is full., 960, 0)", Collect());
 		game.Run("click Setup", "click AlarmBtn");
 		Assert.Equal("OFF", Game.Label("AlarmState"));
-		using (var log = new Log())
-		{
-			Extern.LocalPush(LOCAL_PUSH.GOLD_MINE, 600);	// with the alarm off nothing is sent
-			Assert.DoesNotContain("SetLocalPush", log.Text);
-		}
+		game.Restart("player1", a => { a["chief"]["gold"] = 5000; a["gold_mine"] = Mine(); });
+		game.LogIn();
+		Assert.DoesNotContain("SetLocalPush", Collect());
 		Assert.Empty(Engine.Exceptions);
 	}
 

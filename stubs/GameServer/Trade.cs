@@ -94,7 +94,7 @@ namespace GameServer
 		int MART_GIVE()
 		{
 			JsonObject g = Guest();
-			if (g == null)
+			if (g == null || G(g, "step") != Code.SHOPPING)	// a guest already served is not served again
 				return Code.REQUEST;
 			var item = Wished(g["wish"]);
 			int result = Charge(0, 0, N("require_dia"), item);
@@ -165,7 +165,7 @@ namespace GameServer
 
 		int MART_GAME_RESULTPRE() { return MartGame(1); }
 
-		int MART_GAME_RESULT() { return MartGame(N("grade") == 0 ? 0 : N("is_adv") == 1 ? 2 : 1); }
+		int MART_GAME_RESULT() { Inc(C, "ticket", -Math.Min(N("continue"), G(C, "ticket"))); return MartGame(N("grade") == 0 ? 0 : N("is_adv") == 1 ? 2 : 1); }
 
 		// ---- the merchant: A.merchant = {visit_time, left_time, state_<i>, item_<i>}
 		JsonObject Merchant { get { return O(A, "merchant"); } }

@@ -115,6 +115,7 @@ namespace GameServer
 
 		int BUILDING_GAME_RESULT()
 		{
+			Inc(C, "ticket", -Math.Min(N("continue"), G(C, "ticket")));	// a ticket for each continue
 			Out["chief"] = Chief();
 			if (N("success") == 0)
 				return Code.OK;

@@ -415,6 +415,7 @@ public class MartManager : MonoBehaviour {
 				break;
 				
 			default:
+				m_bCallShip = false;	// no ship comes: the harbor opens and the ship can be asked again
 				Network.GetPtr().NetError(result);
 				break;
 		}
