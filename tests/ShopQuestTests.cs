@@ -154,7 +154,7 @@ public class ShopQuestTests
 	}
 
 	[Fact]
-	public void StoryQuestProgress()	// J64: a hunt's harvest counts for "hunt a Manman"
+	public void StoryQuestProgress()	// J64: a hunt's harvest counts for "hunt a Manman" once it is collected
 	{
 		using var game = Enter(a =>
 		{
@@ -166,7 +166,9 @@ public class ShopQuestTests
 			a["worker"]["1"]["finish_time"] = Now(25);
 		});
 		Assert.False(GameObject.Find("Grid/cell_2/StateIcon").GetComponent<UISprite>().enabled);
-		game.Until(() => (int)game.Account("player1")["quest"]["2"]["state"] == 2, 40);
+		game.Until(() => Extern.m_WorkerDic[1].m_CurMotion == WorkerMotion.HARVEST_WAIT, 40);
+		game.Run("click Worker_1");
+		game.Until(() => (int)game.Account("player1")["quest"]["2"]["state"] == 2);
 		Assert.Equal(1, (int)game.Account("player1")["quest"]["2"]["count"]);
 		game.Until(() => GameObject.Find("Grid/cell_2/StateIcon").GetComponent<UISprite>().enabled);
 		Assert.Equal("quest_5", GameObject.Find("Grid/cell_2/StateIcon").GetComponent<UISprite>().spriteName);
