@@ -204,7 +204,7 @@ public class ShopQuestTests
 	public void DailyQuestsRefreshOnce()	// J65: at the refresh time the new quests are asked for once, not every frame
 	{
 		using var game = Enter(a => a["daily"] = JsonNode.Parse("{\"refresh\":\"" + Now(20) + "\",\"quest\":{}}"));
-		game.Until(() => Extern.GetRemainderTimeFromSecond(QuestManager.GetPtr().m_RefreshTime) <= 0, 25);
+		game.Until(() => Extern.GetRemainderTimeFromSecond(QuestManager.GetPtr().m_RefreshTime) <= 1, 25);	// a second before (at 0 the game asks and moves it on in the same frame)
 		var asked = new System.Collections.Generic.HashSet<GameObject>();
 		game.Until(() =>
 		{
