@@ -1,6 +1,5 @@
 // The village map, its HUD and its events (notes/jobs.md J9-J17, J83).
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -20,12 +19,7 @@ public class WorldMapTests
 	[Fact]
 	public void ScrollAndZoom()	// J10
 	{
-		using var game = new Game();	// Game.Village's account, logged in while the opening zoom still runs
-		JsonObject account = Game.NewAccount("player1", "Rex");
-		account["chief"]["lv"] = 13;	// no level tutorial at 13
-		File.WriteAllText(Path.Combine(game.Data, "player1.json"), account.ToJsonString());
-		game.Restart();
-		game.LogIn(false);
+		using var game = Game.Village(a => a["chief"]["lv"] = 13, false);	// no level tutorial at 13; the opening zoom still runs
 		Assert.True(MapCamera.orthographicSize > 400);
 		game.Run("pinch 1.2");	// a pinch during it: the zoom still ends at 350, and stays
 		game.Until(() => MapCamera.orthographicSize <= 350, 10);
