@@ -42,7 +42,7 @@ public class FindPath {
 		
 		if (result == true) {
 			string key = m_Goal.x.ToString() + "_" + m_Goal.y.ToString();
-			ReversePos(m_Tile[key], path);
+			ReversePos(m_Tile.ContainsKey(key) ? m_Tile[key] : cTile, path);
 		}
 		
 		return path;
