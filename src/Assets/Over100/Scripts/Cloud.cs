@@ -103,7 +103,7 @@ public class Cloud : MonoBehaviour {
             System.IntPtr ptr = System.Runtime.InteropServices.GCHandle.ToIntPtr(handle); 
         }
 
-        string tip_texxt = Extern.m_Parse.Tips(Extern.m_Config.m_TipLv);
+        string tip_texxt = (Extern.m_Parse != null) ? Extern.m_Parse.Tips(Extern.m_Config.m_TipLv) : string.Empty;
 
         if (tip_texxt.Contains("Facebook"))
         {
