@@ -37,6 +37,7 @@ public class AdmobManager : MonoBehaviour
                 return;
             }
 
+            m_LoadDoneFullBanner = false;
             interstitial = new InterstitialAd(FullKey);
             AdRequest request = new AdRequest.Builder().Build();
             interstitial.LoadAd(request);
