@@ -66,6 +66,11 @@ public class TutorialManager : MonoBehaviour {
 			LoadBuildingTutorialData(step);
 		}
 
+		if(m_Json == null)
+		{
+			return;
+		}
+
 		InsertBone();
 		InitLabel();
 
