@@ -448,6 +448,8 @@ public class BoothSellBox : MonoBehaviour
             return;
 
         m_Tab = tab;
+        m_SellItemID = -1;
+        m_SellItemIcon.enabled = false;
         ChangeTabSpr();
     }
 

@@ -103,7 +103,10 @@ public class BoothTests
 		EndTutorial(game);
 		Assert.Equal("1", Extern.m_Config.m_BuildingTutorial["117"].Value);
 
-		game.Run("click BoothGrid/cell_0", "wait 0.5", "click TabBtn_1", "click TabBtn_0", "click item_1002");
+		game.Run("click BoothGrid/cell_0", "wait 0.5", "click item_1002", "click TabBtn_1", "click SellBtn", "wait 1");	// the resource chosen, then the tab changed: nothing is chosen
+		Assert.False(Open("MsgBoxBg"));
+		Assert.True(Open("BoothSellBoxBg"));
+		game.Run("click TabBtn_0", "click item_1002");
 		Assert.Equal("10", Game.Label("AddItem"));	// ten of the twelve held, at half the top price (ceil(10 / 2) / 2)
 		Assert.Equal("2", Game.Label("AddPrice"));
 		game.Run("hold ItemMinus 1.5");	// held: after a second it repeats each frame, down to one
