@@ -1,4 +1,4 @@
-// The booth, the other players' carts, the pterosaur nest and the merchant (notes/jobs.md J49-J58, J84 for 117 and 130).
+// The booth, the other players' carts, the pterosaur nest and the merchant.
 // Other players are other accounts of the same server: a test saves a second account that sells.
 using System;
 using System.Globalization;
@@ -71,7 +71,7 @@ public class BoothTests
 	static int Dia() { return WorldManager.GetPtr().m_Chief.m_Dia.INT; }
 
 	[Fact]
-	public void MyBoothCollectsSoldGold()	// J49
+	public void MyBoothCollectsSoldGold()
 	{
 		using var game = Start(a => a["cart"] = new JsonObject { ["0"] = Cart("player1", 0, 3, "resource", 1001, 2, 30, "Ann") });
 		game.Until(() => GameObject.Find("BoothAlert(Clone)") != null);	// the server's event flag: something sold
@@ -94,7 +94,7 @@ public class BoothTests
 	}
 
 	[Fact]
-	public void PutItemOnSale()	// J50, J84 (117)
+	public void PutItemOnSale()
 	{
 		using var game = Start(a => { });
 		game.Run("click Building_117");
@@ -128,7 +128,7 @@ public class BoothTests
 	}
 
 	[Fact]
-	public void SellMoreThanHeld()	// J50: the server lists only what the account holds
+	public void SellMoreThanHeld()	// the server lists only what the account holds
 	{
 		using var game = Start(a => a["resource"]["1002"] = 3);
 		Extern.m_Config.CompleteBuildingTutorial(117);
@@ -146,7 +146,7 @@ public class BoothTests
 	}
 
 	[Fact]
-	public void AdvertiseThenDiscard()	// J51
+	public void AdvertiseThenDiscard()
 	{
 		using var game = Start(a => a["cart"] = new JsonObject { ["0"] = Cart("player1", 0, 2, "resource", 1001, 2, 20) });
 		game.Run("click Building_117");
@@ -175,7 +175,7 @@ public class BoothTests
 	}
 
 	[Fact]
-	public void AddBoothSlot()	// J52
+	public void AddBoothSlot()
 	{
 		using var game = Start(a => a["cart"] = new JsonObject { ["0"] = Cart("player1", 0, 2, "resource", 1001, 2, 20) });
 		game.Run("click Building_117");
@@ -193,7 +193,7 @@ public class BoothTests
 	}
 
 	[Fact]
-	public void BrowseOtherCarts()	// J53
+	public void BrowseOtherCarts()
 	{
 		using var game = Start(a => { }, Seller(Cart("seller", 0, 1)));
 		game.Run("click Building_118");
@@ -212,7 +212,7 @@ public class BoothTests
 	}
 
 	[Fact]
-	public void BuyFromAnotherBooth()	// J54, and an item sold meanwhile
+	public void BuyFromAnotherBooth()	// also an item sold meanwhile
 	{
 		using var game = Start(a => { }, Seller(Cart("seller", 0, 2, "resource", 1001, 3, 12)));
 		game.Run("click Building_118");
@@ -246,7 +246,7 @@ public class BoothTests
 	}
 
 	[Fact]
-	public void NestRechargeWithGems()	// J55
+	public void NestRechargeWithGems()
 	{
 		using var game = Start(a => a["nest_time"] = Date(600));
 		game.Until(() => WorldManager.GetPtr().m_PterosaurBuilding.m_State == BuildingState.CHARGE);
@@ -265,7 +265,7 @@ public class BoothTests
 	}
 
 	[Fact]
-	public void SearchMarketWithNest()	// J56
+	public void SearchMarketWithNest()
 	{
 		using var game = Start(a => { }, Seller(Cart("seller", 0, 2, "tool", 3001, 1, 15)));
 		game.Until(() => WorldManager.GetPtr().m_PterosaurBuilding.m_State == BuildingState.READY);
@@ -279,13 +279,13 @@ public class BoothTests
 		Assert.Equal("x15", Game.Label("cell_btn_0/PriceCnt"));
 		Assert.Equal(BuildingState.CHARGE, WorldManager.GetPtr().m_PterosaurBuilding.m_State);
 		Assert.True(DateTime.Parse((string)game.Account("player1")["nest_time"], CultureInfo.InvariantCulture) > DateTime.Now);
-		game.Run("click UserCartGrid/cell_btn_0");	// on to J54
+		game.Run("click UserCartGrid/cell_btn_0");	// on to buying it
 		game.Until(() => Open("BuyUserCartBg"));
 		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Fact]
-	public void MerchantAway()	// J57
+	public void MerchantAway()
 	{
 		using var game = Start(a => a["merchant"] = new JsonObject { ["visit_time"] = Date(600), ["left_time"] = Date(4200),
 			["state_0"] = 0, ["item_0"] = Wish("resource", 1002, 2), ["state_1"] = 0, ["item_1"] = Wish("tool", 3001, 1), ["state_2"] = 0, ["item_2"] = Wish("treasure", 2001, 1) });
@@ -307,7 +307,7 @@ public class BoothTests
 	}
 
 	[Fact]
-	public void TradeWithMerchant()	// J58, J84 (130), short of an item
+	public void TradeWithMerchant()	// short of an item
 	{
 		using var game = Start(a => a["merchant"] = new JsonObject { ["visit_time"] = Date(-60), ["left_time"] = Date(3540),
 			["state_0"] = 0, ["item_0"] = Wish("resource", 1002, 2), ["state_1"] = 0, ["item_1"] = Wish("tool", 3001, 1), ["state_2"] = 0, ["item_2"] = Wish("treasure", 2001, 2) });

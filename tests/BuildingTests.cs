@@ -1,5 +1,4 @@
-// Buildings: locked info, build, finish, upgrade; the stock, where to get an item, gems for what is missing (notes/jobs.md
-// J18-J22, J37-J39).
+// Buildings: locked info, build, finish, upgrade; the stock, where to get an item, gems for what is missing.
 using System;
 using System.Globalization;
 using System.Text.Json.Nodes;
@@ -23,7 +22,7 @@ public class BuildingTests
 	static JsonNode Saved(Game game, int building) { return game.Account("player1")["building"][building.ToString()]; }
 
 	[Fact]
-	public void LockedBuildingInfo()	// J18
+	public void LockedBuildingInfo()
 	{
 		using var game = Village(a => { });
 		game.Run("click Building_124");	// Farm 2 opens at level 5
@@ -36,7 +35,7 @@ public class BuildingTests
 	}
 
 	[Fact]
-	public void BuildWithGold()	// J19
+	public void BuildWithGold()
 	{
 		using var game = Village(a => { });
 		Building hut = At(BuildingNames.HUNTERS_HUT);
@@ -59,7 +58,7 @@ public class BuildingTests
 	}
 
 	[Fact]
-	public void BuildShortOfAnItemPaidWithGems()	// J19, J39
+	public void BuildShortOfAnItemPaidWithGems()
 	{
 		using var game = Village(a => { });
 		game.Run("click Building_118");	// the bullock cart takes 2 resource 1003 (a gem each), none held
@@ -67,7 +66,7 @@ public class BuildingTests
 		game.Run("click AcceptBtn");
 		Assert.Equal("x2", Game.Label("NotEnoughBoxBg/BuyBtn/labelDia"));
 		Assert.Equal("2", Game.Label("NotEnoughBoxBg/NotEnoughScroll/NotEnoughGrid/cell_0/Cnt"));
-		Assert.NotNull(GameObject.Find("res_1003"));	// its icon tells where to get it (J38)
+		Assert.NotNull(GameObject.Find("res_1003"));	// its icon tells where to get it
 		game.Run("click BuyBtn");
 		game.Until(() => At(BuildingNames.BULLOCK_CART).m_State == BuildingState.REPAIR);
 		Assert.Null(GameObject.Find("NotEnoughBoxBg"));
@@ -79,7 +78,7 @@ public class BuildingTests
 	}
 
 	[Fact]
-	public void PortalFinishesOnItsOwn()	// J20
+	public void PortalFinishesOnItsOwn()
 	{
 		using var game = Village(a => Set(a, 105, 0, In(30)));	// the pickaxe (a mini-game portal) is being built
 		Building pickaxe = At(BuildingNames.PICKAXE);
@@ -94,7 +93,7 @@ public class BuildingTests
 	}
 
 	[Fact]
-	public void FinishNowWithGems()	// J21
+	public void FinishNowWithGems()
 	{
 		using var game = Village(a => Set(a, 106, 0, In(600)));
 		game.Run("click Building_106", "wait 0.5");	// the saw, a portal, in REPAIR
@@ -110,7 +109,7 @@ public class BuildingTests
 	}
 
 	[Fact]
-	public void FinishNowWithTooFewGems()	// J21: the server refuses
+	public void FinishNowWithTooFewGems()	// the server refuses
 	{
 		using var game = Village(a => { Set(a, 106, 0, In(600)); a["chief"]["dia"] = 1; });
 		game.Run("click Building_106", "click CompleteBtn");
@@ -123,7 +122,7 @@ public class BuildingTests
 	}
 
 	[Fact]
-	public void UpgradeWarehouse()	// J22
+	public void UpgradeWarehouse()
 	{
 		using var game = Village(a => { a["chief"]["gold"] = 20; a["chief"]["dia"] = 0; });
 		game.Run("click Building_102", "click IncreaseBtn");
@@ -152,7 +151,7 @@ public class BuildingTests
 	}
 
 	[Fact]
-	public void StockAndWhereToGetAnItem()	// J37, J38
+	public void StockAndWhereToGetAnItem()
 	{
 		using var game = Village(a =>
 		{
@@ -185,7 +184,7 @@ public class BuildingTests
 	}
 
 	[Fact]
-	public void NewKindFillsWarehouse()	// J37: a new kind of item counts towards the full balloon
+	public void NewKindFillsWarehouse()	// a new kind of item counts towards the full balloon
 	{
 		using var game = Village(a => StoneInPickaxe(a, 34));
 		Assert.Null(GameObject.Find("FullBalloon(Clone)"));	// 34 of 50
@@ -196,7 +195,7 @@ public class BuildingTests
 	}
 
 	[Fact]
-	public void FullWarehouseRefuses()	// J37: the server has no room, the player is told
+	public void FullWarehouseRefuses()	// the server has no room, the player is told
 	{
 		using var game = Village(a => StoneInPickaxe(a, 49));
 		game.Run("click Building_105");

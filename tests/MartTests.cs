@@ -1,4 +1,4 @@
-// The task board, the gold mine, the harbor, the mart hall and the cashier (notes/jobs.md J40-J48, J84 for 115 and 123).
+// The task board, the gold mine, the harbor, the mart hall and the cashier.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -59,7 +59,7 @@ public class MartTests : IDisposable
 	static int Chief(Game game, string key) { return (int)game.Account("player1")["chief"][key]; }
 
 	[Fact]
-	public void TaskBoardDelivery()	// J40, J84 (115)
+	public void TaskBoardDelivery()
 	{
 		using var game = Village(a =>
 		{
@@ -91,7 +91,7 @@ public class MartTests : IDisposable
 	}
 
 	[Fact]
-	public void TaskBoardDiscardAndShort()	// J40: a discarded order's cooldown bought off with gems; an order short of its item
+	public void TaskBoardDiscardAndShort()	// a discarded order's cooldown bought off with gems; an order short of its item
 	{
 		using var game = Village(a =>
 		{
@@ -120,7 +120,7 @@ public class MartTests : IDisposable
 	}
 
 	[Fact]
-	public void GoldMineInfo()	// J41
+	public void GoldMineInfo()
 	{
 		using var game = Village(a => { Build(a, 133); a["gold_mine"] = At(-40); });
 		game.Run("click Building_133");	// no gold yet: the mine's box with its rate
@@ -138,7 +138,7 @@ public class MartTests : IDisposable
 	}
 
 	[Fact]
-	public void GoldMineCollect()	// J42: normal, then doubled after the ad; the pile stops at max_gold
+	public void GoldMineCollect()	// normal, then doubled after the ad; the pile stops at max_gold
 	{
 		using var game = Village(a => { Build(a, 133); a["gold_mine"] = At(-180); });
 		game.Until(() => GameObject.Find("BuildingStorage(Clone)") != null);
@@ -158,7 +158,7 @@ public class MartTests : IDisposable
 	}
 
 	[Fact]
-	public void ShipArrives()	// J43
+	public void ShipArrives()
 	{
 		using var game = Village(a =>
 		{
@@ -181,7 +181,7 @@ public class MartTests : IDisposable
 	}
 
 	[Fact]
-	public void CallShipNow()	// J44, J84 (123); the mart is open only with the hall built too; a call short of gems, then one paid
+	public void CallShipNow()	// the mart is open only with the hall built too; a call short of gems, then one paid
 	{
 		using var game = Village(a =>
 		{
@@ -216,7 +216,7 @@ public class MartTests : IDisposable
 	}
 
 	[Fact]
-	public void ServeFromHall()	// J45, and a guest whose item is short
+	public void ServeFromHall()	// also a guest whose item is short
 	{
 		using var game = Village(a =>
 		{
@@ -244,7 +244,7 @@ public class MartTests : IDisposable
 	}
 
 	[Fact]
-	public void ServeByTap()	// J46
+	public void ServeByTap()
 	{
 		using var game = Village(a =>
 		{
@@ -271,7 +271,7 @@ public class MartTests : IDisposable
 	}
 
 	[Fact]
-	public void CashierIncome()	// J47
+	public void CashierIncome()
 	{
 		using var game = Village(a => Mart(a, At(3600), Customer("g3", 1, 1004, At(-2))));
 		game.Until(() => GameObject.Find("BuildingStorage(Clone)") != null);	// the guest has paid
@@ -285,7 +285,7 @@ public class MartTests : IDisposable
 	}
 
 	[Fact]
-	public void CounterList()	// J48: a guest leaves while the list is open, then a ticket for the next one's game
+	public void CounterList()	// a guest leaves while the list is open, then a ticket for the next one's game
 	{
 		using var game = Village(a =>
 		{
@@ -302,13 +302,13 @@ public class MartTests : IDisposable
 		Assert.Equal(0, Chief(game, "ticket"));
 		Assert.Equal("g3", Extern.m_GuestID);
 		Assert.True(Guest("g3").m_IsPlayMiniGame);
-		Assert.Equal(MiniGameTypes.CASHIER, WorldManager.GetPtr().m_PlayingMiniGameType);	// the game itself is J78's
+		Assert.Equal(MiniGameTypes.CASHIER, WorldManager.GetPtr().m_PlayingMiniGameType);	// the game itself is CashierGame's
 		game.Until(() => UnityEngine.Object.FindObjectOfType(typeof(CasherGameManager)) != null);
 		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Fact]
-	public void CounterWithoutTickets()	// J48: no ticket, or the ticket button: the shop's tickets
+	public void CounterWithoutTickets()	// no ticket, or the ticket button: the shop's tickets
 	{
 		using var game = Village(a =>
 		{

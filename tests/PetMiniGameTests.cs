@@ -1,4 +1,4 @@
-// Pets and the five mini-games (notes/jobs.md J71-J82, J85): played with the host's taps on an account saved for each job.
+// Pets and the five mini-games: played with the host's taps on an account saved for each job.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,7 +34,7 @@ public class PetMiniGameTests
 	static bool Popup(string name) { return Extern.m_PopupList.Any(p => p != null && p.name.StartsWith(name)); }
 
 	[Fact]
-	public void BuyPet()	// J71
+	public void BuyPet()
 	{
 		using var game = Village(a => Building(a, 129));
 		Open(game, "Building_129", "PetBoxBg");
@@ -51,7 +51,7 @@ public class PetMiniGameTests
 	}
 
 	[Fact]
-	public void RefusedBuyShowsPetBoxAgain()	// J71, the server refuses: too few gems
+	public void RefusedBuyShowsPetBoxAgain()	// the server refuses: too few gems
 	{
 		using var game = Village(a => { Building(a, 129); a["chief"]["dia"] = 1; });
 		Open(game, "Building_129", "PetBoxBg");
@@ -63,7 +63,7 @@ public class PetMiniGameTests
 	}
 
 	[Fact]
-	public void PetInfoAndGoToMyPet()	// J72
+	public void PetInfoAndGoToMyPet()
 	{
 		using var game = Village(a => { Building(a, 129); Pet(a, "2099-01-01 00:00:00"); });
 		Open(game, "Building_129", "PetBoxBg");
@@ -81,7 +81,7 @@ public class PetMiniGameTests
 	}
 
 	[Fact]
-	public void CollectEgg()	// J73
+	public void CollectEgg()
 	{
 		using var game = Village(a => { Pet(a, "2020-01-01 00:00:00"); Exp(a); });
 		game.Until(() => PetManager.GetPtr().m_PetList[0].m_State == PetState.REWARD);
@@ -128,7 +128,7 @@ public class PetMiniGameTests
 	static int Hearts() { return Enumerable.Range(0, 3).Count(i => GameObject.Find("heart_" + i).GetComponent<UISprite>().alpha > 0); }
 
 	[Fact]
-	public void MiningGame()	// J76
+	public void MiningGame()
 	{
 		using var game = Village(a => Building(a, 105));
 		StartGame(game, "Building_105", 101);
@@ -143,7 +143,7 @@ public class PetMiniGameTests
 	}
 
 	[Fact]
-	public void ClaimRewards()	// J79
+	public void ClaimRewards()
 	{
 		using var game = Village(a => { Building(a, 105); Exp(a); });
 		StartGame(game, "Building_105", 101);
@@ -162,7 +162,7 @@ public class PetMiniGameTests
 	}
 
 	[Fact]
-	public void ContinueAndGiveUp()	// J80
+	public void ContinueAndGiveUp()
 	{
 		using var game = Village(a => Building(a, 105));
 		StartGame(game, "Building_105", 101);
@@ -181,7 +181,7 @@ public class PetMiniGameTests
 	}
 
 	[Fact]
-	public void CollectLoot()	// J81, a storage that holds treasure only
+	public void CollectLoot()	// a storage that holds treasure only
 	{
 		using var game = Village(a => { Building(a, 105); Exp(a);
 			a["storage"] = JsonNode.Parse("{\"mine\":{\"source\":101,\"result\":{\"exp\":5,\"gold\":0,\"resource\":[],\"treasure\":[{\"item\":2001,\"count\":1}]}}}"); });
@@ -196,7 +196,7 @@ public class PetMiniGameTests
 	}
 
 	[Fact]
-	public void ChooseGame()	// J74: the reward info, the ticket shop, and with no ticket the shop instead of a game
+	public void ChooseGame()	// the reward info, the ticket shop, and with no ticket the shop instead of a game
 	{
 		using var game = Village(a => { Building(a, 106); a["chief"]["ticket"] = 0; });
 		Open(game, "Building_106", "MiniGameBoxBg");
@@ -238,7 +238,7 @@ public class PetMiniGameTests
 	}
 
 	[Fact]
-	public void WoodcuttingGame()	// J77
+	public void WoodcuttingGame()
 	{
 		using var game = Village(a => Building(a, 106));
 		StartGame(game, "Building_106", 201);
@@ -264,7 +264,7 @@ public class PetMiniGameTests
 	}
 
 	[Fact]
-	public void PetTraining()	// J82, from J73 before the egg is ready
+	public void PetTraining()	// from the pet before its egg is ready
 	{
 		string egg = DateTime.Now.AddHours(1).ToString("yyyy-MM-dd HH:mm:ss");
 		using var game = Village(a => Pet(a, egg));
@@ -324,7 +324,7 @@ public class PetMiniGameTests
 	}
 
 	[Fact]
-	public void CashierGame()	// J78, entered as J48 does from the guest at the counter, and J79 for the cashier
+	public void CashierGame()	// entered from the guest at the counter, as CounterList does, and its rewards claimed
 	{
 		string finish = DateTime.Now.AddMinutes(20).ToString("yyyy-MM-dd HH:mm:ss");
 		using var game = Village(a =>
@@ -373,7 +373,7 @@ public class PetMiniGameTests
 	}
 
 	[Fact]
-	public void HuntingGame()	// J75
+	public void HuntingGame()
 	{
 		using var game = Village(a => Building(a, 104));
 		StartGame(game, "Building_104", 301);
@@ -402,7 +402,7 @@ public class PetMiniGameTests
 	}
 
 	[Fact]
-	public void HowToOverlayOnce()	// J85
+	public void HowToOverlayOnce()
 	{
 		using var game = Village(a => Building(a, 106));
 		Extern.m_Config.m_MiniGameTutorialExplain[3] = 1;	// the last time it shows

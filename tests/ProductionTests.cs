@@ -1,4 +1,4 @@
-// Production, tools, harvest, hunting, research and workers (notes/jobs.md J23-J36).
+// Production, tools, harvest, hunting, research and workers.
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -36,7 +36,7 @@ public class ProductionTests
 	static Worker Worker1 { get { return Extern.m_WorkerDic[1]; } }
 
 	[Fact]
-	public void ProduceAtFarm()	// J23, the grain's research at its top level (the crop's time a fifth of a stage each second)
+	public void ProduceAtFarm()	// the grain's research at its top level (the crop's time a fifth of a stage each second)
 	{
 		using var game = Village(a =>
 		{
@@ -58,7 +58,7 @@ public class ProductionTests
 	}
 
 	[Fact]
-	public void ProduceShortOfTools()	// J23 without the pickaxe: NotEnoughBox, then the gems pay for it (J39)
+	public void ProduceShortOfTools()	// without the pickaxe: NotEnoughBox, then the gems pay for it
 	{
 		using var game = Village(a => Build(a, 108));
 		game.Run("click Building_108", "click cell_0/btn_101");
@@ -72,7 +72,7 @@ public class ProductionTests
 	}
 
 	[Fact]
-	public void MakeTools()	// J24
+	public void MakeTools()
 	{
 		using var game = Village(a => { Build(a, 112); a["resource"] = new JsonObject { ["1002"] = 1 }; a["tool_times"] = 0; });	// 30 s
 		game.Run("click Building_112", "click cell_0/btn_3001");
@@ -86,7 +86,7 @@ public class ProductionTests
 	}
 
 	[Fact]
-	public void FinishProductionWithGems()	// J25
+	public void FinishProductionWithGems()
 	{
 		using var game = Village(a => { Build(a, 108); a["worker"]["1"] = Worker(1, 108, 101, 0, At(60)); });
 		game.Run("click Building_108");
@@ -99,7 +99,7 @@ public class ProductionTests
 	}
 
 	[Fact]
-	public void OpenAnotherSlot()	// J26
+	public void OpenAnotherSlot()
 	{
 		using var game = Village(a => Build(a, 108));
 		game.Run("click Building_108");
@@ -115,7 +115,7 @@ public class ProductionTests
 	}
 
 	[Fact]
-	public void RecipeInfo()	// J27
+	public void RecipeInfo()
 	{
 		using var game = Village(a => { Build(a, 108); Build(a, 112); });
 		game.Run("click Building_108", "click Icon/btn_101");
@@ -131,7 +131,7 @@ public class ProductionTests
 	}
 
 	[Fact]
-	public void CollectHarvest()	// J28, J64: the harvest waiting at login counts toward its quest once, as it is collected
+	public void CollectHarvest()	// the harvest waiting at login counts toward its quest once, as it is collected
 	{
 		using var game = Village(a =>
 		{
@@ -157,7 +157,7 @@ public class ProductionTests
 	}
 
 	[Fact]
-	public void Hunt()	// J29, then another dinosaur with no idle worker left
+	public void Hunt()	// then another dinosaur with no idle worker left
 	{
 		using var game = Village(a => { Build(a, 107); a["dragon_times"] = 0; });	// a beginner's hunt takes 22 s
 		Dinosaur prey = DinosaurManager.GetPtr().m_FieldDino.First(d => d.CheckRequireTool()), other = DinosaurManager.GetPtr().m_FieldDino.Last(d => d != prey);
@@ -183,7 +183,7 @@ public class ProductionTests
 	}
 
 	[Fact]
-	public void FinishHuntWithGems()	// J30; the dead dinosaur leaves the field
+	public void FinishHuntWithGems()	// the dead dinosaur leaves the field
 	{
 		using var game = Village(a => { Build(a, 107); a["worker"]["1"] = Worker(1, 107, 305, 0, At(90)); });
 		Dinosaur prey = DinosaurManager.GetPtr().m_FieldDino.Single(d => d.m_Worker != null);
@@ -201,7 +201,7 @@ public class ProductionTests
 	}
 
 	[Fact]
-	public void ResearchShortOfGold()	// J31 with 5 gold of 10: NotEnoughBox, then the gems pay for it
+	public void ResearchShortOfGold()	// with 5 gold of 10: NotEnoughBox, then the gems pay for it
 	{
 		using var game = Village(a => { Build(a, 116); a["chief"]["gold"] = 5; });
 		game.Run("click Building_116", "click TabBtn_1", "click btn_101");
@@ -216,7 +216,7 @@ public class ProductionTests
 	}
 
 	[Fact]
-	public void FinishResearchWithGems()	// J32
+	public void FinishResearchWithGems()
 	{
 		using var game = Village(a =>
 		{
@@ -233,7 +233,7 @@ public class ProductionTests
 	}
 
 	[Fact]
-	public void ResearchEndsAfterHire()	// J33 with a worker hired in this session (J34)
+	public void ResearchEndsAfterHire()	// with a worker hired in this session
 	{
 		using var game = Village(a =>
 		{
@@ -250,7 +250,7 @@ public class ProductionTests
 	}
 
 	[Fact]
-	public void Hire()	// J34
+	public void Hire()
 	{
 		using var game = Village(a => { });
 		game.Run("click Building_128", "click CellBg/btn_2");
@@ -265,7 +265,7 @@ public class ProductionTests
 	}
 
 	[Fact]
-	public void HireShortOfGold()	// J34 with 10 gold of 50
+	public void HireShortOfGold()	// with 10 gold of 50
 	{
 		using var game = Village(a => a["chief"]["gold"] = 10);
 		game.Run("click Building_128", "click CellBg/btn_2", "click BuyBtn");
@@ -277,7 +277,7 @@ public class ProductionTests
 	}
 
 	[Fact]
-	public void WorkerProfile()	// J35
+	public void WorkerProfile()
 	{
 		using var game = Village(a => { Build(a, 108); a["worker"]["1"] = Worker(1, 108, 101, 0, At(60)); });
 		game.Run("click Building_128", "click cell_0/btn_1");
@@ -289,7 +289,7 @@ public class ProductionTests
 	}
 
 	[Fact]
-	public void Chat()	// J36: an idle worker and a guest waiting for the ship
+	public void Chat()	// an idle worker and a guest waiting for the ship
 	{
 		using var game = Village(a =>
 		{

@@ -1,4 +1,4 @@
-// Google Play and WeChat sign-in, the Facebook box, the options, the local push and the ads (notes/jobs.md J3, J5, J7, J86, J88-J92).
+// Google Play and WeChat sign-in, the Facebook box, the options, the local push and the ads.
 using System;
 using System.IO;
 using System.Linq;
@@ -24,7 +24,7 @@ public class ServicesTests
 	static string Sprite(string button) { return GameObject.Find(button).GetComponent<UIButton>().normalSprite; }
 
 	[Fact]
-	public void GooglePlaySignIn()	// J3
+	public void GooglePlaySignIn()
 	{
 		using var game = new Game();
 		game.Until(() => Application.loadedLevelName == "Title" && Game.Label("Info") == Extern.GetMsg("PLAY_GAME"));
@@ -53,7 +53,7 @@ public class ServicesTests
 	}
 
 	[Fact]
-	public void WeChatSignIn()	// J5
+	public void WeChatSignIn()
 	{
 		Environment.SetEnvironmentVariable("WECHAT_UNIONID", "o6_bmjrPTlm6_2sgVt7hMZOPfL2M");
 		try
@@ -80,7 +80,7 @@ public class ServicesTests
 	}
 
 	[Fact]
-	public void FaceBookBox()	// J7
+	public void FaceBookBox()
 	{
 		using var game = Village();
 		game.Run("click Setup", "click FaceBookBtn");
@@ -95,7 +95,7 @@ public class ServicesTests
 	}
 
 	[Fact]
-	public void Options()	// J86
+	public void Options()
 	{
 		using var game = Village();
 		Assert.NotNull(GameObject.Find("town_SND"));	// the village's music
@@ -122,7 +122,7 @@ public class ServicesTests
 	}
 
 	[Fact]
-	public void LocalPush()	// J88: the gold mine's collect sets the push for when it is full; with the alarm off nothing is sent
+	public void LocalPush()	// the gold mine's collect sets the push for when it is full; with the alarm off nothing is sent
 	{
 		static string Mine() { return DateTime.Now.AddSeconds(-180).ToString("yyyy-MM-dd HH:mm:ss"); }
 		using var game = Game.Village(a => { a["chief"]["lv"] = 3; a["gold_mine"] = Mine();
@@ -145,7 +145,7 @@ public class ServicesTests
 	}
 
 	[Fact]
-	public void FasterHunting()	// J89
+	public void FasterHunting()
 	{
 		using var game = Village();
 		Assert.Equal(22, Extern.GetAdjustTime(30));
@@ -167,7 +167,7 @@ public class ServicesTests
 	}
 
 	[Fact]
-	public void AdDoubledReward()	// J90
+	public void AdDoubledReward()
 	{
 		using var game = Village(daily: true);
 		int gems = (int)game.Account("player1")["chief"]["dia"];
@@ -182,7 +182,7 @@ public class ServicesTests
 	}
 
 	[Fact]
-	public void AdMob()	// J91
+	public void AdMob()
 	{
 		using var log = new Log();
 		using var game = new Game();
@@ -201,7 +201,7 @@ public class ServicesTests
 	}
 
 	[Fact]
-	public void TvAdForGems()	// J92
+	public void TvAdForGems()
 	{
 		using var game = Village();
 		int gems = WorldManager.GetPtr().m_Chief.m_Dia.INT;

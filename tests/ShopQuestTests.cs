@@ -1,4 +1,4 @@
-// The shop, VIP, UFO trader, quests, chief mission, achievements, mail, login calendar and notice (notes/jobs.md J59-J70).
+// The shop, VIP, UFO trader, quests, chief mission, achievements, mail, login calendar and notice.
 using System;
 using System.IO;
 using System.Linq;
@@ -51,7 +51,7 @@ public class ShopQuestTests
 	}
 
 	[Fact]
-	public void GetGems()	// J59: the China build's free gems (an ad, then SHOP_FREE_BUY), the day's last one, then none left
+	public void GetGems()	// the China build's free gems (an ad, then SHOP_FREE_BUY), the day's last one, then none left
 	{
 		using var game = Enter(a => { a["left_date"] = Now().Substring(0, 10); a["left_num"] = 1; });
 		game.Run("click GetDiaBtn");
@@ -74,7 +74,7 @@ public class ShopQuestTests
 	}
 
 	[Fact]
-	public void ExchangeGems()	// J60, and too few gems
+	public void ExchangeGems()	// also too few gems
 	{
 		using var game = Enter(a => a["chief"]["dia"] = 1);
 		game.Run("click GoldPlus");
@@ -95,7 +95,7 @@ public class ShopQuestTests
 	}
 
 	[Fact]
-	public void VipBenefits()	// J61
+	public void VipBenefits()
 	{
 		using var game = Enter();
 		game.Run("click DiaPlus", "click BenefitBtn");
@@ -113,7 +113,7 @@ public class ShopQuestTests
 	}
 
 	[Fact]
-	public void UfoTrader()	// J62: the countdown, the landing, the gem offer's icon, a gem good bought
+	public void UfoTrader()	// the countdown, the landing, the gem offer's icon, a gem good bought
 	{
 		using var game = Enter(a => a["ufo"] = JsonNode.Parse("{\"open\":\"" + Now(16) + "\",\"close\":\"" + Now(300) + "\",\"products\":[" +
 			"{\"no\":1,\"gem\":5,\"item_type\":0,\"item_no\":0,\"item_count\":10}," +
@@ -134,7 +134,7 @@ public class ShopQuestTests
 	}
 
 	[Fact]
-	public void StoryQuestReward()	// J63
+	public void StoryQuestReward()
 	{
 		using var game = Enter(a => a["quest"]["1"] = JsonNode.Parse("{\"quest_id\":1,\"state\":2,\"count\":2}"));
 		Assert.Equal("quest_5", GameObject.Find("Grid/cell_1/StateIcon").GetComponent<UISprite>().spriteName);
@@ -154,7 +154,7 @@ public class ShopQuestTests
 	}
 
 	[Fact]
-	public void StoryQuestProgress()	// J64: a hunt's harvest counts for "hunt a Manman" once it is collected
+	public void StoryQuestProgress()	// a hunt's harvest counts for "hunt a Manman" once it is collected
 	{
 		using var game = Enter(a =>
 		{
@@ -179,7 +179,7 @@ public class ShopQuestTests
 	}
 
 	[Fact]
-	public void DailyQuests()	// J65: buying tickets counts; the ready quest pays its gems
+	public void DailyQuests()	// buying tickets counts; the ready quest pays its gems
 	{
 		using var game = Enter();
 		UISprite mark = GameObject.Find("QuestMark").GetComponent<UISprite>();
@@ -201,7 +201,7 @@ public class ShopQuestTests
 	}
 
 	[Fact]
-	public void DailyQuestsRefreshOnce()	// J65: at the refresh time the new quests are asked for once, not every frame
+	public void DailyQuestsRefreshOnce()	// at the refresh time the new quests are asked for once, not every frame
 	{
 		using var game = Enter(a => a["daily"] = JsonNode.Parse("{\"refresh\":\"" + Now(20) + "\",\"quest\":{}}"));
 		game.Until(() => Extern.GetRemainderTimeFromSecond(QuestManager.GetPtr().m_RefreshTime) <= 1, 25);	// a second before (at 0 the game asks and moves it on in the same frame)
@@ -217,7 +217,7 @@ public class ShopQuestTests
 	}
 
 	[Fact]
-	public void ChiefMission()	// J66: hand in during the drive, the list of chiefs, the gems after it
+	public void ChiefMission()	// hand in during the drive, the list of chiefs, the gems after it
 	{
 		using var game = Enter(a =>
 		{
@@ -251,7 +251,7 @@ public class ShopQuestTests
 	}
 
 	[Fact]
-	public void Achievements()	// J67, and a level's reward taken twice
+	public void Achievements()	// also a level's reward taken twice
 	{
 		using var game = Enter(null, true);	// the day's login counts
 		game.Until(() => GameObject.Find("LoginRewardBoxBg") != null);
@@ -284,7 +284,7 @@ public class ShopQuestTests
 	}
 
 	[Fact]
-	public void Mail()	// J68: a mail listed, not taken, is still in the box at the next start and taken then
+	public void Mail()	// a mail listed, not taken, is still in the box at the next start and taken then
 	{
 		using var game = Enter(a => a["post"][0]["new"] = 1);
 		Assert.True(GameObject.Find("NewPost").GetComponent<UISprite>().enabled);
@@ -307,7 +307,7 @@ public class ShopQuestTests
 	}
 
 	[Fact]
-	public void LoginCalendar()	// J69: the day's reward doubled after the ad, and a second claim the same day
+	public void LoginCalendar()	// the day's reward doubled after the ad, and a second claim the same day
 	{
 		using var game = Enter(null, true);
 		game.Until(() => GameObject.Find("LoginRewardBoxBg") != null);
@@ -328,7 +328,7 @@ public class ShopQuestTests
 	}
 
 	[Fact]
-	public void Notice()	// J70
+	public void Notice()
 	{
 		using var game = Game.Village(a => a.Remove("daily_date"));	// a new chief's first entry
 		game.Until(() => GameObject.Find("NoticeBoxBg") != null);

@@ -1,4 +1,4 @@
-// The start of the game: logo, title, sign-up and log-in, a new chief, the village, the exit (notes/jobs.md J1-J8, J87).
+// The start of the game: logo, title, sign-up and log-in, a new chief, the village, the exit.
 using System.Diagnostics;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -8,7 +8,7 @@ using Xunit;
 public class StartTests
 {
 	[Fact]
-	public void LogoThenTitle()	// J1, J2
+	public void LogoThenTitle()
 	{
 		using var game = new Game();
 		var clock = Stopwatch.StartNew();
@@ -23,7 +23,7 @@ public class StartTests
 	}
 
 	[Fact]
-	public void SignUpAndLogIn()	// J4
+	public void SignUpAndLogIn()
 	{
 		using var game = new Game();
 		game.Run(Game.SignUp);
@@ -48,7 +48,7 @@ public class StartTests
 	}
 
 	[Fact]
-	public void NameNewChief()	// J6
+	public void NameNewChief()
 	{
 		using var game = new Game();
 		game.Run(Game.SignUp);
@@ -63,7 +63,7 @@ public class StartTests
 	}
 
 	[Fact]
-	public void EnterVillage()	// J8
+	public void EnterVillage()
 	{
 		using var game = new Game();
 		game.Run(Game.SignUp);
@@ -104,7 +104,7 @@ public class StartTests
 	}
 
 	[Fact]
-	public void ExitConfirmation()	// J87
+	public void ExitConfirmation()
 	{
 		using var game = new Game();
 		game.Run("wait 3.5", "key escape");

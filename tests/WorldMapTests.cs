@@ -1,4 +1,4 @@
-// The village map, its HUD and its events (notes/jobs.md J9-J17, J83).
+// The village map, its HUD and its events.
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -17,7 +17,7 @@ public class WorldMapTests
 	}
 
 	[Fact]
-	public void ScrollAndZoom()	// J10
+	public void ScrollAndZoom()
 	{
 		using var game = Game.Village(a => a["chief"]["lv"] = 13, false);	// no level tutorial at 13; the opening zoom still runs
 		Assert.True(MapCamera.orthographicSize > 400);
@@ -60,7 +60,7 @@ public class WorldMapTests
 	}
 
 	[Fact]
-	public void LevelUp()	// J11, J9
+	public void LevelUp()
 	{
 		using var game = Game.Village(a => { a["chief"]["lv"] = 4; a["chief"]["exp"] = 99; });	// one exp short of level 5
 		Chief chief = WorldManager.GetPtr().m_Chief;
@@ -89,7 +89,7 @@ public class WorldMapTests
 	}
 
 	[Fact]
-	public void VillagePlan()	// J12
+	public void VillagePlan()
 	{
 		using var game = Game.Village(a => a["chief"]["lv"] = 13);
 		game.Run("click UserInfo");
@@ -105,7 +105,7 @@ public class WorldMapTests
 	}
 
 	[Fact]
-	public void TicketRefill()	// J13
+	public void TicketRefill()
 	{
 		DateTime due = DateTime.Now.AddSeconds(-700);	// two tickets are due (one each 600 s), the next in 500 s
 		using var game = Game.Village(a => { a["chief"]["ticket"] = 5; a["chief"]["ticket_update"] = due.ToString("yyyy-MM-dd HH:mm:ss"); });
@@ -119,7 +119,7 @@ public class WorldMapTests
 	}
 
 	[Fact]
-	public void OrcChest()	// J15, J9
+	public void OrcChest()
 	{
 		using var game = Game.Village(a =>	// the top level, where an orc's exp does not level up; its tutorial's farm-tool shop built
 		{
@@ -158,7 +158,7 @@ public class WorldMapTests
 	}
 
 	[Fact]
-	public void DailyBuff()	// J14: the badge's box, and what it shows arrives (a count day, then a percent day)
+	public void DailyBuff()	// the badge's box, and what it shows arrives (a count day, then a percent day)
 	{
 		string past = DateTime.Now.AddSeconds(-10).ToString("yyyy-MM-dd HH:mm:ss");
 		using var game = Game.Village(a =>	// the hunting day: a stone axe made at the smithy while away
@@ -195,7 +195,7 @@ public class WorldMapTests
 	}
 
 	[Fact]
-	public void WantedDinosaur()	// J16
+	public void WantedDinosaur()
 	{
 		using var game = Game.Village(a => { a["chief"]["lv"] = 13; a["special_dino"] = new JsonArray(501); });
 		game.Until(() => GameObject.Find("WantedBoxBg") != null, 5);
@@ -211,7 +211,7 @@ public class WorldMapTests
 	}
 
 	[Fact]
-	public void GanJinManMan()	// J17
+	public void GanJinManMan()
 	{
 		using var game = Game.Village(a => { a["chief"]["lv"] = 13; a["dragon_times"] = 49; a["tool_times"] = 20; });
 		game.Run("click GanJinManManBtn");
@@ -227,7 +227,7 @@ public class WorldMapTests
 	}
 
 	[Fact]
-	public void LevelTutorial()	// J83
+	public void LevelTutorial()
 	{
 		using var game = Game.Village(a => { });	// a new chief at level 1: the hunting ground's tutorial
 		game.Until(() => GameObject.Find("TutorialBg") != null, 5);
