@@ -1,5 +1,5 @@
-// Stands in for the game's Unity scenes (not in the tree): for each scene name, the objects its scripts look up
-// (notes/views.md §a), written in the prefab files' text form, with the scene's own script, and nothing more.
+// Stands in for the game's Unity scenes (not in the tree): for each scene name, the objects its scripts look up,
+// written in the prefab files' text form, with the scene's own script, and nothing more.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
