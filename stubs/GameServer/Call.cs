@@ -1,4 +1,4 @@
-// Stands in for the game server's command handling: one Network.CMD applied to one account. The handlers (Handlers*.cs) are
+// Stands in for the game server's command handling: one Network.CMD applied to one account. The handlers (Chief.cs, Village.cs, Trade.cs, Quests.cs) are
 // methods named as the command is; each reads the request's fields, changes the account and fills the reply's output.
 using System;
 using System.Collections.Generic;

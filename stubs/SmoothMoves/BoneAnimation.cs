@@ -29,7 +29,7 @@ namespace SmoothMoves
 		}
 
 		// the Animation comes with the BoneAnimation, so that scripts can read `animation[clip]` before any clip plays
-		void Awake() { Animation clips = Clips; }
+		void Awake() { _ = Clips; }
 
 		public AnimationState this[string clipName]
 		{
