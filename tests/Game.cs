@@ -45,7 +45,7 @@ public sealed class Game : IDisposable
 	}
 
 	// player1's village as the server saves a new account once its chief is named Rex (with `others` beside it), the day's login
-	// reward taken (a test removes daily_date for it); `edit` changes it for the job, then the program starts and logs in
+	// reward taken (a test removes daily_date for it); `edit` changes it for the test, then the program starts and logs in
 	public static Game Village(Action<JsonObject> edit, params JsonObject[] others) { return Village(edit, true, others); }
 
 	// `zoomed` false: logged in while the camera's opening zoom still runs

@@ -1,4 +1,4 @@
-// Pets and the five mini-games: played with the host's taps on an account saved for each job.
+// Pets and the five mini-games: played with the host's taps on an account saved for each test.
 using System;
 using System.Collections.Generic;
 using System.Linq;

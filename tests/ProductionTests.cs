@@ -7,7 +7,7 @@ using Xunit;
 
 public class ProductionTests
 {
-	// a saved village at chief level 5 with the starting buildings and worker 1 idle; `edit` adds what the job needs. Jobs take
+	// a saved village at chief level 5 with the starting buildings and worker 1 idle; `edit` adds what the test needs. Jobs take
 	// 4 s (dragon_times 50), tools 3 s (tool_times 20).
 	static Game Village(Action<JsonObject> edit)
 	{
@@ -283,8 +283,8 @@ public class ProductionTests
 		game.Run("click Building_128", "click cell_0/btn_1");
 		Assert.Equal("Ugo", Game.Label("WorkerInfoBoxBg/WorkerName"));
 		Assert.Equal("Ugo works hard.", Game.Label("WorkerInfoBoxBg/labelExplain"));
-		Assert.Equal(Color.white, (Color)GameObject.Find("State_2").GetComponent<UISprite>().color);	// at the mine
-		Assert.NotEqual(Color.white, (Color)GameObject.Find("State_0").GetComponent<UISprite>().color);
+		Assert.Equal(Color.white, GameObject.Find("State_2").GetComponent<UISprite>().color);	// at the mine
+		Assert.NotEqual(Color.white, GameObject.Find("State_0").GetComponent<UISprite>().color);
 		Assert.Empty(Engine.Exceptions);
 	}
 

@@ -63,7 +63,6 @@ public class WorldMapTests
 	public void LevelUp()
 	{
 		using var game = Game.Village(a => { a["chief"]["lv"] = 4; a["chief"]["exp"] = 99; });	// one exp short of level 5
-		Chief chief = WorldManager.GetPtr().m_Chief;
 		for (int i = 0; i < 8 && GameObject.Find("LevelUpBoxBg") == null; i++)	// the orc gives exp or a treasure
 		{
 			TapOrc(game);
