@@ -214,24 +214,24 @@ public class WorldManager : MonoBehaviour {
 		for( int i = 0 ; i<uiButton.Length ; i++ ) {
 			
 			if(uiButton[i].name.Equals("UserInfo")) {
-				EventDelegate EvtFuctuin = new EventDelegate( UIVillageLvButton );
-				EventDelegate.Add(uiButton[i].onClick, EvtFuctuin);
+				EventDelegate evtFunction = new EventDelegate( UIVillageLvButton );
+				EventDelegate.Add(uiButton[i].onClick, evtFunction);
 			}
 			if(uiButton[i].name.Equals("Treasure")) {
-				EventDelegate EvtFuctuin = new EventDelegate( UITreasureButton );
-				EventDelegate.Add(uiButton[i].onClick, EvtFuctuin);
+				EventDelegate evtFunction = new EventDelegate( UITreasureButton );
+				EventDelegate.Add(uiButton[i].onClick, evtFunction);
 			}
 			if(uiButton[i].name.Equals("DiaPlus")) {
-				EventDelegate EvtFuctuin = new EventDelegate( UIDiaButton );
-				EventDelegate.Add(uiButton[i].onClick, EvtFuctuin);
+				EventDelegate evtFunction = new EventDelegate( UIDiaButton );
+				EventDelegate.Add(uiButton[i].onClick, evtFunction);
 			}
 			if(uiButton[i].name.Equals("GoldPlus")) {
-				EventDelegate EvtFuctuin = new EventDelegate( UIGoldButton );
-				EventDelegate.Add(uiButton[i].onClick, EvtFuctuin);
+				EventDelegate evtFunction = new EventDelegate( UIGoldButton );
+				EventDelegate.Add(uiButton[i].onClick, evtFunction);
 			}
 			if( uiButton[i].name.Equals( "DailyQuest" )) {
-				EventDelegate EvtFuctuin = new EventDelegate( UIDailyQuestButton );
-				EventDelegate.Add(uiButton[i].onClick, EvtFuctuin);
+				EventDelegate evtFunction = new EventDelegate( UIDailyQuestButton );
+				EventDelegate.Add(uiButton[i].onClick, evtFunction);
 				
 				UISprite[] Sprites = uiButton[i].GetComponentsInChildren<UISprite>();
 				foreach( UISprite sprite in Sprites) {
@@ -241,41 +241,41 @@ public class WorldManager : MonoBehaviour {
 				}
 			}
 			if( uiButton[i].name.Equals( "PostBtn" )) {
-				EventDelegate EvtFuctuin = new EventDelegate( UIPostButton );
-				EventDelegate.Add(uiButton[i].onClick, EvtFuctuin);
+				EventDelegate evtFunction = new EventDelegate( UIPostButton );
+				EventDelegate.Add(uiButton[i].onClick, evtFunction);
 				
 				UISprite[] Sprites = uiButton[i].GetComponentsInChildren<UISprite>();
 				foreach( UISprite sprite in Sprites) {
 					if( sprite.name.Equals( "NewPost" )) {
 						m_NewPostMark = sprite;
 
-						ShowNewPostMart( Extern.m_PostAlert );
+						ShowNewPostMark( Extern.m_PostAlert );
 					}
 				}
 			}
 			if(uiButton[i].name.Equals("Setup")) {
-				EventDelegate EvtFuctuin = new EventDelegate( UISetup );
-				EventDelegate.Add(uiButton[i].onClick, EvtFuctuin);
+				EventDelegate evtFunction = new EventDelegate( UISetup );
+				EventDelegate.Add(uiButton[i].onClick, evtFunction);
 			}
 			if( uiButton[i].name.Equals( "ChiefMission" )) {
 				m_ChiefMissionBtn = uiButton[i].GetComponent<UISprite>();
 				ShowChiefMissionBtn( false );
 				
-				EventDelegate EvtFuctuin = new EventDelegate( UIChiefMission );
-				EventDelegate.Add(uiButton[i].onClick, EvtFuctuin);
+				EventDelegate evtFunction = new EventDelegate( UIChiefMission );
+				EventDelegate.Add(uiButton[i].onClick, evtFunction);
 			}
 			if( uiButton[i].name.Equals( "HuntSpeedUp" )) {
-				EventDelegate EvtFuctuin = new EventDelegate( UISpeedUp );
-				EventDelegate.Add(uiButton[i].onClick, EvtFuctuin);
+				EventDelegate evtFunction = new EventDelegate( UISpeedUp );
+				EventDelegate.Add(uiButton[i].onClick, evtFunction);
 			}
 			if( uiButton[i].name.Equals( "GetDiaBtn" )) {
-				EventDelegate EvtFuctuin = new EventDelegate( UIDiaButton );
-				EventDelegate.Add(uiButton[i].onClick, EvtFuctuin);
+				EventDelegate evtFunction = new EventDelegate( UIDiaButton );
+				EventDelegate.Add(uiButton[i].onClick, evtFunction);
 			}
 			if( uiButton[i].name.Equals( "GanJinManManBtn" )) {
 				m_GanJinManMan = uiButton[i].gameObject;
-				EventDelegate EvtFuctuin = new EventDelegate( OnClickGanJinManMan );
-				EventDelegate.Add(uiButton[i].onClick, EvtFuctuin);
+				EventDelegate evtFunction = new EventDelegate( OnClickGanJinManMan );
+				EventDelegate.Add(uiButton[i].onClick, evtFunction);
 			}
 		}
 
@@ -408,7 +408,7 @@ public class WorldManager : MonoBehaviour {
 		}
 
 		Extern.m_PostAlert = false;
-		ShowNewPostMart( Extern.m_PostAlert );
+		ShowNewPostMark( Extern.m_PostAlert );
 	}
 
 	public void UISpeedUp() {
@@ -444,7 +444,7 @@ public class WorldManager : MonoBehaviour {
 	}
 
 	// 우편 알림 이미지 On/OFF
-	public void ShowNewPostMart( bool flag ) {
+	public void ShowNewPostMark( bool flag ) {
 		m_NewPostMark.enabled = flag;
 	}
 
@@ -999,8 +999,8 @@ public class WorldManager : MonoBehaviour {
 		m_PlayingMiniGameType = Kind;
 
 		// 카메라를 끈다.
-		Camera uiCamera = GameObject.Find( "Main Camera" ).GetComponent<Camera>();
-		uiCamera.enabled = false;
+		Camera mainCamera = GameObject.Find( "Main Camera" ).GetComponent<Camera>();
+		mainCamera.enabled = false;
 
 		// 미니게임 후 다시 NGUI의 크기를 원상복귀 시켜줘야 한다.
 		GameObject mainUI = GameObject.Find("MainUI_Panel");
@@ -1081,8 +1081,8 @@ public class WorldManager : MonoBehaviour {
 		m_PlayingMiniGameType = MiniGameTypes.MAX;
 
 		//카메라를 켜준다.
-		Camera uiCamera = GameObject.Find( "Main Camera"  ).GetComponent<Camera>();
-		uiCamera.enabled = true;
+		Camera mainCamera = GameObject.Find( "Main Camera"  ).GetComponent<Camera>();
+		mainCamera.enabled = true;
 
 		// NGUI의 크기를 원상복구 시킨다.
 		GameObject mainUI = GameObject.Find("MainUI_Panel");
@@ -1186,11 +1186,11 @@ public class WorldManager : MonoBehaviour {
 	// 재료 아이템 드랍
 	public void ResourceDropPlace(UIButton btn, int item_id) {
 		btn.name = "res_" + item_id;
-		EventDelegate evtFuction = new EventDelegate( this, "ClickResource" );
-		evtFuction.parameters[0] = new EventDelegate.Parameter();
-		evtFuction.parameters[0].obj = btn.gameObject;
-		evtFuction.parameters[0].expectedType = typeof( GameObject );
-		EventDelegate.Add(btn.onClick, evtFuction);
+		EventDelegate evtFunction = new EventDelegate( this, "ClickResource" );
+		evtFunction.parameters[0] = new EventDelegate.Parameter();
+		evtFunction.parameters[0].obj = btn.gameObject;
+		evtFunction.parameters[0].expectedType = typeof( GameObject );
+		EventDelegate.Add(btn.onClick, evtFunction);
 	}
 	
 	public void ClickResource(GameObject obj) {
@@ -1229,11 +1229,11 @@ public class WorldManager : MonoBehaviour {
 	// 도구 아이템 드랍
 	public void ToolDropPlace(UIButton btn, int item_id) {
 		btn.name = "tool_" + item_id;
-		EventDelegate evtFuction = new EventDelegate( this, "ClickTool" );
-		evtFuction.parameters[0] = new EventDelegate.Parameter();
-		evtFuction.parameters[0].obj = btn.gameObject;
-		evtFuction.parameters[0].expectedType = typeof( GameObject );
-		EventDelegate.Add(btn.onClick, evtFuction);
+		EventDelegate evtFunction = new EventDelegate( this, "ClickTool" );
+		evtFunction.parameters[0] = new EventDelegate.Parameter();
+		evtFunction.parameters[0].obj = btn.gameObject;
+		evtFunction.parameters[0].expectedType = typeof( GameObject );
+		EventDelegate.Add(btn.onClick, evtFunction);
 	}
 	
 	public void ClickTool(GameObject obj) {
@@ -1252,11 +1252,11 @@ public class WorldManager : MonoBehaviour {
 	// 보물 아이템 드랍
 	public void TreasureDropPlace(UIButton btn, int item_id) {
 		btn.name = "treasure_" + item_id;
-		EventDelegate evtFuction = new EventDelegate( this, "ClickTreasure" );
-		evtFuction.parameters[0] = new EventDelegate.Parameter();
-		evtFuction.parameters[0].obj = btn.gameObject;
-		evtFuction.parameters[0].expectedType = typeof( GameObject );
-		EventDelegate.Add(btn.onClick, evtFuction);
+		EventDelegate evtFunction = new EventDelegate( this, "ClickTreasure" );
+		evtFunction.parameters[0] = new EventDelegate.Parameter();
+		evtFunction.parameters[0].obj = btn.gameObject;
+		evtFunction.parameters[0].expectedType = typeof( GameObject );
+		EventDelegate.Add(btn.onClick, evtFunction);
 	}
 	
 	public void ClickTreasure(GameObject obj) {

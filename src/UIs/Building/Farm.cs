@@ -123,8 +123,8 @@ public class Farm : Building {
 	{
 		ResourceRecipe recipe = Extern.m_Parse.GetProduction((ProductionList)worker.m_Resource);
 		int wcell = WorldManager.GetPtr().GetMakeTime(recipe.ID ,ITEM_TYPE.RESOURCE, recipe.WorkTime);
-		int elapse_time = Extern.GetRemainderTimeFromSecond( worker.m_FinishTime );
-		int count = (wcell - elapse_time) / (wcell /5); 
+		int remain_time = Extern.GetRemainderTimeFromSecond( worker.m_FinishTime );
+		int count = (wcell - remain_time) / (wcell /5); 
 		switch( count )
 		{
 		case 0:

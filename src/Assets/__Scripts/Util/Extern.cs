@@ -180,7 +180,7 @@ public class Extern
 		if ((flag&(int)EVENT_FLAG.POST) == (int)EVENT_FLAG.POST)
 		{
 			m_PostAlert = true;
-			WorldManager.GetPtr().ShowNewPostMart(m_PostAlert);
+			WorldManager.GetPtr().ShowNewPostMark(m_PostAlert);
 		}
 	}
 	

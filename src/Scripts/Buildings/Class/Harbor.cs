@@ -23,8 +23,8 @@ public class Harbor : Building
             // 이미 완성된 건물이라면 알람을 표시한다.
             if (m_State == BuildingState.COMPLETE || m_State == BuildingState.CLOSE)
             {
-                int shipLeaderLv = WorldManager.GetPtr().m_Chief.GetMartShipTime(m_ID, m_Lv);       // 리더의 특성을 고려한 배 도착 시간
-                UpdateAlert(10123, MartManager.GetPtr().m_ShipTime, shipLeaderLv);
+                int shipTime = WorldManager.GetPtr().m_Chief.GetMartShipTime(m_ID, m_Lv);       // 리더의 특성을 고려한 배 도착 시간
+                UpdateAlert(10123, MartManager.GetPtr().m_ShipTime, shipTime);
             }
         }
 

@@ -22,8 +22,8 @@ public class Hotel : Building
             // 이미 완성된 건물이라면 알람을 표시한다.
             if (m_State == BuildingState.COMPLETE)
             {
-                int merchantLeaderLv = WorldManager.GetPtr().m_Chief.GetMerchantShipTime();       // 리더의 특성을 고려한 배 도착 시간
-                UpdateAlert(10130, MerchantManager.GetPtr().m_VisitTime, merchantLeaderLv);
+                int merchantShipTime = WorldManager.GetPtr().m_Chief.GetMerchantShipTime();       // 리더의 특성을 고려한 배 도착 시간
+                UpdateAlert(10130, MerchantManager.GetPtr().m_VisitTime, merchantShipTime);
             }
         }
 
