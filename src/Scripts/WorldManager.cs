@@ -72,7 +72,6 @@ public class WorldManager : MonoBehaviour {
 		m_ScrollCamera = cameraObj.AddComponent( typeof (ScrollCameraManager) ) as ScrollCameraManager;
 
 		// 하늘색이라 ngui 에서 카메라로 사용하기로 함...
-		Camera uiCamera = GameObject.Find( "UI Root" ).GetComponentInChildren<Camera>();
 
 		// 클라우드 객체 생성
 		GameObject cloudObj = new GameObject( "Cloud" );
@@ -1214,12 +1213,10 @@ public class WorldManager : MonoBehaviour {
 		Sound.Play(Sound.SND.DONE);
 		
 		int item_id = System.Convert.ToInt32( obj.name.Replace("res_","") );
-		ItemStruct item = new ItemStruct();
 		
-		item = Extern.m_Parse.GetResource((ResourceItems)item_id);
+		ItemStruct item = Extern.m_Parse.GetResource((ResourceItems)item_id);
 		
-		int place = -1;
-		place = Extern.GetDropPlace(item);
+		Extern.GetDropPlace(item);
 	}
 	
 	void ShowDropInfoTime() {	
@@ -1241,12 +1238,10 @@ public class WorldManager : MonoBehaviour {
 		Sound.Play(Sound.SND.DONE);
 		
 		int item_id = System.Convert.ToInt32( obj.name.Replace("tool_","") );
-		ItemStruct item = new ItemStruct();
 		
-		item = Extern.m_Parse.GetTool((ToolItems)item_id);
+		ItemStruct item = Extern.m_Parse.GetTool((ToolItems)item_id);
 
-		int place = -1;
-		place = Extern.GetDropPlace(item);
+		Extern.GetDropPlace(item);
 	}
 	
 	// 보물 아이템 드랍
@@ -1264,12 +1259,10 @@ public class WorldManager : MonoBehaviour {
 		Sound.Play(Sound.SND.DONE);
 		
 		int item_id = System.Convert.ToInt32( obj.name.Replace("treasure_","") );
-		ItemStruct item = new ItemStruct();
 		
-		item = Extern.m_Parse.GetTreasure((TreasureItems)item_id);
+		ItemStruct item = Extern.m_Parse.GetTreasure((TreasureItems)item_id);
 
-		int place = -1;
-		place = Extern.GetDropPlace(item);
+		Extern.GetDropPlace(item);
 	}
 	
 
@@ -1625,16 +1618,16 @@ public class WorldManager : MonoBehaviour {
 		case MiniGameTypes.MINING:
 				request.JsonInsertInt( (int)BuildingNames.PICKAXE, "building_id" );
 				request.JsonInsertString( Extern.m_MiniGameID, "game_id" );
-				request.JsonInsertInt( (int)MineGameManager.GetPtr().m_MinenalKind, "resource_id" );
+				request.JsonInsertInt( MineGameManager.GetPtr().m_MinenalKind, "resource_id" );
 				request.JsonInsertInt( 0, "success" );
-				request.JsonInsertInt( (int)MineGameManager.GetPtr().m_CountinueCount, "continue");
+				request.JsonInsertInt( MineGameManager.GetPtr().m_CountinueCount, "continue");
 				request.JsonInsertInt( 0, "is_adv");
 			break;
 			
 		case MiniGameTypes.WOODCUTTING:
 				request.JsonInsertInt( (int)BuildingNames.SAW, "building_id" );
 				request.JsonInsertString( Extern.m_MiniGameID, "game_id" );
-				request.JsonInsertInt( (int)CuttingGameManager.GetPtr().m_WoodKind, "resource_id" );	// 재료 현황을 업그레드해주기 위해 보낸다.
+				request.JsonInsertInt( CuttingGameManager.GetPtr().m_WoodKind, "resource_id" );	// 재료 현황을 업그레드해주기 위해 보낸다.
 				request.JsonInsertInt( 0, "success" );
 				request.JsonInsertInt( CuttingGameManager.GetPtr().m_ContinueCount, "continue");
 				request.JsonInsertInt( 0, "is_adv");

@@ -169,7 +169,6 @@ public class AskRepairBox : MonoBehaviour {
 
 	private void CreateScroll()
 	{
-		GameObject mainUILayout = GameObject.Find("MainUI_Panel");
 		
 		UIScrollView uiScrollview = m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid uiGrid = m_BoxObj.GetComponentInChildren<UIGrid>();

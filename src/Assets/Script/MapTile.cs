@@ -54,6 +54,6 @@ public class MapTile : MonoBehaviour {
 	{
 		float x = pos.x - StartXpos();
 		float y = StartYpos() - pos.y;
-		return new Vector2((int)((float)x/(float)m_Size), (int)((float)y/(float)m_Size));
+		return new Vector2((int)(x/(float)m_Size), (int)(y/(float)m_Size));
 	}
 }

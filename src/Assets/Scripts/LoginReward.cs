@@ -23,13 +23,13 @@ public class LoginReward : MonoBehaviour {
 	{
 		Extern.DeletePopupList();
 		
-		GameObject goRoot = GameObject.Find("UI Root") as GameObject;
+		GameObject goRoot = GameObject.Find("UI Root");
 		m_BoxObj = Instantiate(Resources.Load("Devil/Prefabs/Event/LoginRewardBox")) as GameObject;
 		m_BoxObj.name               = "LoginRewardBox";
 		m_BoxObj.transform.parent 	= goRoot.transform;
 		m_BoxObj.transform.localScale 	= new Vector3(1, 1, 1);
 		
-		m_BoxBgObj = GameObject.Find("LoginRewardBoxBg") as GameObject;
+		m_BoxBgObj = GameObject.Find("LoginRewardBoxBg");
 		Extern.AppearBox(m_BoxBgObj);
 		Extern.AddPopupList(m_BoxObj);
 		

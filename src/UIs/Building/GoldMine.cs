@@ -93,7 +93,7 @@ public class GoldMine : Building {
 
 	public void SetCollectTime(string time)
 	{ 
-		m_CollectTime = DateTime.ParseExact((string)time, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+		m_CollectTime = DateTime.ParseExact(time, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 	}
 
 	void SendGoldMinePacket()

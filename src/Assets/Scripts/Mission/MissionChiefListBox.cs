@@ -73,10 +73,8 @@ public class MissionChiefListBox : MonoBehaviour
 
     private void CreateScroll()
     {
-        GameObject mainBg = GameObject.Find("MainUI_Panel");
         UIScrollView scroll =m_BoxObj.GetComponentInChildren<UIScrollView>();
         UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
-        UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
 
         for (int i = 0; i < MissionManager.GetPtr().m_ChiefList.Count; ++i)
         {

@@ -376,7 +376,6 @@ public class Worker : MonoBehaviour
 			Vector3 f_bal = m_Obj.transform.position;
 			m_Balloon = Instantiate(balloon_prefabs) as GameObject;
 			m_Balloon.name = "Balloon_" + m_ID;
-			f_bal = m_Obj.transform.position;
 			m_Balloon.transform.parent = m_Obj.transform;
 			f_bal.y += 100; f_bal.z += f_bal.z - 1.0f/10.0f;
 			m_Balloon.transform.position = f_bal;
@@ -623,7 +622,7 @@ public class Worker : MonoBehaviour
 	{
 		for(int k = 0 ; k < Extern.m_WorkerList.Count ; k++)
 		{
-			Worker work = Extern.m_WorkerList[k] as Worker;
+			Worker work = Extern.m_WorkerList[k];
 			if(work.m_CurTile.x == pos.x && work.m_CurTile.y == pos.y)
 				return true;
 		}
@@ -713,7 +712,6 @@ public class Worker : MonoBehaviour
 			{
 				Sound.Play(Sound.SND.GET);
 
-				int nTempExp = WorldManager.GetPtr().m_Chief.m_Exp.INT;
 				
 				JSONNode output = data["output"]["worker"];
 				int nWorkerID = output["worker_id"].AsInt;

@@ -76,7 +76,6 @@ public class Extern
 		else
 		{
 			System.Runtime.InteropServices.GCHandle handle = System.Runtime.InteropServices.GCHandle.Alloc(m_Parse);
-			System.IntPtr ptr = System.Runtime.InteropServices.GCHandle.ToIntPtr(handle);
 		}
 		
 		TitleManager.GetPtr().LoadDoneParser(GetMsg("PLAY_GAME"));

@@ -330,10 +330,8 @@ public class ResourceProductBox : MonoBehaviour
 
 	void CreateScroll()
 	{
-		GameObject mainUIPanel = GameObject.Find("MainUI_Panel");
 		UIScrollView myScroll = m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid myGrid = m_BoxObj.GetComponentInChildren<UIGrid>();
-		UIPanel myPanel = m_BoxObj.GetComponentInChildren<UIPanel>();
 		
 		for (int i = 0; i < m_Building.m_ProductItem.Count; ++i)
 		{
@@ -607,7 +605,7 @@ public class ResourceProductBox : MonoBehaviour
 				if (sprite.name.Equals("OpenCost"))
 				{
 					m_Slot[i].m_OpenCost = sprite;
-					m_Slot[i].m_labelCost = sprite.GetComponentInChildren<UILabel>() as UILabel;
+					m_Slot[i].m_labelCost = sprite.GetComponentInChildren<UILabel>();
 				}
 			}
 			

@@ -253,7 +253,6 @@ public class InvenBox : MonoBehaviour {
 
 	void ResourceScroll()
 	{
-		GameObject MainUIPanel = GameObject.Find("MainUI_Panel");	
 
 		UIScrollView ScrollView = m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
@@ -321,7 +320,6 @@ public class InvenBox : MonoBehaviour {
 
 	void ToolScroll()
 	{
-		GameObject MainUIPanel = GameObject.Find("MainUI_Panel");	
 
 		UIScrollView ScrollView = m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
@@ -382,7 +380,6 @@ public class InvenBox : MonoBehaviour {
 
 	void TreasureScroll()
 	{
-		GameObject MainUIPanel = GameObject.Find("MainUI_Panel");	
 
 		UIScrollView ScrollView = m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();

@@ -234,7 +234,7 @@ public class ScrollCameraManager : MonoBehaviour
 
 		// 두점 사이의 거리 
 		float dist = Vector2.Distance( p2, p1 );
-		m_MoveFrame = (int)((float)dist / 15f);
+		m_MoveFrame = (int)(dist / 15f);
 	}
 	
 	//-->  맵 스크롤
