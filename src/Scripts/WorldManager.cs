@@ -795,7 +795,7 @@ public class WorldManager : MonoBehaviour {
 	
 	
 	private void InitBuilding() {
-		for(int i = 101 ; i < (int)BuildingNames.MAX ; i++) {
+		for(int i = (int)BuildingNames.TOWN_HALL ; i < (int)BuildingNames.MAX ; i++) {
 			
 			GameObject obj = new GameObject( ((BuildingNames)i).ToString() );
 			

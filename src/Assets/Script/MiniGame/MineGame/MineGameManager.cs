@@ -32,7 +32,7 @@ public class MineGameManager : MonoBehaviour
         S
     }
 
-    UISprite[] m_spHeart = new UISprite[3];
+    UISprite[] m_spHeart = new UISprite[MAX_MINING_LIFE];
     GameObject m_objTutorialPrefab = null;
     GameObject m_objReadyGoPrefab = null;
     GameObject m_objMineSpacePrefab = null;
@@ -61,7 +61,7 @@ public class MineGameManager : MonoBehaviour
     UITexture[] m_txSuccessIcon = new UITexture[6];
 
     int m_AddCount = 0;
-    int m_TotalHitCount = 20;
+    int m_TotalHitCount = DEFAULT_HIT_COUNT;
 
     bool m_IsAddBomb = false;
 
@@ -154,7 +154,7 @@ public class MineGameManager : MonoBehaviour
         m_MineralSuccessCount = 0;
         m_MineMineralList.Clear();
 
-        m_TotalHitCount = DEFAULT_HIT_COUNT + (3 * (MinenalKind - 101));
+        m_TotalHitCount = DEFAULT_HIT_COUNT + (3 * (MinenalKind - (int)ProductionList.ROCK_COMMON));
         if (m_TotalHitCount >= MAX_HIT_COUNT)
             m_TotalHitCount = MAX_HIT_COUNT;
 
