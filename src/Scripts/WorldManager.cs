@@ -728,7 +728,6 @@ public class WorldManager : MonoBehaviour {
 		m_LoginRewardPopup.InitLoginReward( day );
 	}
 
-	// ESU_140142
 	private IEnumerator ShowNotice() {
 		WWW www = new WWW(Network.GetServerUrl() + "notice/notice.txt");	// 정글촌 공지
 		yield return www;
@@ -1347,7 +1346,7 @@ public class WorldManager : MonoBehaviour {
 		switch(result){
 		case 0:	
 		{	// 초기화 캐릭터를 받아오면 월드 재료를 요청한다.
-			// ESU_220291 RecvChiefPacket() call 하기전에 먼저 chief 생성[객체를 생성하기 전에 데이터를 받으면 안되니까]
+			// RecvChiefPacket() call 하기전에 먼저 chief 생성[객체를 생성하기 전에 데이터를 받으면 안되니까]
 			
 			CreateChief( jNode["output"] );
 			MartManager.GetPtr().InitMart();
