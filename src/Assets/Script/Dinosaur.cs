@@ -554,12 +554,12 @@ public class Dinosaur : MonoBehaviour
         for (int i = 0; i < m_Tool.Count; ++i)
         {
             int curtool = WorldManager.GetPtr().m_Chief.GetToolItemCount(m_Tool[i].Key); 
-            int item    = m_Tool[i].Value;
+            int require_cnt = m_Tool[i].Value;
 
-            if (curtool < item)
+            if (curtool < require_cnt)
             {
                 possible = false;
-                m_NotEnoughToolList.Add(new KeyValuePair<ToolItems, int>(m_Tool[i].Key, item - curtool));
+                m_NotEnoughToolList.Add(new KeyValuePair<ToolItems, int>(m_Tool[i].Key, require_cnt - curtool));
             }
         }
         return possible;
@@ -573,9 +573,9 @@ public class Dinosaur : MonoBehaviour
             if (product_id == (int)m_Tool[i].Key)
             {
                 int curtool = WorldManager.GetPtr().m_Chief.GetToolItemCount(m_Tool[i].Key); 
-                int item    = m_Tool[i].Value;
+                int require_cnt = m_Tool[i].Value;
 
-                if (curtool < item)
+                if (curtool < require_cnt)
                     possible = false;
             }
         }
@@ -583,7 +583,7 @@ public class Dinosaur : MonoBehaviour
         return possible;
     }
 
-    public void SuccessAksHunting(SimpleJSON.JSONNode json)
+    public void SuccessAskHunting(SimpleJSON.JSONNode json)
     {
         // chief.update
         WorldManager.GetPtr().m_Chief.SetUpdateMoney(json["output"]);

@@ -134,14 +134,14 @@ public class Guest : MonoBehaviour
     
     private void CreateServiceGiveBox() {
         GameObject box = new GameObject("ServiceGiveBox");
-        ServiceGiveBox scrvieBox = box.AddComponent(typeof(ServiceGiveBox)) as ServiceGiveBox;
-        scrvieBox.InitScrviceGiveBox(this);
+        ServiceGiveBox giveBox = box.AddComponent(typeof(ServiceGiveBox)) as ServiceGiveBox;
+        giveBox.InitServiceGiveBox(this);
     }
     
     private void CreateServiceCompleteBox() {
         GameObject box = new GameObject("ServiceCompleteBox");
-        ServiceCompleteBox scrvieBox = box.AddComponent(typeof(ServiceCompleteBox)) as ServiceCompleteBox;
-        scrvieBox.InitServiceCompleteBox(this);
+        ServiceCompleteBox completeBox = box.AddComponent(typeof(ServiceCompleteBox)) as ServiceCompleteBox;
+        completeBox.InitServiceCompleteBox(this);
     }
 
 	//////////////////////////////////////////////////////////////////////////////

@@ -296,9 +296,9 @@ public class UfoManager : MonoBehaviour
             Vector2 ufoPos = new Vector2(m_Obj.transform.position.x, m_Obj.transform.position.y);
             Vector2 targetPoint = m_TargetPoint;
             float distance = Vector2.Distance(targetPoint, ufoPos);
-            float speed = distance / 200f;
+            float time = distance / 200f;
             
-            iTween.MoveTo(m_Obj, iTween.Hash("x", m_TargetPoint.x, "y", m_TargetPoint.y, "time", speed, "easetype", "linear", "oncomplete", "DoneMove", "oncompletetarget", this.gameObject));
+            iTween.MoveTo(m_Obj, iTween.Hash("x", m_TargetPoint.x, "y", m_TargetPoint.y, "time", time, "easetype", "linear", "oncomplete", "DoneMove", "oncompletetarget", this.gameObject));
         }
     }
     

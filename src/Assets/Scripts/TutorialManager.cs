@@ -10,7 +10,7 @@ public class TutorialManager : MonoBehaviour {
 	private GameObject m_BoxObj;
 	private Camera m_BoneCamera;
 	private UIPanel m_Panel;
-	private GameObject m_Smoooth;
+	private GameObject m_Smooth;
 	private SmoothMoves.BoneAnimation m_CharBone;
 
 	private GameObject m_Focus;
@@ -161,8 +161,8 @@ public class TutorialManager : MonoBehaviour {
 	private void InitButton()
 	{
 		UIButton obj = m_BoxObj.GetComponentInChildren<UIButton>();
-		EventDelegate zzz = new EventDelegate(NextPage);
-		EventDelegate.Add(obj.onClick, zzz);
+		EventDelegate ed = new EventDelegate(NextPage);
+		EventDelegate.Add(obj.onClick, ed);
 	}
 
 	public void NextPage()
@@ -213,9 +213,9 @@ public class TutorialManager : MonoBehaviour {
 		if(org.Length > 0)
 		{
 			m_Panel.alpha = 1;
-			if(m_Smoooth)
+			if(m_Smooth)
 			{
-				m_Smoooth.renderer.enabled = true;
+				m_Smooth.renderer.enabled = true;
 			}
 			m_BoneCamera.enabled = true;
 			if(org.Contains("{0}"))
@@ -230,9 +230,9 @@ public class TutorialManager : MonoBehaviour {
 		else
 		{
 			m_Panel.alpha = 0;
-			if(m_Smoooth)
+			if(m_Smooth)
 			{
-				m_Smoooth.renderer.enabled = false;
+				m_Smooth.renderer.enabled = false;
 			}
 			m_BoneCamera.enabled = false;
 			m_TypingStr.SetOrgString(string.Empty);
@@ -245,12 +245,12 @@ public class TutorialManager : MonoBehaviour {
 	{
 		GameObject keeper = GameObject.Find("TutorialBone");
 		int num = m_Json[m_CurPage.ToString()]["npc"].AsInt;
-		m_Smoooth = Instantiate(Resources.Load("Devil/Prefabs/Char/Quest_Char_" + num)) as GameObject;
-		m_Smoooth.transform.parent = keeper.transform;
-		m_Smoooth.transform.localScale = new Vector3(1,1,1);
-		m_Smoooth.transform.localPosition = new Vector3(-380,-80,0);
-		m_Smoooth.layer = LayerMask.NameToLayer("SMOOTH");
-		m_CharBone = m_Smoooth.GetComponent<SmoothMoves.BoneAnimation>();
+		m_Smooth = Instantiate(Resources.Load("Devil/Prefabs/Char/Quest_Char_" + num)) as GameObject;
+		m_Smooth.transform.parent = keeper.transform;
+		m_Smooth.transform.localScale = new Vector3(1,1,1);
+		m_Smooth.transform.localPosition = new Vector3(-380,-80,0);
+		m_Smooth.layer = LayerMask.NameToLayer("SMOOTH");
+		m_CharBone = m_Smooth.GetComponent<SmoothMoves.BoneAnimation>();
 
 		int num2 = m_Json[m_CurPage.ToString()]["npcact"].AsInt;
 		if(num2 == 0)

@@ -71,8 +71,8 @@ public class OakManager : MonoBehaviour
 
 	public void InitOakControl()
 	{
-		int second =  Random.Range(10,15);
-		Invoke( "CreateOakBox" , second*60 );
+		int minute =  Random.Range(10,15);
+		Invoke( "CreateOakBox" , minute*60 );
 	}
 
 	public void CreateOakBox()

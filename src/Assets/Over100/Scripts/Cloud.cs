@@ -103,14 +103,14 @@ public class Cloud : MonoBehaviour {
             System.IntPtr ptr = System.Runtime.InteropServices.GCHandle.ToIntPtr(handle); 
         }
 
-        string tip_texxt = (Extern.m_Parse != null) ? Extern.m_Parse.Tips(Extern.m_Config.m_TipLv) : string.Empty;
+        string tip_text = (Extern.m_Parse != null) ? Extern.m_Parse.Tips(Extern.m_Config.m_TipLv) : string.Empty;
 
-        if (tip_texxt.Contains("Facebook"))
+        if (tip_text.Contains("Facebook"))
         {
-            tip_texxt = "使用宝石可以立刻完成工具制作以及其他工作。";
+            tip_text = "使用宝石可以立刻完成工具制作以及其他工作。";
         }
 
-        tip.text = tip_texxt;
+        tip.text = tip_text;
 
                
         UISprite[] arr_spr = m_objTip.GetComponentsInChildren<UISprite>();

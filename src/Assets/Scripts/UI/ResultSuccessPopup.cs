@@ -88,8 +88,8 @@ public class ResultSuccessPopup : MonoBehaviour {
                 break;
         }
 
-        GameObject uiRoot = GameObject.Find("CharacterBone");
-        m_CharacterBonePrefab.transform.parent = uiRoot.transform;
+        GameObject boneRoot = GameObject.Find("CharacterBone");
+        m_CharacterBonePrefab.transform.parent = boneRoot.transform;
         m_CharacterBonePrefab.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
         m_CharacterBonePrefab.transform.localPosition = new Vector3(-250.0f, 140.0f, 0.0f);
         m_CharacterBonePrefab.layer = LayerMask.NameToLayer("SMOOTH");
@@ -211,7 +211,7 @@ public class ResultSuccessPopup : MonoBehaviour {
                 req.JsonInsertInt((int)BuildingNames.HUNTERS_HUT, "building_id");
                 req.JsonInsertString(Extern.m_MiniGameID, "game_id");
                 req.JsonInsertInt(HuntingGameManager.GetPtr().m_DinosaurKind, "resource_id");
-                req.JsonInsertInt(HuntingGameManager.GetPtr().m_HuntingSucccessCount, "success");
+                req.JsonInsertInt(HuntingGameManager.GetPtr().m_HuntingSuccessCount, "success");
                 req.JsonInsertInt(HuntingGameManager.GetPtr().m_ContinueCount, "continue");
                 req.JsonInsertInt(isAdv, "is_adv");
                 break;

@@ -210,7 +210,7 @@ public class ResultSuccessRewardTypePopup : MonoBehaviour {
                 req.JsonInsertInt((int)BuildingNames.HUNTERS_HUT, "building_id");
                 req.JsonInsertString(Extern.m_MiniGameID, "game_id");
                 req.JsonInsertInt(HuntingGameManager.GetPtr().m_DinosaurKind, "resource_id");
-                req.JsonInsertInt(HuntingGameManager.GetPtr().m_HuntingSucccessCount, "success");
+                req.JsonInsertInt(HuntingGameManager.GetPtr().m_HuntingSuccessCount, "success");
                 req.JsonInsertInt(HuntingGameManager.GetPtr().m_ContinueCount, "continue");
                 break;
 

@@ -213,7 +213,7 @@ public class AskHuntingBox : MonoBehaviour {
         switch (jsonResult) {
             case (int)SERVER_ERROR_CODE.SUCCESS:
                 Close();
-                m_Dinosaur.SuccessAksHunting(recvBuf);
+                m_Dinosaur.SuccessAskHunting(recvBuf);
                 Debug.LogError("生产次数：" + recvBuf["output"]["dragon_times"].AsInt);
                 Extern.SetDragonTimes(recvBuf["output"]["dragon_times"].AsInt);
                 WorldManager.GetPtr().UpdateGanJinManManBtn();

@@ -20,7 +20,7 @@ public class ServiceGiveBox : MonoBehaviour
 
     }
 
-    public void InitScrviceGiveBox(Guest guest)
+    public void InitServiceGiveBox(Guest guest)
     {
         m_Guest = guest;
         GameObject window = GameObject.Find("UI Root");
@@ -40,7 +40,7 @@ public class ServiceGiveBox : MonoBehaviour
         Extern.AddPopupList(m_BoxObj);
     }
 
-	void DeleteScrviceGiveBox()
+	void DeleteServiceGiveBox()
 	{
         Extern.RemovePopupList(m_BoxObj);
         Destroy(m_BoxObj);
@@ -51,7 +51,7 @@ public class ServiceGiveBox : MonoBehaviour
 	{
 		if (m_BoxBgObj)
 		{
-			Extern.DisAppearBox(m_BoxBgObj , this.gameObject , "DeleteScrviceGiveBox");
+			Extern.DisAppearBox(m_BoxBgObj , this.gameObject , "DeleteServiceGiveBox");
 		}
 	}
 	

@@ -122,8 +122,8 @@ public class VillageLvBox : MonoBehaviour
 				OpenObjList.Add(subObj);
 			}
 			
-			List<ProductionList> porductDt = data.OpenObject;
-			foreach(ProductionList each in porductDt){
+			List<ProductionList> productDt = data.OpenObject;
+			foreach(ProductionList each in productDt){
 				GameObject subObj = Instantiate(Resources.Load("Devil/Prefabs/Popup/LevelUpOpenObj")) as GameObject;
 				subObj.transform.parent = levelcell.transform;
 				subObj.transform.localScale = new Vector3(1f, 1f, 1f);

@@ -7,7 +7,7 @@ public class HuntingGameManager : MonoBehaviour {
 	// Member
 	private const int MAX_HUNTING_COUNT   = 3;
 
-	private enum HUNNTER_ACTION {
+	private enum HUNTER_ACTION {
 		Stop = 0,
 		Wait,   
 		Ready,  
@@ -51,7 +51,7 @@ public class HuntingGameManager : MonoBehaviour {
 	float					m_CameraMaxPos;
 
 	HuntingWeapon			m_CurWeapon;
-	HUNNTER_ACTION			m_HunterAction;
+	HUNTER_ACTION			m_HunterAction;
 
 	Vector3					m_WeaponReadyPos;
 	public int				m_DinosaurKind;
@@ -60,7 +60,7 @@ public class HuntingGameManager : MonoBehaviour {
 
 	bool					m_IsThrowingWeapon;
 
-	public int				m_HuntingSucccessCount;
+	public int				m_HuntingSuccessCount;
 	public int				m_ContinueCount;
 	public float			m_HuntingAnimalPosY;
 
@@ -167,7 +167,7 @@ public class HuntingGameManager : MonoBehaviour {
 		m_DinosaurKind				= DinosaurKind;
 
 		m_RemainWeaponCount			= 3;
-		m_HuntingSucccessCount		= 0;
+		m_HuntingSuccessCount		= 0;
 		m_ContinueCount				= 0;
 
 		m_GameCamera				= GameObject.Find("Bg Camera").GetComponent<Camera>();
@@ -193,7 +193,7 @@ public class HuntingGameManager : MonoBehaviour {
 		m_objHuntingSpacePrefab		= Instantiate(Resources.Load("Over100/Prefabs/Hunting/HuntingSpace")) as GameObject;
 
 		m_baHunter					= m_objHuntingSpacePrefab.GetComponentInChildren<SmoothMoves.BoneAnimation>();
-		SetHunterAction( HUNNTER_ACTION.Wait );
+		SetHunterAction( HUNTER_ACTION.Wait );
 
 		m_WeaponReadyPos			= GameObject.Find("weapon_ready_pos").transform.position;
 		m_BgMaxPos					= GameObject.Find("bg_max_pos").transform.position;
@@ -314,25 +314,25 @@ public class HuntingGameManager : MonoBehaviour {
 		FadeInOut.StartAlphaFade(Color.black, true, 3.0f, 0, MoveCameraReady);
 	}
 
-	void SetHunterAction( HUNNTER_ACTION Action )
+	void SetHunterAction( HUNTER_ACTION Action )
 	{
 		m_HunterAction				= Action;
 		
 		switch( m_HunterAction )
 		{
-			case HUNNTER_ACTION.Stop:
+			case HUNTER_ACTION.Stop:
 				m_baHunter.Stop();
 				break;
 
-			case HUNNTER_ACTION.Ready:
+			case HUNTER_ACTION.Ready:
 				m_baHunter.Play("ready");
 				break;
 			
-			case HUNNTER_ACTION.Wait:
+			case HUNTER_ACTION.Wait:
 				m_baHunter.Play("wait");
 				break;
 			
-			case HUNNTER_ACTION.Shoot:
+			case HUNTER_ACTION.Shoot:
 				m_baHunter.Play("shot");
 				break;
 		}
@@ -342,15 +342,15 @@ public class HuntingGameManager : MonoBehaviour {
 	{
 		switch( m_HunterAction )
 		{
-			case HUNNTER_ACTION.Ready:
+			case HUNTER_ACTION.Ready:
 				break;
 
-			case HUNNTER_ACTION.Wait:
+			case HUNTER_ACTION.Wait:
 				break;
 
-			case HUNNTER_ACTION.Shoot:
+			case HUNTER_ACTION.Shoot:
 				if(!m_baHunter.IsPlaying("shot"))
-					SetHunterAction(HUNNTER_ACTION.Wait);
+					SetHunterAction(HUNTER_ACTION.Wait);
 				break;
 		}
 	}
@@ -435,7 +435,7 @@ public class HuntingGameManager : MonoBehaviour {
 			m_spDirMark.renderer.enabled			= true;
 			m_spWeaponRange.renderer.enabled		= true;
 
-			SetHunterAction( HUNNTER_ACTION.Ready );
+			SetHunterAction( HUNTER_ACTION.Ready );
 			Sound.Play(Sound.SND.AXPULL);
 		}
 	}
@@ -535,7 +535,7 @@ public class HuntingGameManager : MonoBehaviour {
 		{
 			m_CurWeapon.transform.localPosition	= m_WeaponReadyPos;
 			m_CurWeapon.m_TrailRenderer.enabled	= false;
-			SetHunterAction( HUNNTER_ACTION.Wait );
+			SetHunterAction( HUNTER_ACTION.Wait );
 			return;
 		}
 
@@ -558,7 +558,7 @@ public class HuntingGameManager : MonoBehaviour {
 			}
 		}
 
-		SetHunterAction( HUNNTER_ACTION.Shoot );
+		SetHunterAction( HUNTER_ACTION.Shoot );
 	}
 
 	void CheckCameraFollowing()
@@ -603,7 +603,7 @@ public class HuntingGameManager : MonoBehaviour {
 
 		TweenPosition FlyUp						= Icon.AddComponent<TweenPosition>();
 		FlyUp.from								= Icon.transform.localPosition;
-		FlyUp.to								= m_txSuccessIcon[m_HuntingSucccessCount-1].transform.localPosition;
+		FlyUp.to								= m_txSuccessIcon[m_HuntingSuccessCount-1].transform.localPosition;
 		FlyUp.delay								= 0.5f;
 		FlyUp.duration							= 0.5f;
 		FlyUp.style								= UITweener.Style.Once;
@@ -616,7 +616,7 @@ public class HuntingGameManager : MonoBehaviour {
 	void EndFlyIcon()
 	{
 		Destroy(m_FlyIcon);
-		m_txSuccessIcon[m_HuntingSucccessCount-1].color		= new Color( 1.0f, 1.0f, 1.0f );
+		m_txSuccessIcon[m_HuntingSuccessCount-1].color		= new Color( 1.0f, 1.0f, 1.0f );
 	}
 
 	public void Nice( Vector3 Pos, HuntingAnimal Hitting_Dino )
@@ -625,7 +625,7 @@ public class HuntingGameManager : MonoBehaviour {
 		
 		if( Hitting_Dino.m_IsDead )
 		{
-			m_HuntingSucccessCount++;
+			m_HuntingSuccessCount++;
 
 			// 비행 아이템
 			StartFlyIcon(Hitting_Dino.gameObject.transform.localPosition);
@@ -685,7 +685,7 @@ public class HuntingGameManager : MonoBehaviour {
 	
 			if( m_RemainWeaponCount <= 0 )
 			{
-				if(m_HuntingSucccessCount > 0)
+				if(m_HuntingSuccessCount > 0)
 					InitGameResult(true);
 				else
 					InitGameResult(false);
@@ -719,7 +719,7 @@ public class HuntingGameManager : MonoBehaviour {
 		m_baReadyGo.transform.position = Pos;
 
 		float DelayTime				= 0.0f;
-		if(m_HuntingSucccessCount == 3)
+		if(m_HuntingSuccessCount == 3)
 		{
 			Sound.Play(Sound.SND.GAMEWIN);
 			m_baReadyGo.Play("clear");

@@ -288,10 +288,10 @@ public class TitleManager : MonoBehaviour {
             Extern.SetDragonTimes(json["output"]["dragon_times"].AsInt);
 			Extern.SetToolTimes(json["output"]["tool_times"].AsInt);
 
-			int is_crate = json["output"]["is_create"].AsInt;
+			int is_create = json["output"]["is_create"].AsInt;
 
 			// 2. 캐릭터 생성, 혹은 월드맵 이동
-			if(is_crate == 1)
+			if(is_create == 1)
 			{
 				m_loginBox.DeleteLogin();
 				CreateProfile(guid);
