@@ -472,9 +472,7 @@ public class BoothSellBox : MonoBehaviour
 
     void CreateScroll()
     {
-        UIScrollView scrollView = m_BoxObj.GetComponentInChildren<UIScrollView>();
         UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
-        UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
 
         List<Transform> list = grid.GetChildList();
 
@@ -502,8 +500,6 @@ public class BoothSellBox : MonoBehaviour
 
     void ResourceScroll()
     {
-        GameObject sellUI = GameObject.Find("MainUI_Panel");
-
         UIScrollView scrollView = m_BoxObj.GetComponentInChildren<UIScrollView>();
         UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
         UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
@@ -569,8 +565,6 @@ public class BoothSellBox : MonoBehaviour
 
     void ToolScroll()
     {
-        GameObject sellUI = GameObject.Find("MainUI_Panel");
-
         UIScrollView scrollView = m_BoxObj.GetComponentInChildren<UIScrollView>();
         UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
         UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
@@ -636,8 +630,6 @@ public class BoothSellBox : MonoBehaviour
 
     void TreasureScroll()
     {
-        GameObject sellUI = GameObject.Find("MainUI_Panel");
-
         UIScrollView scrollView = m_BoxObj.GetComponentInChildren<UIScrollView>();
         UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
         UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
@@ -827,8 +819,6 @@ public class BoothSellBox : MonoBehaviour
 
         if (m_SellItemID == -1)
             return;
-
-        int type = (int)m_Tab;
 
         SendCartSellPacket(m_Slot, (int)m_Tab, m_SellItemID, m_CurCnt, GetPrice());
     }

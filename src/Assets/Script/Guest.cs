@@ -162,7 +162,7 @@ public class Guest : MonoBehaviour
 
 		m_Step = (GUEST_STEP)data["step"].AsInt;
         m_GuestType = data["guest_type"].AsInt;
-		if ((int)m_Step == (int)GUEST_STEP.SHOPPING)
+		if (m_Step == GUEST_STEP.SHOPPING)
 			m_Buy = false;
 		else
 			m_Buy = true;
@@ -229,15 +229,15 @@ public class Guest : MonoBehaviour
 
 		m_bDoneMove = true;
 		SetPosition();
-		switch ((int)m_Step)
+		switch (m_Step)
 		{
-		case (int)GUEST_STEP.SHOPPING:
+		case GUEST_STEP.SHOPPING:
 			SetGuestMotion(GUEST_MOTION.WAIT);
 			break;
-		case (int)GUEST_STEP.COUNTER:
+		case GUEST_STEP.COUNTER:
 			SetGuestMotion(GUEST_MOTION.COUNTER_WAIT);
 			break;
-		case (int)GUEST_STEP.SHIP_WAIT:
+		case GUEST_STEP.SHIP_WAIT:
 			SetGuestMotion(GUEST_MOTION.HARVEST_WAIT);
 			break;
 		}

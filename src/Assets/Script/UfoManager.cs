@@ -294,8 +294,7 @@ public class UfoManager : MonoBehaviour
             m_CurMoveType = UFO_MOVE_TYPE.GO_TARGET;
 
             Vector2 ufoPos = new Vector2(m_Obj.transform.position.x, m_Obj.transform.position.y);
-            Vector2 targetPoint = m_TargetPoint;
-            float distance = Vector2.Distance(targetPoint, ufoPos);
+            float distance = Vector2.Distance(m_TargetPoint, ufoPos);
             float time = distance / 200f;
             
             iTween.MoveTo(m_Obj, iTween.Hash("x", m_TargetPoint.x, "y", m_TargetPoint.y, "time", time, "easetype", "linear", "oncomplete", "DoneMove", "oncompletetarget", this.gameObject));

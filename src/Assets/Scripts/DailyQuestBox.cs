@@ -27,12 +27,12 @@ public class DailyQuestBox : MonoBehaviour {
 	//	外部函数调用接口
 	public void InitDailyQuestBox()
 	{
-		GameObject goRoot = GameObject.Find("UI Root") as GameObject;
+		GameObject goRoot = GameObject.Find("UI Root");
 		m_BoxObj = Instantiate(Resources.Load("Devil/Prefabs/Quest/DailyQuestBox")) as GameObject;
 		m_BoxObj.transform.parent 		= goRoot.transform;
 		m_BoxObj.transform.localScale 	= new Vector3(1, 1, 1);
 		
-		m_BoxBgObj = GameObject.Find("DailyQuestBoxBg") as GameObject;
+		m_BoxBgObj = GameObject.Find("DailyQuestBoxBg");
 		Extern.AppearBox(m_BoxBgObj);
 		
 		LocalizationImg();
@@ -99,9 +99,6 @@ public class DailyQuestBox : MonoBehaviour {
 		m_CellBtnList 	= new List<UIButton>();
 		m_CellLabelList	= new List<UILabel>();
 		
-		GameObject goRoot = GameObject.Find("MainUI_Panel") as GameObject;
-		
-		UIScrollView 	scroll = m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid 			grid   = m_BoxObj.GetComponentInChildren<UIGrid>();
 		UIPanel 		panel  = m_BoxObj.GetComponentInChildren<UIPanel>();
 		

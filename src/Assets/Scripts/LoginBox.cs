@@ -31,14 +31,14 @@ public class LoginBox : MonoBehaviour
     //	외부 함수 호출
     public void InitLogin()
     {
-        GameObject goRoot = GameObject.Find("UI Root") as GameObject;
+        GameObject goRoot = GameObject.Find("UI Root");
         m_BoxObj = Instantiate(Resources.Load("Devil/Prefabs/Profile/LoginBox")) as GameObject;
         m_BoxObj.transform.parent = goRoot.transform;
         m_BoxObj.transform.localScale = new Vector3(1, 1, 1);
 
-        m_BoxBgObj = GameObject.Find("LoginBoxBg") as GameObject;
-        m_Login = m_BoxBgObj.transform.Find("Login").gameObject as GameObject;
-        m_Sign = m_BoxBgObj.transform.Find("Sign").gameObject as GameObject;
+        m_BoxBgObj = GameObject.Find("LoginBoxBg");
+        m_Login = m_BoxBgObj.transform.Find("Login").gameObject;
+        m_Sign = m_BoxBgObj.transform.Find("Sign").gameObject;
         Extern.AppearBox(m_BoxBgObj);
 
         LocalizationImg();

@@ -81,7 +81,7 @@ public class OakManager : MonoBehaviour
 			return;
 
 		int pos = Random.Range(0,12);
-		m_Obj = (GameObject)Instantiate( Resources.Load("Devil/Prefabs/Event/Oak") ) as GameObject;
+		m_Obj = (GameObject)Instantiate( Resources.Load("Devil/Prefabs/Event/Oak") );
 		m_Obj.transform.position = new Vector3(m_OakPos[pos].x,m_OakPos[pos].y,-10);
 		m_OrcBone = m_Obj.GetComponent<SmoothMoves.BoneAnimation>();
 		if( pos <= 6 )

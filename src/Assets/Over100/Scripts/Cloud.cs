@@ -97,12 +97,6 @@ public class Cloud : MonoBehaviour {
         
         UILabel tip = m_objTip.GetComponentInChildren<UILabel>();
 
-        if (Extern.m_Parse == null)
-        {
-            System.Runtime.InteropServices.GCHandle handle = System.Runtime.InteropServices.GCHandle.Alloc(Extern.m_Parse);
-            System.IntPtr ptr = System.Runtime.InteropServices.GCHandle.ToIntPtr(handle); 
-        }
-
         string tip_text = (Extern.m_Parse != null) ? Extern.m_Parse.Tips(Extern.m_Config.m_TipLv) : string.Empty;
 
         if (tip_text.Contains("Facebook"))

@@ -135,7 +135,6 @@ public class ResultSuccessPopup : MonoBehaviour {
 
     private void CreateScroll(SimpleJSON.JSONNode data)
     {
-        GameObject uiRoot = GameObject.Find("MainUI_Panel");
         UIScrollView scroll = m_objPopupPrefab.GetComponentInChildren<UIScrollView>();
         UIGrid grid = m_objPopupPrefab.GetComponentInChildren<UIGrid>();
         UIPanel panel = m_objPopupPrefab.GetComponentInChildren<UIPanel>();

@@ -38,7 +38,7 @@ public class NotEnoughBox : MonoBehaviour
 		m_ToolList = tool;
 		
 		GameObject root = GameObject.Find( "UI Root" ) ;
-		m_BoxObj = (GameObject)Instantiate( Resources.Load("Devil/Prefabs/BuildingPopup/NotEnoughBox") ) as GameObject ;
+		m_BoxObj = (GameObject)Instantiate( Resources.Load("Devil/Prefabs/BuildingPopup/NotEnoughBox") ) ;
 		m_BoxObj.transform.parent = root.transform ;
 		m_BoxObj.transform.localScale = new Vector3( 1.0f, 1.0f, 1.0f ) ;
 		
@@ -150,7 +150,6 @@ public class NotEnoughBox : MonoBehaviour
 	
 	void CreateScroll()
 	{
-		GameObject slots = GameObject.Find( "MainUI_Panel");
 		UIScrollView scroll = m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
 		UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
@@ -159,7 +158,7 @@ public class NotEnoughBox : MonoBehaviour
 		
 		if( m_Dia > 0 )
 		{
-			GameObject obj = (GameObject)Instantiate( Resources.Load( "Devil/Prefabs/BuildingCell/NotEnoughCell" ) ) as GameObject ;		
+			GameObject obj = (GameObject)Instantiate( Resources.Load( "Devil/Prefabs/BuildingCell/NotEnoughCell" ) ) ;		
 			obj.name = "cell_" + iIndex;
 			obj.transform.parent = grid.gameObject.transform;
 			obj.transform.localScale = new Vector3( 1.0f, 1.0f, 1.0f );
@@ -175,7 +174,7 @@ public class NotEnoughBox : MonoBehaviour
 		}
 		if( m_Gold > 0 )
 		{
-			GameObject obj = (GameObject)Instantiate( Resources.Load( "Devil/Prefabs/BuildingCell/NotEnoughCell" ) ) as GameObject ;		
+			GameObject obj = (GameObject)Instantiate( Resources.Load( "Devil/Prefabs/BuildingCell/NotEnoughCell" ) ) ;		
 			obj.name = "cell_" + iIndex;
 			obj.transform.parent = grid.gameObject.transform;
 			obj.transform.localScale = new Vector3( 1.0f, 1.0f, 1.0f );
@@ -194,7 +193,7 @@ public class NotEnoughBox : MonoBehaviour
 		{
 			for( int i = 0 ; i < m_TreasureList.Count; i++ )
 			{
-				GameObject obj = (GameObject)Instantiate( Resources.Load( "Devil/Prefabs/BuildingCell/NotEnoughCell" ) ) as GameObject ;
+				GameObject obj = (GameObject)Instantiate( Resources.Load( "Devil/Prefabs/BuildingCell/NotEnoughCell" ) ) ;
 				iIndex += i;
 				obj.name = "cell_" + iIndex;
 				obj.transform.parent = grid.gameObject.transform;
@@ -218,7 +217,7 @@ public class NotEnoughBox : MonoBehaviour
 		{
 			for( int i = 0; i < m_ResList.Count; i++ )
 			{
-				GameObject obj = (GameObject)Instantiate( Resources.Load( "Devil/Prefabs/BuildingCell/NotEnoughCell" ) ) as GameObject ;
+				GameObject obj = (GameObject)Instantiate( Resources.Load( "Devil/Prefabs/BuildingCell/NotEnoughCell" ) ) ;
 				obj.name = "cell_" + ( iIndex + i );
 				obj.transform.parent = grid.gameObject.transform;
 				obj.transform.localScale = new Vector3( 1.0f, 1.0f, 1.0f );
@@ -240,7 +239,7 @@ public class NotEnoughBox : MonoBehaviour
 		{
 			for( int i = 0; i < m_ToolList.Count; i++ )
 			{
-				GameObject obj = (GameObject)Instantiate( Resources.Load( "Devil/Prefabs/BuildingCell/NotEnoughCell" ) ) as GameObject ;
+				GameObject obj = (GameObject)Instantiate( Resources.Load( "Devil/Prefabs/BuildingCell/NotEnoughCell" ) ) ;
 				obj.name = "cell_" + ( iIndex + i );
 				obj.transform.parent = grid.gameObject.transform;
 				obj.transform.localScale = new Vector3( 1.0f, 1.0f, 1.0f );

@@ -55,8 +55,8 @@ public class UnityAdsManager : MonoBehaviour
 		GameObject req_obj = new GameObject("Request");
 		Request req = (Request)req_obj.AddComponent("Request");
 		req.JsonInsertString( Network.GetPtr().GetSessionKey(), "session_key" );
-		req.JsonInsertInt( (int)0, "item" ); //일단은 0(젬타입) 으로 고정
-		req.JsonInsertInt( (int)ads_gem, "count" );
+		req.JsonInsertInt( 0, "item" ); //일단은 0(젬타입) 으로 고정
+		req.JsonInsertInt( ads_gem, "count" );
 		req.JsonAsk(Network.CMD.CHIEF_ADS, false);
 		req.RecvFun = RecvChiefAdsPacket;
 	}

@@ -193,11 +193,8 @@ public class MiniGameBox : MonoBehaviour
 	//----------------------------------------------------------------------
 	void CreateScroll()
 	{
-		GameObject bg				= GameObject.Find("MainUI_Panel");
-		
 		UIScrollView scroll_view	= m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid grid					= m_BoxObj.GetComponentInChildren<UIGrid>();
-		UIPanel panel				= m_BoxObj.GetComponentInChildren<UIPanel>();
 
 		Dictionary<ProductionList, ResourceRecipe> recipe_list = null;
 		

@@ -961,8 +961,6 @@ public class CuttingGameManager : MonoBehaviour
         float fDist = 0f;
         GameObject objTarget = null;
 
-        float fMinDist = m_HitRange;
-
         for (int i = 0; i < m_LeftAxeDirList.Count; i++)
         {
             vPos = m_LeftAxeDirList[i].transform.localPosition;
@@ -1062,8 +1060,6 @@ public class CuttingGameManager : MonoBehaviour
         Vector3 vPos;
         float fDist = 0f;
         GameObject objTarget = null;
-
-        float fMinDist = m_HitRange;
 
         for (int i = 0; i < m_RightAxeDirList.Count; i++)
         {

@@ -68,8 +68,6 @@ public class VillageLvBox : MonoBehaviour
 
 	private void CreateScroll()
 	{
-		GameObject mainobj 		= GameObject.Find("MainUI_Panel");
-		UIScrollView scrollView = m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid grid				= m_BoxObj.GetComponentInChildren<UIGrid>();
 		UIPanel panel			= m_BoxObj.GetComponentInChildren<UIPanel>();
 		
@@ -97,7 +95,6 @@ public class VillageLvBox : MonoBehaviour
 			
 			List<GameObject> OpenObjList = new List<GameObject>();
 			
-			List<BuildingNames> b_OpenBuilding = data.OpenBuilding;
 			foreach(BuildingNames each in data.OpenBuilding){
 				GameObject subObj = Instantiate(Resources.Load("Devil/Prefabs/Popup/LevelUpBuilding")) as GameObject;
 				subObj.transform.parent = levelcell.transform;

@@ -47,7 +47,7 @@ public class TitleManager : MonoBehaviour {
 	{
         // 버전 및 터치 관련 라벨 설정
         GameObject uiRoot = GameObject.Find("UI Root");
-		UILabel[] label = uiRoot.GetComponentsInChildren<UILabel>() as UILabel[];
+		UILabel[] label = uiRoot.GetComponentsInChildren<UILabel>();
 		foreach (UILabel temp in label)
 		{
 			if(temp.name.Equals("Version"))
@@ -62,7 +62,7 @@ public class TitleManager : MonoBehaviour {
 		}
        
         // 구글 업적 버튼 설정
-		UIButton[] button = uiRoot.GetComponentsInChildren<UIButton>() as UIButton[];
+		UIButton[] button = uiRoot.GetComponentsInChildren<UIButton>();
         foreach (UIButton temp in button)
 		{
 			if(temp.name.Equals("Login"))
@@ -230,16 +230,7 @@ public class TitleManager : MonoBehaviour {
 
 	public void SendSessionPacket(int type, string userName, string passWard, string unionid = "")
 	{
-		string guid = null;
         Extern.m_Restart = false;
-		if(Extern.m_Config.m_GUID.Equals(string.Empty))
-		{
-			guid = System.Guid.NewGuid().ToString();
-		}
-		else
-		{
-			guid = Extern.m_Config.m_GUID;
-		}
 		
 		m_username = userName;
 		m_password = passWard;
