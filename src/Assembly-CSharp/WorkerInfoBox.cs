@@ -30,7 +30,7 @@ public class WorkerInfoBox : MonoBehaviour {
 		Extern.AppearBox (m_BoxBgObj);
 		
 		WorkerHut worker;
-		if((int)m_HutBox.m_Tab == 0)
+		if(m_HutBox.m_Tab == TAB.NATIVE)
 			worker = Extern.m_Parse.GetWorker(m_WorkerID);
 		else
 			worker = Extern.m_Parse.GetWorkerExtend(m_WorkerID);

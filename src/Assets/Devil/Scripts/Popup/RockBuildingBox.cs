@@ -104,7 +104,7 @@ public class RockBuildingBox : MonoBehaviour
                     case BuildingNames.FARM_2 :
                     case BuildingNames.FARM_3 :
                     case BuildingNames.FARM_4 :
-                        sp.spriteName = "lock_" + 120;
+                        sp.spriteName = "lock_" + (int)BuildingNames.FARM_1;
                         break;
                     default :
                         sp.spriteName = "lock_" + (int)m_Building.m_ID;

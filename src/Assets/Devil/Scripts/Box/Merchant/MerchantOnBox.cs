@@ -45,7 +45,7 @@ public class MerchantOnBox : MonoBehaviour
 	{
 		Sound.Play(Sound.SND.PORTBD);
 
-		int building_id = 130;
+		int building_id = (int)BuildingNames.MERCHANT;
 
 		if (Extern.m_Config.m_BuildingTutorial[building_id.ToString()].AsInt == 0)
 			WorldManager.GetPtr().CreateBuildingTutorial(building_id);

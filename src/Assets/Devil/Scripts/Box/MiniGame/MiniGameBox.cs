@@ -317,7 +317,7 @@ public class MiniGameBox : MonoBehaviour
 			{
 				if (WorldManager.GetPtr().m_TutorialManager)
 				{
-					if (resource_id != 301)
+					if (resource_id != (int)ProductionList.DINO_MANMAN_SAWOORUSEU)
 						return;
 
 					WorldManager.GetPtr().m_TutorialManager.NextPage();
@@ -330,7 +330,7 @@ public class MiniGameBox : MonoBehaviour
 			{
 				if (WorldManager.GetPtr().m_TutorialManager)
 				{
-					if (resource_id != 101)
+					if (resource_id != (int)ProductionList.ROCK_COMMON)
 						return;
 
 					WorldManager.GetPtr().m_TutorialManager.NextPage();
@@ -343,7 +343,7 @@ public class MiniGameBox : MonoBehaviour
 			{
 				if (WorldManager.GetPtr().m_TutorialManager)
 				{
-					if (resource_id != 201)
+					if (resource_id != (int)ProductionList.TREE_COMMON)
 						return;
 
 					WorldManager.GetPtr().m_TutorialManager.NextPage();

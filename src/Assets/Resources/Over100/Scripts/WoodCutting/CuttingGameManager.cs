@@ -197,7 +197,7 @@ public class CuttingGameManager : MonoBehaviour
         m_TreeKind = TreeKind;
         m_WoodKind = WoodKind;
 
-        m_TotalHitCount = DEFAULT_HIT_COUNT + 3 * (WoodKind - 201 );
+        m_TotalHitCount = DEFAULT_HIT_COUNT + 3 * (WoodKind - (int)ProductionList.TREE_COMMON );
 
         if (m_TotalHitCount >= MAX_HIT_COUNT)
         {
@@ -791,7 +791,7 @@ public class CuttingGameManager : MonoBehaviour
         }
         else if (value >= PER_COUNT_3)        // 100 % success!
         {
-            m_CuttingSuccessCount = 3;
+            m_CuttingSuccessCount = MAX_GET_CUTTING_COUNT;
             SetIcon();
             InitGameResult(true);
         }

@@ -719,7 +719,7 @@ public class HuntingGameManager : MonoBehaviour {
 		m_baReadyGo.transform.position = Pos;
 
 		float DelayTime				= 0.0f;
-		if(m_HuntingSuccessCount == 3)
+		if(m_HuntingSuccessCount == MAX_HUNTING_COUNT)
 		{
 			Sound.Play(Sound.SND.GAMEWIN);
 			m_baReadyGo.Play("clear");
