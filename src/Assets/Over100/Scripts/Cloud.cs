@@ -97,20 +97,14 @@ public class Cloud : MonoBehaviour {
         
         UILabel tip = m_objTip.GetComponentInChildren<UILabel>();
 
-        if (Extern.m_Parse == null)
+        string tip_text = (Extern.m_Parse != null) ? Extern.m_Parse.Tips(Extern.m_Config.m_TipLv) : string.Empty;
+
+        if (tip_text.Contains("Facebook"))
         {
-            System.Runtime.InteropServices.GCHandle handle = System.Runtime.InteropServices.GCHandle.Alloc(Extern.m_Parse);
-            System.IntPtr ptr = System.Runtime.InteropServices.GCHandle.ToIntPtr(handle); 
+            tip_text = "使用宝石可以立刻完成工具制作以及其他工作。";
         }
 
-        string tip_texxt = (Extern.m_Parse != null) ? Extern.m_Parse.Tips(Extern.m_Config.m_TipLv) : string.Empty;
-
-        if (tip_texxt.Contains("Facebook"))
-        {
-            tip_texxt = "使用宝石可以立刻完成工具制作以及其他工作。";
-        }
-
-        tip.text = tip_texxt;
+        tip.text = tip_text;
 
                
         UISprite[] arr_spr = m_objTip.GetComponentsInChildren<UISprite>();
