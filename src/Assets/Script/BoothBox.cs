@@ -206,9 +206,9 @@ public class BoothBox : MonoBehaviour
 	private void ClickPriceBg(GameObject obj)
 	{
 		Sound.Play(Sound.SND.DONE);
-		int m_Index = System.Convert.ToInt32(obj.name.Replace("PriceBg_", string.Empty));
+		int slot = System.Convert.ToInt32(obj.name.Replace("PriceBg_", string.Empty));
 
-		switch(m_CartList[m_Index].m_State)
+		switch(m_CartList[slot].m_State)
 		{
 		case CART_STATE.CLOSE:
 			
@@ -216,16 +216,16 @@ public class BoothBox : MonoBehaviour
 			{
 				if(WorldManager.GetPtr().m_TutorialManager.m_CurPage == 2 )
 				{
-					if(m_Index == 0)
+					if(slot == 0)
 					{
 						WorldManager.GetPtr().m_TutorialManager.NextPage();
-						CreateBoothSellBox(m_Index);
+						CreateBoothSellBox(slot);
 					}
 				}
 			}
 			else
 			{
-				CreateBoothSellBox(m_Index);
+				CreateBoothSellBox(slot);
 			}
 			break;
 			
@@ -234,21 +234,21 @@ public class BoothBox : MonoBehaviour
 			{
 				if(WorldManager.GetPtr().m_TutorialManager.m_CurPage == 9 )
 				{
-					if(m_Index == 0)
+					if(slot == 0)
 					{
 						WorldManager.GetPtr().m_TutorialManager.NextPage();
-						CreateAdvertiseBox(m_Index);
+						CreateAdvertiseBox(slot);
 					}
 				}
 			}
 			else
 			{
-				CreateAdvertiseBox(m_Index);
+				CreateAdvertiseBox(slot);
 			}
 			break;
 			
 		case CART_STATE.SOLD_OUT:
-			SendCartCollectPacket(m_Index);
+			SendCartCollectPacket(slot);
 			break;
 			
 		case CART_STATE.NOT_OPEN:
@@ -258,7 +258,7 @@ public class BoothBox : MonoBehaviour
 			}
 			
 			int upgradeMaxvolume = Extern.m_Parse.GetUpgradeVolumes(m_Building.m_ID, m_Building.m_Lv);
-			if(m_Index == upgradeMaxvolume)
+			if(slot == upgradeMaxvolume)
 			{
 				Extern.ConfirmBox(Extern.GetMsg("UPGRADE_SLOT"),
 				                  new MsgBoxFunc( UpgradeSlot ), null);
@@ -270,9 +270,9 @@ public class BoothBox : MonoBehaviour
 	private void ClickBoothCell(GameObject obj)
 	{
 		Sound.Play(Sound.SND.DONE);
-		int m_Index = System.Convert.ToInt32(obj.name.Replace("cell_", string.Empty));
+		int slot = System.Convert.ToInt32(obj.name.Replace("cell_", string.Empty));
 
-		switch(m_CartList[m_Index].m_State)
+		switch(m_CartList[slot].m_State)
 		{
 		case CART_STATE.CLOSE:
 			
@@ -280,16 +280,16 @@ public class BoothBox : MonoBehaviour
 			{
 				if(WorldManager.GetPtr().m_TutorialManager.m_CurPage == 2 )
 				{
-					if(m_Index == 0)
+					if(slot == 0)
 					{
 						WorldManager.GetPtr().m_TutorialManager.NextPage();
-						CreateBoothSellBox(m_Index);
+						CreateBoothSellBox(slot);
 					}
 				}
 			}
 			else
 			{
-				CreateBoothSellBox(m_Index);
+				CreateBoothSellBox(slot);
 			}
 			break;
 			
@@ -298,21 +298,21 @@ public class BoothBox : MonoBehaviour
 			{
 				if(WorldManager.GetPtr().m_TutorialManager.m_CurPage == 9 )
 				{
-					if(m_Index == 0)
+					if(slot == 0)
 					{
 						WorldManager.GetPtr().m_TutorialManager.NextPage();
-						CreateAdvertiseBox(m_Index);
+						CreateAdvertiseBox(slot);
 					}
 				}
 			}
 			else
 			{
-				CreateAdvertiseBox(m_Index);
+				CreateAdvertiseBox(slot);
 			}
 			break;
 			
 		case CART_STATE.SOLD_OUT:
-			SendCartCollectPacket(m_Index);
+			SendCartCollectPacket(slot);
 			break;
 			
 		case CART_STATE.NOT_OPEN:
@@ -322,7 +322,7 @@ public class BoothBox : MonoBehaviour
 			}
 			
 			int upgradeMaxvolume = Extern.m_Parse.GetUpgradeVolumes(m_Building.m_ID, m_Building.m_Lv);
-			if(m_Index == upgradeMaxvolume)
+			if(slot == upgradeMaxvolume)
 			{
 				Extern.ConfirmBox(Extern.GetMsg("UPGRADE_SLOT"),
 				                  new MsgBoxFunc( UpgradeSlot ), null);
@@ -367,7 +367,7 @@ public class BoothBox : MonoBehaviour
 		
 		GameObject obj = new GameObject ("AdvertiseBox");
 		AdvertiseBox box = (AdvertiseBox)obj.AddComponent ("AdvertiseBox");
-		box.InitBoothSellBox(m_BoxPanel, slot, this);
+		box.InitAdvertiseBox(m_BoxPanel, slot, this);
 	}
 	
 	public void UpdateCellInfo(int slot)
@@ -631,7 +631,7 @@ public class BoothBox : MonoBehaviour
 		switch (result)
 		{
 		case (int) Network.RESULT.NONE:
-			int m_Comp = 0;
+			int usedCnt = 0;
 			
 			Extern.SetServerTime(recvBuf["output"]["datetime"].Value);
 			SetPromotionTime(recvBuf["output"]["promotion"].Value);
@@ -642,7 +642,7 @@ public class BoothBox : MonoBehaviour
 				int index = cartData[i]["slot_id"].AsInt;
 				if(m_CartList[index].UpdateCart(cartData[i]) != 0)
 				{
-					m_Comp += 1;
+					usedCnt += 1;
 				}
 			}
 			
@@ -650,7 +650,7 @@ public class BoothBox : MonoBehaviour
 			int m_TheBigCode = 117;
 			if (Extern.m_Config.m_BuildingTutorial[m_TheBigCode.ToString()].AsInt == 0)
 			{
-				if (m_Comp == 0 && WorldManager.GetPtr().m_Chief.GetResourceCount() > 0)
+				if (usedCnt == 0 && WorldManager.GetPtr().m_Chief.GetResourceCount() > 0)
 				{
 					WorldManager.GetPtr().CreateBuildingTutorial (m_TheBigCode);
 				}

@@ -131,8 +131,8 @@ public class InstituteInfoBox : MonoBehaviour {
     void CreateNotEnoughBox() {
         m_BoxPanel.alpha = 0;
 
-        GameObject instituteInfoBox = new GameObject("NotEnoughBox");
-        NotEnoughBox notEnoughBox = instituteInfoBox.AddComponent(typeof(NotEnoughBox)) as NotEnoughBox;
+        GameObject notEnoughObj = new GameObject("NotEnoughBox");
+        NotEnoughBox notEnoughBox = notEnoughObj.AddComponent(typeof(NotEnoughBox)) as NotEnoughBox;
 
         notEnoughBox.InitNotEnoughBox(m_BoxPanel, 0, m_NotEnoughGold, null, m_NotEnoughResList, null, CompleteWithDia);        
     }

@@ -569,8 +569,8 @@ public class PterosaurFindBox : MonoBehaviour
             obj.transform.localScale = new Vector3(1f, 1f, 1f);
 
             UITexture[] icon = new UITexture[4];
-            UITexture[] father = obj.GetComponentsInChildren<UITexture>();
-            foreach (UITexture iter in father)
+            UITexture[] textures = obj.GetComponentsInChildren<UITexture>();
+            foreach (UITexture iter in textures)
             {
                 int slot = Convert.ToInt32(iter.name.Replace("Icon_", string.Empty));
                 icon[slot] = iter;
@@ -625,8 +625,8 @@ public class PterosaurFindBox : MonoBehaviour
             obj.transform.localScale = new Vector3(1f, 1f, 1f);
 
             UITexture[] icon = new UITexture[4];
-            UITexture[] father = obj.GetComponentsInChildren<UITexture>();
-            foreach (UITexture iter in father)
+            UITexture[] textures = obj.GetComponentsInChildren<UITexture>();
+            foreach (UITexture iter in textures)
             {
                 int slot = Convert.ToInt32(iter.name.Replace("Icon_", string.Empty));
                 icon[slot] = iter;
@@ -681,8 +681,8 @@ public class PterosaurFindBox : MonoBehaviour
             obj.transform.localScale = new Vector3(1f, 1f, 1f);
 
             UITexture[] icon = new UITexture[4];
-            UITexture[] father = obj.GetComponentsInChildren<UITexture>();
-            foreach (UITexture iter in father)
+            UITexture[] textures = obj.GetComponentsInChildren<UITexture>();
+            foreach (UITexture iter in textures)
             {
                 int slot = Convert.ToInt32(iter.name.Replace("Icon_", string.Empty));
                 icon[slot] = iter;

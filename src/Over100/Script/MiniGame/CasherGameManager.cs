@@ -470,30 +470,30 @@ public class CasherGameManager : MonoBehaviour {
 		}
 	}
 
-	private void EnableButtonEffect(int ButtonIndex, bool Endabled)
+	private void EnableButtonEffect(int ButtonIndex, bool enable)
 	{
-		m_spWindLeft[ButtonIndex].enabled = Endabled;
+		m_spWindLeft[ButtonIndex].enabled = enable;
 		m_spWindLeft[ButtonIndex].transform.localScale = new Vector3(1f, 1f, 1f);
 		m_spWindLeft[ButtonIndex].alpha = 1f;
 		
 		TweenScale tweenScaleLeft = m_spWindLeft[ButtonIndex].GetComponent<TweenScale>();
-		tweenScaleLeft.enabled = Endabled;
+		tweenScaleLeft.enabled = enable;
 		tweenScaleLeft.ResetToBeginning();
 		
 		TweenAlpha tweenAlphaLeft = m_spWindLeft[ButtonIndex].GetComponent<TweenAlpha>();
-		tweenAlphaLeft.enabled = Endabled;
+		tweenAlphaLeft.enabled = enable;
 		tweenAlphaLeft.ResetToBeginning();
 		
-		m_spWindRight[ButtonIndex].enabled = Endabled;
+		m_spWindRight[ButtonIndex].enabled = enable;
 		m_spWindRight[ButtonIndex].transform.localScale = new Vector3(1f, 1f, 1f);
 		m_spWindRight[ButtonIndex].alpha = 1f;
 		
 		TweenScale tweenScaleRight = m_spWindRight[ButtonIndex].GetComponent<TweenScale>();
-		tweenScaleRight.enabled = Endabled;
+		tweenScaleRight.enabled = enable;
 		tweenScaleRight.ResetToBeginning();
 		
 		TweenAlpha tweenAlphaRight = m_spWindRight[ButtonIndex].GetComponent<TweenAlpha>();
-		tweenAlphaRight.enabled = Endabled;
+		tweenAlphaRight.enabled = enable;
 		tweenAlphaRight.ResetToBeginning();
 	}
 
@@ -798,9 +798,9 @@ public class CasherGameManager : MonoBehaviour {
 		RewardIcon.transform.parent = ui_Root.transform; 
 		RewardIcon.transform.localScale = new Vector3(1f, 1f, 1f);
 		
-		Camera FlaneCamera = ui_Root.GetComponentInChildren<Camera>();
+		Camera uiCamera = ui_Root.GetComponentInChildren<Camera>();
 		Vector3 vPos = m_GameCamera.WorldToViewportPoint(Position);
-		Vector3 worldPosition = FlaneCamera.ViewportToWorldPoint(vPos);
+		Vector3 worldPosition = uiCamera.ViewportToWorldPoint(vPos);
 		RewardIcon.transform.position = new Vector3(worldPosition.x, worldPosition.y, 0f);
 		
 		Vector3 LocalPos = RewardIcon.transform.localPosition;

@@ -42,7 +42,7 @@ public class AdvertiseBox : MonoBehaviour {
 
     }
 
-    public void InitBoothSellBox(UIPanel panel, int slot, BoothBox box) {
+    public void InitAdvertiseBox(UIPanel panel, int slot, BoothBox box) {
         m_Slot = slot;
         m_BoothBox = box;
         m_ParentPanel = panel;
@@ -201,7 +201,7 @@ public class AdvertiseBox : MonoBehaviour {
         }
 
         if (Extern.GetRemainderTimeFromSecond(m_BoothBox.m_PromotionTime) < 0) {
-            SendCartPoromotionPacket(m_Slot, 0);
+            SendCartPromotionPacket(m_Slot, 0);
         }
         else {
             CreateAdvertisePopup();
@@ -275,7 +275,7 @@ public class AdvertiseBox : MonoBehaviour {
     private void StartAdvertise() {
         int dia = Extern.GetDiaFromTime(m_BoothBox.m_PromotionTime);
 
-        SendCartPoromotionPacket(m_Slot, dia);
+        SendCartPromotionPacket(m_Slot, dia);
     }
 
     private void CancelAdvertise() {
@@ -347,16 +347,16 @@ public class AdvertiseBox : MonoBehaviour {
         DeletePopup();
     }
     #region Packet --------------------------------------------
-    private void SendCartPoromotionPacket(int slot_id, int dia) {
+    private void SendCartPromotionPacket(int slot_id, int dia) {
         Request reqScript = new GameObject("Request").AddComponent<Request>();
         reqScript.JsonInsertString(Network.GetPtr().GetSessionKey(), "session_key");
         reqScript.JsonInsertInt(slot_id, "slot_id");
         reqScript.JsonInsertInt(dia, "require_dia");
         reqScript.JsonAsk(Network.CMD.CART_PROMOTION, false);
 
-        reqScript.RecvFun = RecvCartPoromotionPacket;
+        reqScript.RecvFun = RecvCartPromotionPacket;
     }
-    private void RecvCartPoromotionPacket(Request req) {
+    private void RecvCartPromotionPacket(Request req) {
         JSONNode recvBuf = req.GetRecvBuf();
         int jsonResult = recvBuf["result"].AsInt;
 

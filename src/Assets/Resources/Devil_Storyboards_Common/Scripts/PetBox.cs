@@ -217,13 +217,13 @@ public class PetBox : MonoBehaviour
 	
 	public void SendPetBuyPacket( int pet_id )
 	{
-		Request recv_data = (Request)new GameObject("Request").AddComponent("Request");
+		Request req = (Request)new GameObject("Request").AddComponent("Request");
 		
-		recv_data.JsonInsertString(Network.GetPtr().GetSessionKey(), "session_key");
-		recv_data.JsonInsertInt(pet_id, "pet_id");
+		req.JsonInsertString(Network.GetPtr().GetSessionKey(), "session_key");
+		req.JsonInsertInt(pet_id, "pet_id");
 		
-		recv_data.JsonAsk(Network.CMD.PET_BUY, false );
-		recv_data.RecvFun = RecvPetBuyPacket;
+		req.JsonAsk(Network.CMD.PET_BUY, false );
+		req.RecvFun = RecvPetBuyPacket;
 	}
 
 	void RecvPetBuyPacket( Request req )

@@ -208,13 +208,13 @@ public class PetStateBox : MonoBehaviour
 
 	void SendPetRewardPacket( int pet_id )
 	{
-		Request recv_data = (Request)new GameObject("Request").AddComponent("Request");
+		Request req = (Request)new GameObject("Request").AddComponent("Request");
 		
-		recv_data.JsonInsertString(Network.GetPtr().GetSessionKey(), "session_key");
-		recv_data.JsonInsertInt(pet_id, "pet_id");
+		req.JsonInsertString(Network.GetPtr().GetSessionKey(), "session_key");
+		req.JsonInsertInt(pet_id, "pet_id");
 		
-		recv_data.JsonAsk(Network.CMD.PET_REWARD, false );
-		recv_data.RecvFun = RecvPetRewardPacket;
+		req.JsonAsk(Network.CMD.PET_REWARD, false );
+		req.RecvFun = RecvPetRewardPacket;
 	}
 
 	void RecvPetRewardPacket( Request req )

@@ -452,10 +452,10 @@ public class PetTrainningGameManager : MonoBehaviour {
 		if( m_EatFood >= MAX_EAT_VALUE )
 		{
 			m_EatFood -= MAX_EAT_VALUE;
-			Vector3 globalTransform = m_pbHeartGage.transform.localPosition;
+			Vector3 heartGagePos = m_pbHeartGage.transform.localPosition;
 			
 			//하트 이펙트
-			StartFlyIcon( globalTransform );
+			StartFlyIcon( heartGagePos );
 		}
 		
 		m_pbHeartGage.value = (float)m_EatFood / (float)(MAX_EAT_VALUE);
