@@ -37,8 +37,7 @@ public class Bezier : MonoBehaviour {
 			if(m_Obj != null)
 			{
 				m_Obj.transform.localPosition = new Vector3 (pos.x, pos.y, 0.0f);
-				float num = m_Time / 1.0f;
-				float size = 1.0f - (num / 2.5f);
+				float size = 1.0f - (m_Time / 2.5f);
 				m_Obj.transform.localScale = new Vector3 (size, size, 0.0f);
 			}
 		}

@@ -149,11 +149,8 @@ public class BoothBox : MonoBehaviour
 
 	private void CreateScroll()
 	{
-		GameObject mainUILayout = GameObject.Find("MainUI_Panel");
-		
 		UIScrollView uiScrollview = m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid uiGrid = m_BoxObj.GetComponentInChildren<UIGrid>();
-		UIPanel m_CellPanel = m_BoxObj.GetComponentInChildren<UIPanel>();
 		
 		for(int i = 0; i < m_CartList.Count; i++)
 		{

@@ -229,8 +229,6 @@ public class InstituteInfoBox : MonoBehaviour {
     }
 
     void CreateScroll(int gold, List<KeyValuePair<ResourceItems, int>> list) {
-        GameObject uiRoot = GameObject.Find("MainUI_Panel");
-
         UIScrollView scr = m_BoxObj.GetComponentInChildren<UIScrollView>();
         UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
         UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();

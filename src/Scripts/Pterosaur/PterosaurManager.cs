@@ -519,9 +519,7 @@ public class PterosaurFindBox : MonoBehaviour
 
     private void CreateScroll()
     {
-        UIScrollView scroll = m_BoxObj.GetComponentInChildren<UIScrollView>();
         UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
-        UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
 		
         List<Transform> glist = grid.GetChildList();
         for (int j = 0; j < glist.Count; j++)
@@ -550,8 +548,6 @@ public class PterosaurFindBox : MonoBehaviour
 
     void ResourceScroll()
     {
-        var GameMain = GameObject.Find("MainUI_Panel");
-
         UIScrollView scroll = m_BoxObj.GetComponentInChildren<UIScrollView>();
         UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
         UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
@@ -606,8 +602,6 @@ public class PterosaurFindBox : MonoBehaviour
 
 	void ToolScroll()
     {
-        var GameMain = GameObject.Find("MainUI_Panel");
-
         UIScrollView scroll = m_BoxObj.GetComponentInChildren<UIScrollView>();
         UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
         UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
@@ -662,8 +656,6 @@ public class PterosaurFindBox : MonoBehaviour
 
 	void TreasureScroll()
     {
-        var GameMain = GameObject.Find("MainUI_Panel");
-
         UIScrollView scroll = m_BoxObj.GetComponentInChildren<UIScrollView>();
         UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
         UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
@@ -884,7 +876,6 @@ public class ResourceInfoBox : MonoBehaviour
 					Extern.ChangeUITextures(iter, "Devil/Textures/ProductIcon/icon_" + (int)item.Key, 0.7f);
 					UILabel cnt = iter.GetComponentInChildren<UILabel>();
 					
-					int have_cnt =  WorldManager.GetPtr().m_Chief.GetResourceItemCount(item.Key);
 					cnt.text = BuffManager.GetPtr().BuffBonusCount(m_BuildingID, item.Value);
 				}
 			}
@@ -904,8 +895,6 @@ public class ResourceInfoBox : MonoBehaviour
 
 	void CreateScroll()
 	{
-		var GameMain = GameObject.Find("MainUI_Panel");
-		
 		UIScrollView scroll = m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
 		UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();

@@ -202,7 +202,7 @@ public class Pet : MonoBehaviour
 	void CreatePet( GameObject parent , Vector3 pos )
 	{
 		m_bDoneMove = true;
-		m_Obj = (GameObject)Instantiate( Resources.Load("Devil/Prefabs/Pet/Pet_"+m_ID) ) as GameObject;
+		m_Obj = (GameObject)Instantiate( Resources.Load("Devil/Prefabs/Pet/Pet_"+m_ID) );
 		m_Obj.transform.position = pos;
 		m_Obj.transform.parent = parent.transform;
 		

@@ -653,7 +653,7 @@ public class Building : MonoBehaviour {
     }
 
     public void SendBuildingCompletePacket(int dia) {
-        Request packet = ((GameObject)new GameObject("Request")).AddComponent("Request") as Request;
+        Request packet = new GameObject("Request").AddComponent("Request") as Request;
 
         packet.JsonInsertString(Network.GetPtr().GetSessionKey(), "session_key");
         packet.JsonInsertInt((int)m_ID, "building_id");

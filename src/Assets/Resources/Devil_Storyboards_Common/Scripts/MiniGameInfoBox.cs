@@ -28,7 +28,7 @@ public class MiniGameInfoBox : MonoBehaviour
 		m_Recipe = Extern.m_Parse.GetProduction((ProductionList)product_id);
 		
 		GameObject root = GameObject.Find( "UI Root" ) ;
-		m_BoxObj = (GameObject)Instantiate( Resources.Load("Devil/Prefabs/BuildingPopup/MiniGameInfoBox") ) as GameObject ;
+		m_BoxObj = (GameObject)Instantiate( Resources.Load("Devil/Prefabs/BuildingPopup/MiniGameInfoBox") ) ;
 		m_BoxObj.transform.parent = root.transform ;
 		m_BoxObj.transform.localScale = new Vector3( 1.0f, 1.0f, 1.0f ) ;
 		

@@ -21,7 +21,7 @@ public class PetBox : MonoBehaviour
 	public void InitPetBox()
 	{
 		GameObject root = GameObject.Find( "UI Root" ) ;
-		m_BoxObj = (GameObject)Instantiate( Resources.Load("Devil/Prefabs/BuildingPopup/PetBox") ) as GameObject ;
+		m_BoxObj = (GameObject)Instantiate( Resources.Load("Devil/Prefabs/BuildingPopup/PetBox") ) ;
 		m_BoxObj.transform.parent = root.transform ;
 		m_BoxObj.transform.localScale = new Vector3( 1.0f, 1.0f, 1.0f ) ;
 		
@@ -85,15 +85,13 @@ public class PetBox : MonoBehaviour
 
 	void CreateScroll()
 	{
-		GameObject slots = GameObject.Find( "MainUI_Panel");
 		UIScrollView scroll = m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
-		UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
 		
 		List<Pets> pets = Extern.m_Parse.GetPetList();
 		for( int i = 0; i < pets.Count; i++ )
 		{
-			GameObject obj = (GameObject)Instantiate( Resources.Load( "Devil/Prefabs/BuildingCell/WorkerAndPetCell" ) ) as GameObject ;
+			GameObject obj = (GameObject)Instantiate( Resources.Load( "Devil/Prefabs/BuildingCell/WorkerAndPetCell" ) ) ;
 			obj.name = "cell_" + i;
 			obj.transform.parent = grid.gameObject.transform;
 			obj.transform.localScale = new Vector3( 1.0f, 1.0f, 1.0f );

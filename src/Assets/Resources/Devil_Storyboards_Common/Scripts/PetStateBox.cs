@@ -36,7 +36,7 @@ public class PetStateBox : MonoBehaviour
 		m_Pet = pet;
 		
 		GameObject root = GameObject.Find( "UI Root" ) ;
-		m_BoxObj = (GameObject)Instantiate( Resources.Load("Devil/Prefabs/Popup/PetStateBox") ) as GameObject ;
+		m_BoxObj = (GameObject)Instantiate( Resources.Load("Devil/Prefabs/Popup/PetStateBox") ) ;
 		m_BoxObj.transform.parent = root.transform ;
 		m_BoxObj.transform.localScale = new Vector3( 1.0f, 1.0f, 1.0f ) ;
 		
@@ -165,7 +165,7 @@ public class PetStateBox : MonoBehaviour
 	void InsertBone()
 	{
 		GameObject board = GameObject.Find("PetBone");
-		GameObject boneObj = (GameObject)Instantiate( Resources.Load("Devil/Prefabs/Pet/Pet_" + m_Pet.m_ID ) ) as GameObject ;
+		GameObject boneObj = (GameObject)Instantiate( Resources.Load("Devil/Prefabs/Pet/Pet_" + m_Pet.m_ID ) ) ;
 		boneObj.transform.parent = board.transform;
 		boneObj.transform.localScale = new Vector3( 1.0f, 1.0f, 1.0f );
 		boneObj.transform.localPosition = new Vector3( 80f, -80f, 0f );

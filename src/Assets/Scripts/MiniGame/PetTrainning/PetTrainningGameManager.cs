@@ -346,8 +346,7 @@ public class PetTrainningGameManager : MonoBehaviour {
 			InsertNewFood();
 		}
 		
-		float temp = Random.Range( 0.5f, 1.5f );
-		m_InsertTime = temp;
+		m_InsertTime = Random.Range( 0.5f, 1.5f );
 	}
 
 	private void ChangePetDir( PET_DIR CurDir )

@@ -149,8 +149,6 @@ public class MainQuestBox : MonoBehaviour
 
 	void CreateScroll()
 	{
-		GameObject black_grad = GameObject.Find ("MainUI_Panel");
-		
 		UIScrollView scroll = m_BoxObj.GetComponentInChildren <UIScrollView>();
 		UIGrid grid = m_BoxObj.GetComponentInChildren <UIGrid>();
 		UIPanel panel = m_BoxObj.GetComponentInChildren <UIPanel>();

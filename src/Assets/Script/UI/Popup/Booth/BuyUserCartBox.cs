@@ -121,10 +121,8 @@ public class BuyUserCartBox : MonoBehaviour
 	/// @brief UI 스크롤 리스트 생성
 	void CreateScroll()
 	{
-		GameObject panel_obj = GameObject.Find("MainUI_Panel");
 		UIScrollView view = m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
-		UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
 		
 		for(int i = 0; i < m_CartList.Count; ++i)
 		{
@@ -232,11 +230,7 @@ public class BuyUserCartBox : MonoBehaviour
 		m_CartList.Clear();
 		m_CellObj.Clear();
 
-		GameObject panel_obj = GameObject.Find("MainUI_Panel");
-		
-		UIScrollView view = m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
-		UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
 
 		List<Transform> child = grid.GetChildList();
 		for(int i = 0; i < child.Count; ++i)

@@ -150,8 +150,6 @@ public class ToolInfoBox : MonoBehaviour {
     
     void CreateScroll()
     {
-        GameObject canvas = GameObject.Find("MainUI_Panel");
-        
         UIScrollView scrollView = m_BoxObj.GetComponentInChildren<UIScrollView>();
         UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
         UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();

@@ -200,10 +200,8 @@ public class ShopBox : MonoBehaviour
 
 	private void CreateScroll (PurchasedItem tab)
 	{
-		GameObject mainPanelObj = GameObject.Find ("MainUI_Panel");
 		UIScrollView scrollView = this.m_BoxObj.GetComponentInChildren <UIScrollView> ();
 		UIGrid grid = this.m_BoxObj.GetComponentInChildren <UIGrid> ();
-		UIPanel panel = this.m_BoxObj.GetComponentInChildren <UIPanel> ();
 		List <Transform> childList = grid.GetChildList ();
 		for (int i = 0; i < childList.Count; i++) {
 			childList [i].gameObject.transform.parent = null;
@@ -396,10 +394,9 @@ public class ShopBox : MonoBehaviour
 	private void RecvFreeShopPacket (Request req)
 	{
 		SimpleJSON.JSONNode recvBuf = req.GetRecvBuf ();
-		int errorCode = recvBuf ["result"].AsInt;
 		int result = recvBuf ["result"].AsInt;
 		if (result != 0) {
-			Network.GetPtr ().NetError (errorCode);
+			Network.GetPtr ().NetError (result);
 		} else {
 			this.SuccessBuy (recvBuf);
 
@@ -426,10 +423,9 @@ public class ShopBox : MonoBehaviour
 	private void RecvShopInfoPacket (Request req)
 	{
 		SimpleJSON.JSONNode recvBuf = req.GetRecvBuf ();
-		int errorCode = recvBuf ["result"].AsInt;
 		int result = recvBuf ["result"].AsInt;
 		if (result != 0) {
-			Network.GetPtr ().NetError (errorCode);
+			Network.GetPtr ().NetError (result);
 		} else {
 			string payload = recvBuf ["output"] ["payload"].Value;
 			string sigCode = recvBuf ["output"] ["sig_code"].Value;
@@ -442,10 +438,9 @@ public class ShopBox : MonoBehaviour
 		if (json == null) {
 			return;
 		}
-		int errorCode = json ["result"].AsInt;
 		int result = json ["result"].AsInt;
 		if (result != 0) {
-			Network.GetPtr ().NetError (errorCode);
+			Network.GetPtr ().NetError (result);
 		} else {
 			WorldManager.GetPtr ().m_Chief.SetUpdateMoney (json ["output"]);
 			this.UpdateVipInfo ();
@@ -479,10 +474,9 @@ public class ShopBox : MonoBehaviour
 	private void RecvShopExchangePacket (Request req)
 	{
 		SimpleJSON.JSONNode recvBuf = req.GetRecvBuf ();
-		int errorCode = recvBuf ["result"].AsInt;
 		int result = recvBuf ["result"].AsInt;
 		if (result != 0) {
-			Network.GetPtr ().NetError (errorCode);
+			Network.GetPtr ().NetError (result);
 		} else {
 			WorldManager.GetPtr ().m_Chief.SetUpdateMoney (recvBuf ["output"]);
 			Extern.OkBox (Extern.GetMsg ("SUCCESS_BUY"), null);

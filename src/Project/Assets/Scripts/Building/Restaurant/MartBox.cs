@@ -114,7 +114,6 @@ public class MartBox:MonoBehaviour
 
     void CreateScroll()
     {
-        GameObject panel = GameObject.Find("MainUI_Panel");
         UIScrollView view = m_BoxObj.GetComponentInChildren<UIScrollView>();
         UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
         UIPanel ui_panel =  m_BoxObj.GetComponentInChildren<UIPanel>();
