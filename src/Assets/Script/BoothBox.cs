@@ -644,16 +644,16 @@ public class BoothBox : MonoBehaviour
 			}
 			
 			// ● 대박 튜토리얼
-			int m_TheBigCode = 117;
-			if (Extern.m_Config.m_BuildingTutorial[m_TheBigCode.ToString()].AsInt == 0)
+			int buildingId = (int)BuildingNames.BOOTH;
+			if (Extern.m_Config.m_BuildingTutorial[buildingId.ToString()].AsInt == 0)
 			{
 				if (usedCnt == 0 && WorldManager.GetPtr().m_Chief.GetResourceCount() > 0)
 				{
-					WorldManager.GetPtr().CreateBuildingTutorial (m_TheBigCode);
+					WorldManager.GetPtr().CreateBuildingTutorial (buildingId);
 				}
 				else
 				{
-					Extern.m_Config.CompleteBuildingTutorial(m_TheBigCode);
+					Extern.m_Config.CompleteBuildingTutorial(buildingId);
 				}
 			}
 			

@@ -29,9 +29,9 @@ public class HarborBox : MonoBehaviour {
 	{
 		Sound.Play (Sound.SND.PORTBD);
 
-		int question_mark_num = 123;
-		if (Extern.m_Config.m_BuildingTutorial [question_mark_num.ToString ()].AsInt == 0) {
-			WorldManager.GetPtr ().CreateBuildingTutorial (question_mark_num);
+		int building_id = (int)BuildingNames.HARBOR;
+		if (Extern.m_Config.m_BuildingTutorial [building_id.ToString ()].AsInt == 0) {
+			WorldManager.GetPtr ().CreateBuildingTutorial (building_id);
 		}
 
 		m_Harbor = harbor;

@@ -54,7 +54,7 @@ public class TaskBoardBox : MonoBehaviour {
         //소리 추가 
         Sound.Play( Sound.SND.DELIVERYBOARDBD );
 
-        int id = 115;
+        int id = (int)BuildingNames.TASK_BOARD;
         if (Extern.m_Config.m_BuildingTutorial[id.ToString()].AsInt == 0)
             WorldManager.GetPtr().CreateBuildingTutorial(id);
 

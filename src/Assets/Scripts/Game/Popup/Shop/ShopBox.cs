@@ -209,7 +209,7 @@ public class ShopBox : MonoBehaviour
 		}
 		for (int j = 0; j < this.m_ShopData.Count; j++) {
 			GameObject cell = null;
-			if (( int )tab == 0 && this.needAD) {
+			if (tab == PurchasedItem.DIAMOND && this.needAD) {
 				cell = (Object.Instantiate (Resources.Load ("Devil/Prefabs/Popup/ShopAdCell")) as GameObject);
 			} else {
 				cell = (Object.Instantiate (Resources.Load ("Devil/Prefabs/Popup/ShopCell")) as GameObject);
@@ -225,14 +225,14 @@ public class ShopBox : MonoBehaviour
 			onClick.parameters [0].expectedType = typeof(GameObject);
 			EventDelegate.Add (buyButton.onClick, onClick);
 			UISprite[] sprites = cell.GetComponentsInChildren <UISprite> ();
-			if (( int )tab != 0 || !this.needAD) {
+			if (tab != PurchasedItem.DIAMOND || !this.needAD) {
 				foreach (UISprite sprite in sprites) {
 					if (sprite.name.Equals ("Bonus")) {
 						sprite.spriteName = "shop_14_" + Extern.GetLanguage ();
 					}
 					if (sprite.name.Equals ("ShopIcon")) {
 						Vector3 localPosition = sprite.transform.localPosition;
-						if (( int )tab == 0) {
+						if (tab == PurchasedItem.DIAMOND) {
 							if (j != 0) {
 								localPosition.y -= 20f;
 							}
@@ -245,14 +245,14 @@ public class ShopBox : MonoBehaviour
 						sprite.height = sprite.GetAtlasSprite ().height;
 					}
 					if (sprite.name.Equals ("Vip")) {
-						if (( int )tab == 0) {
+						if (tab == PurchasedItem.DIAMOND) {
 							sprite.enabled = true;
 						} else {
 							sprite.enabled = false;
 						}
 					}
 					if (sprite.name.Equals ("Symbol")) {
-						if (( int )tab == 0) {
+						if (tab == PurchasedItem.DIAMOND) {
 							sprite.spriteName = "symbol_en";
 						} else {
 							sprite.spriteName = "shop_18";
@@ -263,14 +263,14 @@ public class ShopBox : MonoBehaviour
 			UILabel[] labels = cell.GetComponentsInChildren <UILabel> ();
 			foreach (UILabel uilabel in labels) {
 				if (uilabel.name.Equals ("VipCnt")) {
-					if (( int )tab == 0) {
+					if (tab == PurchasedItem.DIAMOND) {
 						uilabel.text = "+" + this.m_ShopData [j].VipPoint;
 					} else {
 						uilabel.text = string.Empty;
 					}
 				}
 				if (uilabel.name.Equals ("BonusCnt")) {
-					if (( int )tab == 0) {
+					if (tab == PurchasedItem.DIAMOND) {
 						if (j == 0) {
 							uilabel.text = "+" + this.m_ShopData [j].DailyBonus;
 						} else {
@@ -282,12 +282,12 @@ public class ShopBox : MonoBehaviour
 					this.m_LabelList.Add (uilabel);
 				}
 				if (uilabel.name.Equals ("PriceCnt")) {
-					if (!(( int )tab == 0 && j == this.m_ShopData.Count - 1 && this.needAD)) {
+					if (!(tab == PurchasedItem.DIAMOND && j == this.m_ShopData.Count - 1 && this.needAD)) {
 						uilabel.text = this.m_ShopData [j].Price.ToString ();
 					}
 				}
 				if (uilabel.name.Equals ("ShopTitle")) {
-					if (( int )tab != 0 || !this.needAD) {
+					if (tab != PurchasedItem.DIAMOND || !this.needAD) {
 						uilabel.text = this.m_ShopData [j].ProductName;
 					} else {
 						this.m_diamondTitle = uilabel;
@@ -295,7 +295,7 @@ public class ShopBox : MonoBehaviour
 					}
 				}
 				if (uilabel.name.Equals ("MonthEvent")) {
-					if (( int )tab == 0) {
+					if (tab == PurchasedItem.DIAMOND) {
 						if (j == 0) {
 							this.m_ExpireMsg = uilabel;
 							this.UpdateMonthGoodsInfo ();
@@ -307,7 +307,7 @@ public class ShopBox : MonoBehaviour
 					}
 				}
 			}
-			if (( int )tab == 0 && j != this.m_ShopData.Count - 1) {
+			if (tab == PurchasedItem.DIAMOND && j != this.m_ShopData.Count - 1) {
 				cell.SetActive (false);
 			}
 		}
@@ -335,7 +335,7 @@ public class ShopBox : MonoBehaviour
 	private void ClickBuyButton (GameObject obj)
 	{
 		int idx = System.Convert.ToInt32 (obj.name.Replace ("shop_btn_", string.Empty));
-		if (( int )this.m_Tab == 0) {
+		if (this.m_Tab == PurchasedItem.DIAMOND) {
 			if (Network.CHINA_FGT) {
 				if (this.needAD) {
 					if (Extern.m_getDiamondsFreeTimes <= 0) {
