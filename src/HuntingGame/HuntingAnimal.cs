@@ -52,7 +52,7 @@ public class HuntingAnimal : MonoBehaviour
 		m_IsMove		= false;
 
 		//배경카메라 찾기
-		Camera MainCamera     	= GameObject.Find("Bg Camera").GetComponent<Camera>();
+		Camera bgCamera     	= GameObject.Find("Bg Camera").GetComponent<Camera>();
 
 		//나머지 변수설정
 		exSprite[] SpriteList = this.gameObject.GetComponentsInChildren<exSprite>();
@@ -62,7 +62,7 @@ public class HuntingAnimal : MonoBehaviour
 			{
 				int k = System.Convert.ToInt32(sprite.name.Replace("energy_", string.Empty));
 				m_EnergyBar[k] = sprite;
-				m_EnergyBar[k].renderCamera = MainCamera;
+				m_EnergyBar[k].renderCamera = bgCamera;
 			}
 		}
 
@@ -217,12 +217,12 @@ public class HuntingAnimal : MonoBehaviour
 	private void StartMove()
 	{
 		float x = 0f;
-		bool Value = false;
+		bool occupied = false;
 		
 		do{
 			x 		= GetRandomPos();
-			Value	= HuntingGameManager.GetPtr().IsAnimalAround(x);
-		}while(Value == true);
+			occupied	= HuntingGameManager.GetPtr().IsAnimalAround(x);
+		}while(occupied == true);
 		
 		SetDinoAction(DINO_ACTION.Run);
 		

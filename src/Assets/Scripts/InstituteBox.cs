@@ -421,14 +421,14 @@ public class InstituteBox : MonoBehaviour {
     }
 
     void CreateInstituteCompleteBox(int id) {
-        GameObject instituteInfoBox = new GameObject("CompleteInstituteBox");
-        CompleteInstituteBox insInfoBox = instituteInfoBox.AddComponent(typeof(CompleteInstituteBox)) as CompleteInstituteBox;
+        GameObject obj = new GameObject("CompleteInstituteBox");
+        CompleteInstituteBox completeBox = obj.AddComponent(typeof(CompleteInstituteBox)) as CompleteInstituteBox;
 
         if(m_Institute.m_ID == BuildingNames.EQUIPMENT_INSTITUTE) {
-            insInfoBox.InitCompleteInstituteBox(m_BoxPanel, id, ITEM_TYPE.TOOL);
+            completeBox.InitCompleteInstituteBox(m_BoxPanel, id, ITEM_TYPE.TOOL);
         }
         else {
-            insInfoBox.InitCompleteInstituteBox(m_BoxPanel, id, ITEM_TYPE.RESOURCE);
+            completeBox.InitCompleteInstituteBox(m_BoxPanel, id, ITEM_TYPE.RESOURCE);
         }
     }
 

@@ -283,8 +283,8 @@ public class UpgradeBox : MonoBehaviour {
 		case (int)Network.CMD_RESULT.SUCCESS:
 			WorldManager.GetPtr ().m_Chief.SetUpdateMoney(packet_node["output"]);
 			{
-				JSONNode resource_node = packet_node["output"]["building"];
-				m_Building.m_Lv = resource_node ["level"].AsInt;
+				JSONNode building_node = packet_node["output"]["building"];
+				m_Building.m_Lv = building_node ["level"].AsInt;
 				if(m_UpgradeFunc != null)
 					m_UpgradeFunc();
 				switch (m_Building.m_ID) 

@@ -302,7 +302,7 @@ public class JsonParse
 		BSONObject mine2_upgrade = root["Upgrade"]["MINE2"] as BSONObject;
 		BSONObject forest1_upgrade = root["Upgrade"]["FOREST1"] as BSONObject;
 		BSONObject forest2_upgrade = root["Upgrade"]["FOREST2"] as BSONObject;
-		BSONObject institute_upgrade = root["Upgrade"]["SMITHY"] as BSONObject;
+		BSONObject smithy_upgrade = root["Upgrade"]["SMITHY"] as BSONObject;
 		BSONObject workshop_upgrade = root["Upgrade"]["WORKSHOP"] as BSONObject;
 		BSONObject woodFactory_upgrade = root["Upgrade"]["WOOD_FACTORY"] as BSONObject;
 		BSONObject booth_upgrade = root["Upgrade"]["BOOTH"] as BSONObject;
@@ -405,9 +405,9 @@ public class JsonParse
 		m_BuildingUpgrade.Add(BuildingNames.FOREST2, temp);
 		
 		temp = new Dictionary<int, UpgradeRecipe>();
-		foreach(string id in institute_upgrade.Keys)
+		foreach(string id in smithy_upgrade.Keys)
 		{
-			BSONObject item = institute_upgrade[id] as BSONObject;
+			BSONObject item = smithy_upgrade[id] as BSONObject;
 			
 			UpgradeRecipe recipe = new UpgradeRecipe(item);
 			
@@ -654,11 +654,11 @@ public class JsonParse
 		string path = m_FilePath + sourceName;
 		BSONObject products = Read(path);
 		
-		BSONObject diamond = products[Extern.GetMarket().ToString()] as BSONObject;		
+		BSONObject market_rows = products[Extern.GetMarket().ToString()] as BSONObject;		
 		
-		foreach(string id in diamond.Keys)
+		foreach(string id in market_rows.Keys)
 		{
-			BSONObject item = diamond[id] as BSONObject;
+			BSONObject item = market_rows[id] as BSONObject;
 			
 			ShopStruct s = new ShopStruct(item);
 			

@@ -112,11 +112,11 @@ public class MissionManager : MonoBehaviour
 	
 	public int GetRewardGemCnt(){
 	
-		int m_obtainPercentage = (int) (GetMePercent() * 100f); 
-		int needGemCnt = Extern.m_Parse.GetMissionRewardGem(m_Reward_id,m_obtainPercentage);
+		int myPercent = (int) (GetMePercent() * 100f); 
+		int needGemCnt = Extern.m_Parse.GetMissionRewardGem(m_Reward_id,myPercent);
 		
-		int m_obtainPercentage2 = (int) (GetAllPercent() * 100f); 
-		int needMultiCnt = Extern.m_Parse.GetMissionRewardMulti(m_Reward_id,m_obtainPercentage2);
+		int allPercent = (int) (GetAllPercent() * 100f); 
+		int needMultiCnt = Extern.m_Parse.GetMissionRewardMulti(m_Reward_id,allPercent);
 		
 		return needGemCnt * needMultiCnt;
 	}
@@ -330,9 +330,9 @@ public class MissionManager : MonoBehaviour
 			case NETWORK_SUCCESS.SUCCESS:
 			{
 
-				SimpleJSON.JSONNode intake_list =data["output"]["mission"];
-				if(intake_list.Count > 0){
-					SetInfo(intake_list);
+				SimpleJSON.JSONNode mission =data["output"]["mission"];
+				if(mission.Count > 0){
+					SetInfo(mission);
 				}
 				
 			}

@@ -135,10 +135,10 @@ public class MissionRewardBox : MonoBehaviour
 
 	void InsertBone(){
 
-		GameObject MissionOnBone =  GameObject.Find("MissionRewardBone");
+		GameObject rewardBone =  GameObject.Find("MissionRewardBone");
 		
 		GameObject BoneObj =  Instantiate(Resources.Load("Devil/Prefabs/Mission/Chief")) as GameObject;
-		BoneObj.transform.parent = MissionOnBone.transform;
+		BoneObj.transform.parent = rewardBone.transform;
 		BoneObj.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 		BoneObj.transform.localPosition = new Vector3(-300f, -100f, 0f);
 		BoneObj.layer = LayerMask.NameToLayer("SMOOTH");

@@ -76,8 +76,8 @@ public class ProductBox : MonoBehaviour {
 
 		if(m_Slot[m_OpenSlotIndex].m_State == SLOT_STATE.CLOSE)
 		{
-			int innum = Extern.m_Parse.GetUpgradeVolumes(m_Building.m_ID, m_Building.m_Lv);
-			if(m_OpenSlotIndex == innum)
+			int open_cnt = Extern.m_Parse.GetUpgradeVolumes(m_Building.m_ID, m_Building.m_Lv);
+			if(m_OpenSlotIndex == open_cnt)
 			{
 				Extern.ConfirmBox(Extern.GetMsg("UPGRADE_SLOT"), UpgradeSlot, null);
 			}
@@ -656,8 +656,8 @@ public class ProductBox : MonoBehaviour {
 			}
 			else
 			{
-				int innum = Extern.m_Parse.GetUpgradeVolumes(m_Building.m_ID, m_Building.m_Lv);
-				if(innum == i)
+				int open_cnt = Extern.m_Parse.GetUpgradeVolumes(m_Building.m_ID, m_Building.m_Lv);
+				if(open_cnt == i)
 				{
 					m_Slot[i].m_OpenCost.enabled = true;
 					UpgradeRecipe upgrade = Extern.m_Parse.GetBuildingUpgrade(m_Building.m_ID, i+1);

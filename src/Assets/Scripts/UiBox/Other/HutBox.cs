@@ -362,12 +362,12 @@ public class HutBox : MonoBehaviour {
 		Sound.Play (Sound.SND.DONE);
 		m_BoxPanel.alpha = 0.0f;
 
-		int now = System.Convert.ToInt32( btn_obj.name.Replace ("btn_", string.Empty) );
+		int worker_id = System.Convert.ToInt32( btn_obj.name.Replace ("btn_", string.Empty) );
 		// 일꾼 구매 박스 생성
 		GameObject obj = new GameObject ("BuyWorkerBox");
 		BuyWorkerBox box = (BuyWorkerBox)obj.AddComponent ("BuyWorkerBox");
 
-		box.InitBuyWorkerBox (m_BoxPanel, now, this);
+		box.InitBuyWorkerBox (m_BoxPanel, worker_id, this);
 	}
 
 	// 일꾼 정보함수
@@ -380,12 +380,12 @@ public class HutBox : MonoBehaviour {
 		Sound.Play (Sound.SND.DONE);
 		m_BoxPanel.alpha = 0.0f;
 
-		int now = System.Convert.ToInt32( btn_obj.name.Replace ("btn_", string.Empty) );
+		int worker_id = System.Convert.ToInt32( btn_obj.name.Replace ("btn_", string.Empty) );
 		// 일꾼 정보 박스 생성
 		GameObject obj = new GameObject ("WorkerInfoBox");
 		WorkerInfoBox box = (WorkerInfoBox)obj.AddComponent ("WorkerInfoBox");
 
-		box.InitWorkerInfoBox (m_BoxPanel, now, this);
+		box.InitWorkerInfoBox (m_BoxPanel, worker_id, this);
 	}
 
 	// 일꾼 추가
