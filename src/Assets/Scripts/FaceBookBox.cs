@@ -16,12 +16,12 @@ public class FaceBookBox : MonoBehaviour {
 	//	외부 함수 호출
 	public void InitFaceBookBox(int lv, string name)
 	{
-		GameObject goRoot = GameObject.Find("UI Root") as GameObject;
+		GameObject goRoot = GameObject.Find("UI Root");
 		m_BoxObj = Instantiate(Resources.Load("Devil/Prefabs/Popup/FaceBookBox")) as GameObject;
 		m_BoxObj.transform.parent 		= goRoot.transform;
 		m_BoxObj.transform.localScale 	= new Vector3(1, 1, 1);
 		
-		m_BoxBgObj = GameObject.Find("FaceBookBoxBg") as GameObject;
+		m_BoxBgObj = GameObject.Find("FaceBookBoxBg");
 		Extern.AppearBox(m_BoxBgObj);
 		
 		LocalizationImg(lv, name);

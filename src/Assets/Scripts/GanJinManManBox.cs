@@ -20,12 +20,12 @@ public class GanJinManManBox : MonoBehaviour {
 	//	외부 함수 호출
 	public void InitGanJinManManBox()
 	{
-		GameObject goRoot = GameObject.Find("UI Root") as GameObject;
+		GameObject goRoot = GameObject.Find("UI Root");
 		m_BoxObj = Instantiate(Resources.Load("Devil/Prefabs/Popup/GanJinManManBox")) as GameObject;
 		m_BoxObj.transform.parent 		= goRoot.transform;
 		m_BoxObj.transform.localScale 	= new Vector3(1, 1, 1);
 		
-		m_BoxBgObj = GameObject.Find("GanJinManManBg") as GameObject;
+		m_BoxBgObj = GameObject.Find("GanJinManManBg");
 		Extern.AppearBox(m_BoxBgObj);
 		
 		UIButton[] buttonList = m_BoxObj.GetComponentsInChildren<UIButton>();

@@ -116,7 +116,6 @@ public class InstituteBox : MonoBehaviour {
     }
 
     void CreateScroll(INSTITUTE_TAB tab) {
-        GameObject uiRoot = GameObject.Find("MainUI_Panel");
 
         if(m_Institute.m_ID == BuildingNames.PRODUCTION_INSTITUTE) {
             CreateProductInstitute(tab);
@@ -129,7 +128,6 @@ public class InstituteBox : MonoBehaviour {
     void CreateProductInstitute(INSTITUTE_TAB tab) {
         UIScrollView scr = m_BoxObj.GetComponentInChildren<UIScrollView>();
         UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
-        UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
 
         m_BtnList.Clear();
         m_LvList.Clear();
@@ -316,7 +314,6 @@ public class InstituteBox : MonoBehaviour {
     void CreateToolInstitute(INSTITUTE_TAB tab) {
         UIScrollView scr = m_BoxObj.GetComponentInChildren<UIScrollView>();
         UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
-        UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
 
         m_BtnList.Clear();
         m_LvList.Clear();

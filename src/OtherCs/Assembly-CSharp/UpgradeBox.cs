@@ -194,7 +194,6 @@ public class UpgradeBox : MonoBehaviour {
 	}
 	void CreateScroll()
 	{
-		GameObject obj = GameObject.Find("MainUI_Panel");
 		UIScrollView scroll_view = m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
 		UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();

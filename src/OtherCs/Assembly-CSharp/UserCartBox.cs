@@ -86,10 +86,8 @@ public class UserCartBox : MonoBehaviour {
 
 	private void CreateScroll()
 	{
-		GameObject obj = GameObject.Find("MainUI_Panel");
 		UIScrollView scroll_view = m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
-		UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
 		
 		for(int i = 0 ; i < m_CartList.Count; ++i)
 		{

@@ -138,7 +138,6 @@ public class LevelUpBox : MonoBehaviour {
 
 
 		// 레벨업시 오픈하는건물
-		List<BuildingNames> building = m_Reward.OpenBuilding;
 		foreach(BuildingNames name in m_Reward.OpenBuilding)
 		{
 			GameObject itemObj = Instantiate(Resources.Load("Devil/Prefabs/Popup/LevelUpBuilding")) as GameObject;

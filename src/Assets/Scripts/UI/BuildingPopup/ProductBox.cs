@@ -335,12 +335,10 @@ public class ProductBox : MonoBehaviour {
 	
 	void CreateScroll()
 	{
-		GameObject ui_panel = GameObject.Find("MainUI_Panel");
 		
 		// UI Element Search //
 		UIScrollView scroll_view = m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
-		UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
 		// UI Element Search //
 		
 		// Cell Scroll View //

@@ -179,10 +179,8 @@ public class HutBox : MonoBehaviour {
 	// 스크롤 뷰 갱신
 	void CreateScroll(TAB tab)
 	{
-		GameObject objPanel = GameObject.Find ("MainUI_Panel");
 		UIScrollView scrollView = m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
-		UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
 
 		// 리스트 삭제
 		List<Transform> scrollList = grid.GetChildList();

@@ -92,7 +92,6 @@ public class AchieveBox : MonoBehaviour
 
     private void CreateScroll()
     {
-        GameObject mainPanel = GameObject.Find("MainUI_Panel");
         UIScrollView scroll = m_BoxObj.GetComponentInChildren<UIScrollView>();
         UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
         UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();

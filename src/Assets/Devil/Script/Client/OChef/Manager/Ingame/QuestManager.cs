@@ -100,12 +100,10 @@ public class QuestManager : MonoBehaviour {
 
 	void InsertMainQuest(QuestData quest)
 	{
-		GameObject uiap = GameObject.Find("MainUI_Panel");
 		GameObject scrollView = GameObject.Find("MainQuestScroll");
 		UIScrollView sv = scrollView.GetComponent<UIScrollView>();
 
-		Component grid = scrollView.GetComponentInChildren<UIGrid>();
-		Component panel = scrollView.GetComponentInChildren<UIPanel>();
+		UIGrid grid = scrollView.GetComponentInChildren<UIGrid>();
 		
 		GameObject cellObj = Instantiate(Resources.Load("Devil/Prefabs/Quest/MainQuestCell")) as GameObject;
 		cellObj.name = "cell_" + quest.m_ID;
@@ -114,7 +112,7 @@ public class QuestManager : MonoBehaviour {
 		quest.m_Cell = cellObj;
 		
 		// Item Cell Button 이벤트 설정
-		UIButton button = cellObj.GetComponentInChildren<UIButton>() as UIButton;
+		UIButton button = cellObj.GetComponentInChildren<UIButton>();
 		EventDelegate onDragClick = new EventDelegate(this, "ClickMainQuestCell");
 		onDragClick.parameters[0] = new EventDelegate.Parameter();
 		onDragClick.parameters[0].obj = button.gameObject;
@@ -122,7 +120,7 @@ public class QuestManager : MonoBehaviour {
 		EventDelegate.Add(button.onClick, onDragClick);
 		
 		
-		UISprite[] stateIcon = cellObj.GetComponentsInChildren<UISprite>() as UISprite[];
+		UISprite[] stateIcon = cellObj.GetComponentsInChildren<UISprite>();
 		foreach (UISprite temp in stateIcon)
 		{
 			if(temp.name.Equals("StateIcon"))
@@ -131,7 +129,7 @@ public class QuestManager : MonoBehaviour {
 			}
 		}
 		
-		UITexture icon = cellObj.GetComponentInChildren<UITexture>() as UITexture;
+		UITexture icon = cellObj.GetComponentInChildren<UITexture>();
         if(this.IsDinoID(quest.m_ItemID))
         {
             Extern.ChangeUITextures(icon, "Devil/Textures/ProductIcon/icon_" + quest.m_ItemID, 0.5f);
@@ -143,7 +141,7 @@ public class QuestManager : MonoBehaviour {
         
         this.UpdateMainQuestState();
 
-		(grid as UIGrid).Reposition();
+		grid.Reposition();
 		sv.ResetPosition();
         sv.disableDragIfFits = true;
 
@@ -175,13 +173,11 @@ public class QuestManager : MonoBehaviour {
 		
 		if (null != quest_data)
 		{
-			GameObject uiap = GameObject.Find("MainUI_Panel");
 			GameObject scrollView = GameObject.Find("MainQuestScroll");
 			UIScrollView sv = scrollView.GetComponent<UIScrollView>();
-			Component grid = scrollView.GetComponentInChildren<UIGrid>();
-			Component panel = scrollView.GetComponentInChildren<UIPanel>();
+			UIGrid grid = scrollView.GetComponentInChildren<UIGrid>();
 			
-			List<Transform> child = (grid as UIGrid).GetChildList();
+			List<Transform> child = grid.GetChildList();
 			for (int i = 0; i < child.Count; i++)
 			{
 				if (child[i].gameObject == quest_data.m_Cell)
@@ -192,7 +188,7 @@ public class QuestManager : MonoBehaviour {
 				}
 			}
 			
-			(grid as UIGrid).Reposition();
+			grid.Reposition();
 			sv.ResetPosition();
 			
 			this.m_MainQuest.Remove(quest_data);
