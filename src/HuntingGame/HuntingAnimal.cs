@@ -78,7 +78,7 @@ public class HuntingAnimal : MonoBehaviour
 		this.gameObject.transform.position = LocalPos;
 
 		//hp설정
-		m_MaxHealth		= HUNTING_ANIMAL_HEALTH[m_Kind - 301];
+		m_MaxHealth		= HUNTING_ANIMAL_HEALTH[m_Kind - (int)ProductionList.DINO_MANMAN_SAWOORUSEU];
 		m_CurHealth		= m_MaxHealth;
 
 		for(int i = 0; i < MAX_ENERGY; ++i)

@@ -342,7 +342,7 @@ public class MartManager : MonoBehaviour {
 			}
 				break;
 			
-			case 3303:
+			case (int)Network.CMD_RESULT.MART_SHIP:
 			{
 				//MULTI ERROR
 			}

@@ -664,13 +664,13 @@ public class JsonParse
 			
 			switch(item["Item"].int32Value)
 			{
-				case 0:
+				case (int)PurchasedItem.DIAMOND:
 					m_DiamondShop.Add(item["ProductNo"].int32Value, s);
 					break;
-				case 1:
+				case (int)PurchasedItem.GOLD:
 					m_GoldShop.Add(item["ProductNo"].int32Value, s);
 					break;
-				case 2:
+				case (int)PurchasedItem.TICKET:
 					m_TicketShop.Add(item["ProductNo"].int32Value, s);
 					break;
 				default:

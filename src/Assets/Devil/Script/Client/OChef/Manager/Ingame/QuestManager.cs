@@ -83,7 +83,7 @@ public class QuestManager : MonoBehaviour {
 			DailyQuest dq = new DailyQuest();
 			dq.InitDailyQuest(quest[i]);
 			// 일일 퀘스트 ID 7번에 해당하는 퀘스트는 10분 이상 찾아간 횟수를 Max갑스로 지정해서 클라이언트에서 처리한다.
-			if(dq.m_ID == 7)
+			if(dq.m_ID == (int)DAILY_QUEST_TYPE.BOOTH_ADVERTISE)
 			{
 				dq.m_MaxCnt = 10;
 			}
