@@ -76,8 +76,8 @@ public class ProductBox : MonoBehaviour {
 
 		if(m_Slot[m_OpenSlotIndex].m_State == SLOT_STATE.CLOSE)
 		{
-			int innum = Extern.m_Parse.GetUpgradeVolumes(m_Building.m_ID, m_Building.m_Lv);
-			if(m_OpenSlotIndex == innum)
+			int open_cnt = Extern.m_Parse.GetUpgradeVolumes(m_Building.m_ID, m_Building.m_Lv);
+			if(m_OpenSlotIndex == open_cnt)
 			{
 				Extern.ConfirmBox(Extern.GetMsg("UPGRADE_SLOT"), UpgradeSlot, null);
 			}
@@ -335,12 +335,10 @@ public class ProductBox : MonoBehaviour {
 	
 	void CreateScroll()
 	{
-		GameObject ui_panel = GameObject.Find("MainUI_Panel");
 		
 		// UI Element Search //
 		UIScrollView scroll_view = m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
-		UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
 		// UI Element Search //
 		
 		// Cell Scroll View //
@@ -656,8 +654,8 @@ public class ProductBox : MonoBehaviour {
 			}
 			else
 			{
-				int innum = Extern.m_Parse.GetUpgradeVolumes(m_Building.m_ID, m_Building.m_Lv);
-				if(innum == i)
+				int open_cnt = Extern.m_Parse.GetUpgradeVolumes(m_Building.m_ID, m_Building.m_Lv);
+				if(open_cnt == i)
 				{
 					m_Slot[i].m_OpenCost.enabled = true;
 					UpgradeRecipe upgrade = Extern.m_Parse.GetBuildingUpgrade(m_Building.m_ID, i+1);
