@@ -51,7 +51,7 @@ public class ServiceCompleteBox : MonoBehaviour
         Extern.AddPopupList(m_BoxObj);
     }
 
-	void DeleteScrviceCompleteBox()
+	void DeleteServiceCompleteBox()
 	{
         Extern.RemovePopupList(m_BoxObj);
         Destroy(m_BoxObj);
@@ -62,7 +62,7 @@ public class ServiceCompleteBox : MonoBehaviour
 	{
 		if(m_BoxBgObj)
 		{
-			Extern.DisAppearBox(m_BoxBgObj , this.gameObject , "DeleteScrviceCompleteBox");
+			Extern.DisAppearBox(m_BoxBgObj , this.gameObject , "DeleteServiceCompleteBox");
 		}
 	}
 
