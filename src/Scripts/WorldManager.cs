@@ -71,8 +71,6 @@ public class WorldManager : MonoBehaviour {
 		GameObject cameraObj = GameObject.Find ( "Main Camera" );
 		m_ScrollCamera = cameraObj.AddComponent( typeof (ScrollCameraManager) ) as ScrollCameraManager;
 
-		// 하늘색이라 ngui 에서 카메라로 사용하기로 함...
-
 		// 클라우드 객체 생성
 		GameObject cloudObj = new GameObject( "Cloud" );
 		m_Cloud = cloudObj.AddComponent( "Cloud" ) as Cloud;	

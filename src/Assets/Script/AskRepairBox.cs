@@ -169,7 +169,6 @@ public class AskRepairBox : MonoBehaviour {
 
 	private void CreateScroll()
 	{
-		
 		UIScrollView uiScrollview = m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid uiGrid = m_BoxObj.GetComponentInChildren<UIGrid>();
 		UIPanel m_ItemCellPanel = m_BoxObj.GetComponentInChildren<UIPanel>();

@@ -712,7 +712,6 @@ public class Worker : MonoBehaviour
 			{
 				Sound.Play(Sound.SND.GET);
 
-				
 				JSONNode output = data["output"]["worker"];
 				int nWorkerID = output["worker_id"].AsInt;
 

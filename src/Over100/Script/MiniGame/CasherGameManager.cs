@@ -803,7 +803,6 @@ public class CasherGameManager : MonoBehaviour {
 		Vector3 worldPosition = uiCamera.ViewportToWorldPoint(vPos);
 		RewardIcon.transform.position = new Vector3(worldPosition.x, worldPosition.y, 0f);
 		
-
 		UITexture uiTexture = RewardIcon.GetComponentInChildren<UITexture>();
 		Extern.ChangeUITextures(uiTexture, "Devil/Textures/ProductIcon/icon_gold", 1f);
 

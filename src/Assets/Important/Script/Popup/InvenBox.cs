@@ -253,7 +253,6 @@ public class InvenBox : MonoBehaviour {
 
 	void ResourceScroll()
 	{
-
 		UIScrollView ScrollView = m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
 		UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
@@ -320,7 +319,6 @@ public class InvenBox : MonoBehaviour {
 
 	void ToolScroll()
 	{
-
 		UIScrollView ScrollView = m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
 		UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
@@ -380,7 +378,6 @@ public class InvenBox : MonoBehaviour {
 
 	void TreasureScroll()
 	{
-
 		UIScrollView ScrollView = m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
 		UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
