@@ -71,9 +71,6 @@ public class WorldManager : MonoBehaviour {
 		GameObject cameraObj = GameObject.Find ( "Main Camera" );
 		m_ScrollCamera = cameraObj.AddComponent( typeof (ScrollCameraManager) ) as ScrollCameraManager;
 
-		// 하늘색이라 ngui 에서 카메라로 사용하기로 함...
-		Camera uiCamera = GameObject.Find( "UI Root" ).GetComponentInChildren<Camera>();
-
 		// 클라우드 객체 생성
 		GameObject cloudObj = new GameObject( "Cloud" );
 		m_Cloud = cloudObj.AddComponent( "Cloud" ) as Cloud;	
@@ -214,24 +211,24 @@ public class WorldManager : MonoBehaviour {
 		for( int i = 0 ; i<uiButton.Length ; i++ ) {
 			
 			if(uiButton[i].name.Equals("UserInfo")) {
-				EventDelegate EvtFuctuin = new EventDelegate( UIVillageLvButton );
-				EventDelegate.Add(uiButton[i].onClick, EvtFuctuin);
+				EventDelegate evtFunction = new EventDelegate( UIVillageLvButton );
+				EventDelegate.Add(uiButton[i].onClick, evtFunction);
 			}
 			if(uiButton[i].name.Equals("Treasure")) {
-				EventDelegate EvtFuctuin = new EventDelegate( UITreasureButton );
-				EventDelegate.Add(uiButton[i].onClick, EvtFuctuin);
+				EventDelegate evtFunction = new EventDelegate( UITreasureButton );
+				EventDelegate.Add(uiButton[i].onClick, evtFunction);
 			}
 			if(uiButton[i].name.Equals("DiaPlus")) {
-				EventDelegate EvtFuctuin = new EventDelegate( UIDiaButton );
-				EventDelegate.Add(uiButton[i].onClick, EvtFuctuin);
+				EventDelegate evtFunction = new EventDelegate( UIDiaButton );
+				EventDelegate.Add(uiButton[i].onClick, evtFunction);
 			}
 			if(uiButton[i].name.Equals("GoldPlus")) {
-				EventDelegate EvtFuctuin = new EventDelegate( UIGoldButton );
-				EventDelegate.Add(uiButton[i].onClick, EvtFuctuin);
+				EventDelegate evtFunction = new EventDelegate( UIGoldButton );
+				EventDelegate.Add(uiButton[i].onClick, evtFunction);
 			}
 			if( uiButton[i].name.Equals( "DailyQuest" )) {
-				EventDelegate EvtFuctuin = new EventDelegate( UIDailyQuestButton );
-				EventDelegate.Add(uiButton[i].onClick, EvtFuctuin);
+				EventDelegate evtFunction = new EventDelegate( UIDailyQuestButton );
+				EventDelegate.Add(uiButton[i].onClick, evtFunction);
 				
 				UISprite[] Sprites = uiButton[i].GetComponentsInChildren<UISprite>();
 				foreach( UISprite sprite in Sprites) {
@@ -241,41 +238,41 @@ public class WorldManager : MonoBehaviour {
 				}
 			}
 			if( uiButton[i].name.Equals( "PostBtn" )) {
-				EventDelegate EvtFuctuin = new EventDelegate( UIPostButton );
-				EventDelegate.Add(uiButton[i].onClick, EvtFuctuin);
+				EventDelegate evtFunction = new EventDelegate( UIPostButton );
+				EventDelegate.Add(uiButton[i].onClick, evtFunction);
 				
 				UISprite[] Sprites = uiButton[i].GetComponentsInChildren<UISprite>();
 				foreach( UISprite sprite in Sprites) {
 					if( sprite.name.Equals( "NewPost" )) {
 						m_NewPostMark = sprite;
 
-						ShowNewPostMart( Extern.m_PostAlert );
+						ShowNewPostMark( Extern.m_PostAlert );
 					}
 				}
 			}
 			if(uiButton[i].name.Equals("Setup")) {
-				EventDelegate EvtFuctuin = new EventDelegate( UISetup );
-				EventDelegate.Add(uiButton[i].onClick, EvtFuctuin);
+				EventDelegate evtFunction = new EventDelegate( UISetup );
+				EventDelegate.Add(uiButton[i].onClick, evtFunction);
 			}
 			if( uiButton[i].name.Equals( "ChiefMission" )) {
 				m_ChiefMissionBtn = uiButton[i].GetComponent<UISprite>();
 				ShowChiefMissionBtn( false );
 				
-				EventDelegate EvtFuctuin = new EventDelegate( UIChiefMission );
-				EventDelegate.Add(uiButton[i].onClick, EvtFuctuin);
+				EventDelegate evtFunction = new EventDelegate( UIChiefMission );
+				EventDelegate.Add(uiButton[i].onClick, evtFunction);
 			}
 			if( uiButton[i].name.Equals( "HuntSpeedUp" )) {
-				EventDelegate EvtFuctuin = new EventDelegate( UISpeedUp );
-				EventDelegate.Add(uiButton[i].onClick, EvtFuctuin);
+				EventDelegate evtFunction = new EventDelegate( UISpeedUp );
+				EventDelegate.Add(uiButton[i].onClick, evtFunction);
 			}
 			if( uiButton[i].name.Equals( "GetDiaBtn" )) {
-				EventDelegate EvtFuctuin = new EventDelegate( UIDiaButton );
-				EventDelegate.Add(uiButton[i].onClick, EvtFuctuin);
+				EventDelegate evtFunction = new EventDelegate( UIDiaButton );
+				EventDelegate.Add(uiButton[i].onClick, evtFunction);
 			}
 			if( uiButton[i].name.Equals( "GanJinManManBtn" )) {
 				m_GanJinManMan = uiButton[i].gameObject;
-				EventDelegate EvtFuctuin = new EventDelegate( OnClickGanJinManMan );
-				EventDelegate.Add(uiButton[i].onClick, EvtFuctuin);
+				EventDelegate evtFunction = new EventDelegate( OnClickGanJinManMan );
+				EventDelegate.Add(uiButton[i].onClick, evtFunction);
 			}
 		}
 
@@ -408,7 +405,7 @@ public class WorldManager : MonoBehaviour {
 		}
 
 		Extern.m_PostAlert = false;
-		ShowNewPostMart( Extern.m_PostAlert );
+		ShowNewPostMark( Extern.m_PostAlert );
 	}
 
 	public void UISpeedUp() {
@@ -444,7 +441,7 @@ public class WorldManager : MonoBehaviour {
 	}
 
 	// 우편 알림 이미지 On/OFF
-	public void ShowNewPostMart( bool flag ) {
+	public void ShowNewPostMark( bool flag ) {
 		m_NewPostMark.enabled = flag;
 	}
 
@@ -729,7 +726,6 @@ public class WorldManager : MonoBehaviour {
 		m_LoginRewardPopup.InitLoginReward( day );
 	}
 
-	// ESU_140142
 	private IEnumerator ShowNotice() {
 		WWW www = new WWW(Network.GetServerUrl() + "notice/notice.txt");	// 정글촌 공지
 		yield return www;
@@ -796,7 +792,7 @@ public class WorldManager : MonoBehaviour {
 	
 	
 	private void InitBuilding() {
-		for(int i = 101 ; i < (int)BuildingNames.MAX ; i++) {
+		for(int i = (int)BuildingNames.TOWN_HALL ; i < (int)BuildingNames.MAX ; i++) {
 			
 			GameObject obj = new GameObject( ((BuildingNames)i).ToString() );
 			
@@ -999,8 +995,8 @@ public class WorldManager : MonoBehaviour {
 		m_PlayingMiniGameType = Kind;
 
 		// 카메라를 끈다.
-		Camera uiCamera = GameObject.Find( "Main Camera" ).GetComponent<Camera>();
-		uiCamera.enabled = false;
+		Camera mainCamera = GameObject.Find( "Main Camera" ).GetComponent<Camera>();
+		mainCamera.enabled = false;
 
 		// 미니게임 후 다시 NGUI의 크기를 원상복귀 시켜줘야 한다.
 		GameObject mainUI = GameObject.Find("MainUI_Panel");
@@ -1081,8 +1077,8 @@ public class WorldManager : MonoBehaviour {
 		m_PlayingMiniGameType = MiniGameTypes.MAX;
 
 		//카메라를 켜준다.
-		Camera uiCamera = GameObject.Find( "Main Camera"  ).GetComponent<Camera>();
-		uiCamera.enabled = true;
+		Camera mainCamera = GameObject.Find( "Main Camera"  ).GetComponent<Camera>();
+		mainCamera.enabled = true;
 
 		// NGUI의 크기를 원상복구 시킨다.
 		GameObject mainUI = GameObject.Find("MainUI_Panel");
@@ -1186,11 +1182,11 @@ public class WorldManager : MonoBehaviour {
 	// 재료 아이템 드랍
 	public void ResourceDropPlace(UIButton btn, int item_id) {
 		btn.name = "res_" + item_id;
-		EventDelegate evtFuction = new EventDelegate( this, "ClickResource" );
-		evtFuction.parameters[0] = new EventDelegate.Parameter();
-		evtFuction.parameters[0].obj = btn.gameObject;
-		evtFuction.parameters[0].expectedType = typeof( GameObject );
-		EventDelegate.Add(btn.onClick, evtFuction);
+		EventDelegate evtFunction = new EventDelegate( this, "ClickResource" );
+		evtFunction.parameters[0] = new EventDelegate.Parameter();
+		evtFunction.parameters[0].obj = btn.gameObject;
+		evtFunction.parameters[0].expectedType = typeof( GameObject );
+		EventDelegate.Add(btn.onClick, evtFunction);
 	}
 	
 	public void ClickResource(GameObject obj) {
@@ -1214,12 +1210,10 @@ public class WorldManager : MonoBehaviour {
 		Sound.Play(Sound.SND.DONE);
 		
 		int item_id = System.Convert.ToInt32( obj.name.Replace("res_","") );
-		ItemStruct item = new ItemStruct();
 		
-		item = Extern.m_Parse.GetResource((ResourceItems)item_id);
+		ItemStruct item = Extern.m_Parse.GetResource((ResourceItems)item_id);
 		
-		int place = -1;
-		place = Extern.GetDropPlace(item);
+		Extern.GetDropPlace(item);
 	}
 	
 	void ShowDropInfoTime() {	
@@ -1229,11 +1223,11 @@ public class WorldManager : MonoBehaviour {
 	// 도구 아이템 드랍
 	public void ToolDropPlace(UIButton btn, int item_id) {
 		btn.name = "tool_" + item_id;
-		EventDelegate evtFuction = new EventDelegate( this, "ClickTool" );
-		evtFuction.parameters[0] = new EventDelegate.Parameter();
-		evtFuction.parameters[0].obj = btn.gameObject;
-		evtFuction.parameters[0].expectedType = typeof( GameObject );
-		EventDelegate.Add(btn.onClick, evtFuction);
+		EventDelegate evtFunction = new EventDelegate( this, "ClickTool" );
+		evtFunction.parameters[0] = new EventDelegate.Parameter();
+		evtFunction.parameters[0].obj = btn.gameObject;
+		evtFunction.parameters[0].expectedType = typeof( GameObject );
+		EventDelegate.Add(btn.onClick, evtFunction);
 	}
 	
 	public void ClickTool(GameObject obj) {
@@ -1241,22 +1235,20 @@ public class WorldManager : MonoBehaviour {
 		Sound.Play(Sound.SND.DONE);
 		
 		int item_id = System.Convert.ToInt32( obj.name.Replace("tool_","") );
-		ItemStruct item = new ItemStruct();
 		
-		item = Extern.m_Parse.GetTool((ToolItems)item_id);
+		ItemStruct item = Extern.m_Parse.GetTool((ToolItems)item_id);
 
-		int place = -1;
-		place = Extern.GetDropPlace(item);
+		Extern.GetDropPlace(item);
 	}
 	
 	// 보물 아이템 드랍
 	public void TreasureDropPlace(UIButton btn, int item_id) {
 		btn.name = "treasure_" + item_id;
-		EventDelegate evtFuction = new EventDelegate( this, "ClickTreasure" );
-		evtFuction.parameters[0] = new EventDelegate.Parameter();
-		evtFuction.parameters[0].obj = btn.gameObject;
-		evtFuction.parameters[0].expectedType = typeof( GameObject );
-		EventDelegate.Add(btn.onClick, evtFuction);
+		EventDelegate evtFunction = new EventDelegate( this, "ClickTreasure" );
+		evtFunction.parameters[0] = new EventDelegate.Parameter();
+		evtFunction.parameters[0].obj = btn.gameObject;
+		evtFunction.parameters[0].expectedType = typeof( GameObject );
+		EventDelegate.Add(btn.onClick, evtFunction);
 	}
 	
 	public void ClickTreasure(GameObject obj) {
@@ -1264,12 +1256,10 @@ public class WorldManager : MonoBehaviour {
 		Sound.Play(Sound.SND.DONE);
 		
 		int item_id = System.Convert.ToInt32( obj.name.Replace("treasure_","") );
-		ItemStruct item = new ItemStruct();
 		
-		item = Extern.m_Parse.GetTreasure((TreasureItems)item_id);
+		ItemStruct item = Extern.m_Parse.GetTreasure((TreasureItems)item_id);
 
-		int place = -1;
-		place = Extern.GetDropPlace(item);
+		Extern.GetDropPlace(item);
 	}
 	
 
@@ -1354,7 +1344,7 @@ public class WorldManager : MonoBehaviour {
 		switch(result){
 		case 0:	
 		{	// 초기화 캐릭터를 받아오면 월드 재료를 요청한다.
-			// ESU_220291 RecvChiefPacket() call 하기전에 먼저 chief 생성[객체를 생성하기 전에 데이터를 받으면 안되니까]
+			// RecvChiefPacket() call 하기전에 먼저 chief 생성[객체를 생성하기 전에 데이터를 받으면 안되니까]
 			
 			CreateChief( jNode["output"] );
 			MartManager.GetPtr().InitMart();
@@ -1625,16 +1615,16 @@ public class WorldManager : MonoBehaviour {
 		case MiniGameTypes.MINING:
 				request.JsonInsertInt( (int)BuildingNames.PICKAXE, "building_id" );
 				request.JsonInsertString( Extern.m_MiniGameID, "game_id" );
-				request.JsonInsertInt( (int)MineGameManager.GetPtr().m_MinenalKind, "resource_id" );
+				request.JsonInsertInt( MineGameManager.GetPtr().m_MinenalKind, "resource_id" );
 				request.JsonInsertInt( 0, "success" );
-				request.JsonInsertInt( (int)MineGameManager.GetPtr().m_CountinueCount, "continue");
+				request.JsonInsertInt( MineGameManager.GetPtr().m_CountinueCount, "continue");
 				request.JsonInsertInt( 0, "is_adv");
 			break;
 			
 		case MiniGameTypes.WOODCUTTING:
 				request.JsonInsertInt( (int)BuildingNames.SAW, "building_id" );
 				request.JsonInsertString( Extern.m_MiniGameID, "game_id" );
-				request.JsonInsertInt( (int)CuttingGameManager.GetPtr().m_WoodKind, "resource_id" );	// 재료 현황을 업그레드해주기 위해 보낸다.
+				request.JsonInsertInt( CuttingGameManager.GetPtr().m_WoodKind, "resource_id" );	// 재료 현황을 업그레드해주기 위해 보낸다.
 				request.JsonInsertInt( 0, "success" );
 				request.JsonInsertInt( CuttingGameManager.GetPtr().m_ContinueCount, "continue");
 				request.JsonInsertInt( 0, "is_adv");

@@ -194,7 +194,6 @@ public class UpgradeBox : MonoBehaviour {
 	}
 	void CreateScroll()
 	{
-		GameObject obj = GameObject.Find("MainUI_Panel");
 		UIScrollView scroll_view = m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
 		UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
@@ -283,8 +282,8 @@ public class UpgradeBox : MonoBehaviour {
 		case (int)Network.CMD_RESULT.SUCCESS:
 			WorldManager.GetPtr ().m_Chief.SetUpdateMoney(packet_node["output"]);
 			{
-				JSONNode resource_node = packet_node["output"]["building"];
-				m_Building.m_Lv = resource_node ["level"].AsInt;
+				JSONNode building_node = packet_node["output"]["building"];
+				m_Building.m_Lv = building_node ["level"].AsInt;
 				if(m_UpgradeFunc != null)
 					m_UpgradeFunc();
 				switch (m_Building.m_ID) 

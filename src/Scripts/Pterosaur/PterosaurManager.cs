@@ -519,9 +519,7 @@ public class PterosaurFindBox : MonoBehaviour
 
     private void CreateScroll()
     {
-        UIScrollView scroll = m_BoxObj.GetComponentInChildren<UIScrollView>();
         UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
-        UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
 		
         List<Transform> glist = grid.GetChildList();
         for (int j = 0; j < glist.Count; j++)
@@ -550,8 +548,6 @@ public class PterosaurFindBox : MonoBehaviour
 
     void ResourceScroll()
     {
-        var GameMain = GameObject.Find("MainUI_Panel");
-
         UIScrollView scroll = m_BoxObj.GetComponentInChildren<UIScrollView>();
         UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
         UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
@@ -569,8 +565,8 @@ public class PterosaurFindBox : MonoBehaviour
             obj.transform.localScale = new Vector3(1f, 1f, 1f);
 
             UITexture[] icon = new UITexture[4];
-            UITexture[] father = obj.GetComponentsInChildren<UITexture>();
-            foreach (UITexture iter in father)
+            UITexture[] textures = obj.GetComponentsInChildren<UITexture>();
+            foreach (UITexture iter in textures)
             {
                 int slot = Convert.ToInt32(iter.name.Replace("Icon_", string.Empty));
                 icon[slot] = iter;
@@ -606,8 +602,6 @@ public class PterosaurFindBox : MonoBehaviour
 
 	void ToolScroll()
     {
-        var GameMain = GameObject.Find("MainUI_Panel");
-
         UIScrollView scroll = m_BoxObj.GetComponentInChildren<UIScrollView>();
         UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
         UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
@@ -625,8 +619,8 @@ public class PterosaurFindBox : MonoBehaviour
             obj.transform.localScale = new Vector3(1f, 1f, 1f);
 
             UITexture[] icon = new UITexture[4];
-            UITexture[] father = obj.GetComponentsInChildren<UITexture>();
-            foreach (UITexture iter in father)
+            UITexture[] textures = obj.GetComponentsInChildren<UITexture>();
+            foreach (UITexture iter in textures)
             {
                 int slot = Convert.ToInt32(iter.name.Replace("Icon_", string.Empty));
                 icon[slot] = iter;
@@ -662,8 +656,6 @@ public class PterosaurFindBox : MonoBehaviour
 
 	void TreasureScroll()
     {
-        var GameMain = GameObject.Find("MainUI_Panel");
-
         UIScrollView scroll = m_BoxObj.GetComponentInChildren<UIScrollView>();
         UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
         UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
@@ -681,8 +673,8 @@ public class PterosaurFindBox : MonoBehaviour
             obj.transform.localScale = new Vector3(1f, 1f, 1f);
 
             UITexture[] icon = new UITexture[4];
-            UITexture[] father = obj.GetComponentsInChildren<UITexture>();
-            foreach (UITexture iter in father)
+            UITexture[] textures = obj.GetComponentsInChildren<UITexture>();
+            foreach (UITexture iter in textures)
             {
                 int slot = Convert.ToInt32(iter.name.Replace("Icon_", string.Empty));
                 icon[slot] = iter;
@@ -884,7 +876,6 @@ public class ResourceInfoBox : MonoBehaviour
 					Extern.ChangeUITextures(iter, "Devil/Textures/ProductIcon/icon_" + (int)item.Key, 0.7f);
 					UILabel cnt = iter.GetComponentInChildren<UILabel>();
 					
-					int have_cnt =  WorldManager.GetPtr().m_Chief.GetResourceItemCount(item.Key);
 					cnt.text = BuffManager.GetPtr().BuffBonusCount(m_BuildingID, item.Value);
 				}
 			}
@@ -904,8 +895,6 @@ public class ResourceInfoBox : MonoBehaviour
 
 	void CreateScroll()
 	{
-		var GameMain = GameObject.Find("MainUI_Panel");
-		
 		UIScrollView scroll = m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
 		UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();

@@ -76,7 +76,6 @@ public class Extern
 		else
 		{
 			System.Runtime.InteropServices.GCHandle handle = System.Runtime.InteropServices.GCHandle.Alloc(m_Parse);
-			System.IntPtr ptr = System.Runtime.InteropServices.GCHandle.ToIntPtr(handle);
 		}
 		
 		TitleManager.GetPtr().LoadDoneParser(GetMsg("PLAY_GAME"));
@@ -180,7 +179,7 @@ public class Extern
 		if ((flag&(int)EVENT_FLAG.POST) == (int)EVENT_FLAG.POST)
 		{
 			m_PostAlert = true;
-			WorldManager.GetPtr().ShowNewPostMart(m_PostAlert);
+			WorldManager.GetPtr().ShowNewPostMark(m_PostAlert);
 		}
 	}
 	

@@ -253,8 +253,6 @@ public class InvenBox : MonoBehaviour {
 
 	void ResourceScroll()
 	{
-		GameObject MainUIPanel = GameObject.Find("MainUI_Panel");	
-
 		UIScrollView ScrollView = m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
 		UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
@@ -321,8 +319,6 @@ public class InvenBox : MonoBehaviour {
 
 	void ToolScroll()
 	{
-		GameObject MainUIPanel = GameObject.Find("MainUI_Panel");	
-
 		UIScrollView ScrollView = m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
 		UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();
@@ -382,8 +378,6 @@ public class InvenBox : MonoBehaviour {
 
 	void TreasureScroll()
 	{
-		GameObject MainUIPanel = GameObject.Find("MainUI_Panel");	
-
 		UIScrollView ScrollView = m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid grid = m_BoxObj.GetComponentInChildren<UIGrid>();
 		UIPanel panel = m_BoxObj.GetComponentInChildren<UIPanel>();

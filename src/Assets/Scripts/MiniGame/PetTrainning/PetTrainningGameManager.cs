@@ -346,8 +346,7 @@ public class PetTrainningGameManager : MonoBehaviour {
 			InsertNewFood();
 		}
 		
-		float temp = Random.Range( 0.5f, 1.5f );
-		m_InsertTime = temp;
+		m_InsertTime = Random.Range( 0.5f, 1.5f );
 	}
 
 	private void ChangePetDir( PET_DIR CurDir )
@@ -452,10 +451,10 @@ public class PetTrainningGameManager : MonoBehaviour {
 		if( m_EatFood >= MAX_EAT_VALUE )
 		{
 			m_EatFood -= MAX_EAT_VALUE;
-			Vector3 globalTransform = m_pbHeartGage.transform.localPosition;
+			Vector3 heartGagePos = m_pbHeartGage.transform.localPosition;
 			
 			//하트 이펙트
-			StartFlyIcon( globalTransform );
+			StartFlyIcon( heartGagePos );
 		}
 		
 		m_pbHeartGage.value = (float)m_EatFood / (float)(MAX_EAT_VALUE);

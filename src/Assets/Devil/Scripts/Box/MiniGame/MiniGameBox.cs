@@ -193,11 +193,8 @@ public class MiniGameBox : MonoBehaviour
 	//----------------------------------------------------------------------
 	void CreateScroll()
 	{
-		GameObject bg				= GameObject.Find("MainUI_Panel");
-		
 		UIScrollView scroll_view	= m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid grid					= m_BoxObj.GetComponentInChildren<UIGrid>();
-		UIPanel panel				= m_BoxObj.GetComponentInChildren<UIPanel>();
 
 		Dictionary<ProductionList, ResourceRecipe> recipe_list = null;
 		
@@ -320,7 +317,7 @@ public class MiniGameBox : MonoBehaviour
 			{
 				if (WorldManager.GetPtr().m_TutorialManager)
 				{
-					if (resource_id != 301)
+					if (resource_id != (int)ProductionList.DINO_MANMAN_SAWOORUSEU)
 						return;
 
 					WorldManager.GetPtr().m_TutorialManager.NextPage();
@@ -333,7 +330,7 @@ public class MiniGameBox : MonoBehaviour
 			{
 				if (WorldManager.GetPtr().m_TutorialManager)
 				{
-					if (resource_id != 101)
+					if (resource_id != (int)ProductionList.ROCK_COMMON)
 						return;
 
 					WorldManager.GetPtr().m_TutorialManager.NextPage();
@@ -346,7 +343,7 @@ public class MiniGameBox : MonoBehaviour
 			{
 				if (WorldManager.GetPtr().m_TutorialManager)
 				{
-					if (resource_id != 201)
+					if (resource_id != (int)ProductionList.TREE_COMMON)
 						return;
 
 					WorldManager.GetPtr().m_TutorialManager.NextPage();

@@ -197,7 +197,7 @@ public class CuttingGameManager : MonoBehaviour
         m_TreeKind = TreeKind;
         m_WoodKind = WoodKind;
 
-        m_TotalHitCount = DEFAULT_HIT_COUNT + 3 * (WoodKind - 201 );
+        m_TotalHitCount = DEFAULT_HIT_COUNT + 3 * (WoodKind - (int)ProductionList.TREE_COMMON );
 
         if (m_TotalHitCount >= MAX_HIT_COUNT)
         {
@@ -791,7 +791,7 @@ public class CuttingGameManager : MonoBehaviour
         }
         else if (value >= PER_COUNT_3)        // 100 % success!
         {
-            m_CuttingSuccessCount = 3;
+            m_CuttingSuccessCount = MAX_GET_CUTTING_COUNT;
             SetIcon();
             InitGameResult(true);
         }
@@ -961,8 +961,6 @@ public class CuttingGameManager : MonoBehaviour
         float fDist = 0f;
         GameObject objTarget = null;
 
-        float fMinDist = m_HitRange;
-
         for (int i = 0; i < m_LeftAxeDirList.Count; i++)
         {
             vPos = m_LeftAxeDirList[i].transform.localPosition;
@@ -1062,8 +1060,6 @@ public class CuttingGameManager : MonoBehaviour
         Vector3 vPos;
         float fDist = 0f;
         GameObject objTarget = null;
-
-        float fMinDist = m_HitRange;
 
         for (int i = 0; i < m_RightAxeDirList.Count; i++)
         {

@@ -68,8 +68,6 @@ public class VillageLvBox : MonoBehaviour
 
 	private void CreateScroll()
 	{
-		GameObject mainobj 		= GameObject.Find("MainUI_Panel");
-		UIScrollView scrollView = m_BoxObj.GetComponentInChildren<UIScrollView>();
 		UIGrid grid				= m_BoxObj.GetComponentInChildren<UIGrid>();
 		UIPanel panel			= m_BoxObj.GetComponentInChildren<UIPanel>();
 		
@@ -97,7 +95,6 @@ public class VillageLvBox : MonoBehaviour
 			
 			List<GameObject> OpenObjList = new List<GameObject>();
 			
-			List<BuildingNames> b_OpenBuilding = data.OpenBuilding;
 			foreach(BuildingNames each in data.OpenBuilding){
 				GameObject subObj = Instantiate(Resources.Load("Devil/Prefabs/Popup/LevelUpBuilding")) as GameObject;
 				subObj.transform.parent = levelcell.transform;
@@ -122,8 +119,8 @@ public class VillageLvBox : MonoBehaviour
 				OpenObjList.Add(subObj);
 			}
 			
-			List<ProductionList> porductDt = data.OpenObject;
-			foreach(ProductionList each in porductDt){
+			List<ProductionList> productDt = data.OpenObject;
+			foreach(ProductionList each in productDt){
 				GameObject subObj = Instantiate(Resources.Load("Devil/Prefabs/Popup/LevelUpOpenObj")) as GameObject;
 				subObj.transform.parent = levelcell.transform;
 				subObj.transform.localScale = new Vector3(1f, 1f, 1f);
