@@ -355,8 +355,8 @@ public class PetMiniGameTests
 		game.Until(() => GameObject.Find("OkBtn") != null && GameObject.Find("RewardGrid")?.transform.childCount > 0);
 		game.Run("click OkBtn");
 		game.Until(() => WorldManager.GetPtr().m_PlayingMiniGameType == MiniGameTypes.MAX);
+		game.Until(() => (int)game.Account("player1")["mart"]["guest"]["g1"]["step"] == 2);	// served at once: the guest paid and waits for the ship
 		JsonObject a = game.Account("player1");
-		Assert.True(DateTime.Parse((string)a["mart"]["guest"]["g1"]["finish"]) <= DateTime.Now);	// served at once
 		Assert.Equal(9, (int)a["chief"]["ticket"]);
 		Assert.Empty(Engine.Exceptions);
 	}
