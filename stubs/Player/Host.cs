@@ -130,6 +130,7 @@ public class Host
 		NothingInFront(go);
 		Engine.SetMouse(ScreenPosition(go), true);
 		Frame();
+		NothingInFront(go);	// held while a walker passes in front, as the release is aimed too
 		Engine.SetMouse(ScreenPosition(go), false);	// the camera may have moved
 		Frame();
 		return "";
